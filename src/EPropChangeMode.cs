@@ -1,0 +1,9 @@
+/// <summary>
+/// ByAmount is zero, so an unset change mode reads as ByAmount.
+/// </summary>
+public enum EPropChangeMode
+{
+    ByAmount,
+    ByPercent,
+    SetToPercent
+}

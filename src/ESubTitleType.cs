@@ -1,0 +1,8 @@
+/// <summary>
+/// First is zero, so a default subtitle type is First.
+/// </summary>
+public enum ESubTitleType
+{
+    First,
+    Second
+}

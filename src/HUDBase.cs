@@ -1,0 +1,6 @@
+/// <summary>
+/// 背景HUD基类
+/// </summary>
+public class HUDBase : UIIntercation
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Uses the base tip window unchanged.
+/// </summary>
+public class IntercationTipWindow :CustomTipWindow
+{
+}

@@ -1,0 +1,7 @@
+public class SpawnTriggerInfo : JsonDataItem
+{
+    /// <summary>
+    /// Names the spawn trigger.
+    /// </summary>
+    public string SpawnTriggerName = string.Empty;
+}
