@@ -156,10 +156,10 @@ public abstract class Ability
     {
         get
         {
-            // EveryFrame abilities get a floor of 0.0166666675 s (about 1/60 s). Trigger resets
+            // Periodicity abilities get a floor of 0.0166666675 s (about 1/60 s). Trigger resets
             // _remainCD to this positive value, so the while loop in Update stops after one
             // firing. A cooldown of 0 without the floor would keep IsCooled true forever.
-            return (this.ResponseType != ECombatEventType.EveryFrame) ? this._data.Target.Cooldown : Mathf.Max(0.0166666675f, this._data.Target.Cooldown);
+            return (this.ResponseType != ECombatEventType.Periodicity) ? this._data.Target.Cooldown : Mathf.Max(0.0166666675f, this._data.Target.Cooldown);
         }
     }
 
@@ -284,14 +284,14 @@ public abstract class Ability
 
     /// <summary>
     /// While cooling is blocked, _remainCD is held at the full Cooldown. A recovered owner
-    /// therefore waits a whole cooldown before firing. EveryFrame abilities fire from here with a
+    /// therefore waits a whole cooldown before firing. Periodicity abilities fire from here with a
     /// null target, and other types count down only.
     /// </summary>
     public void Update(float deltaTime)
     {
         if (this.IsReadyToCoolDown)
         {
-            if (this.ResponseType == ECombatEventType.EveryFrame)
+            if (this.ResponseType == ECombatEventType.Periodicity)
             {
                 this._remainCD -= deltaTime;
                 while (this.IsReadyToTrigger)
@@ -299,7 +299,7 @@ public abstract class Ability
                     this.Trigger(null);
                 }
                 // If conditions or costs stopped the trigger, the timer restarts anyway. A blocked
-                // EveryFrame ability then rechecks once per cooldown instead of every frame.
+                // Periodicity ability then rechecks once per cooldown instead of every frame.
                 if (this.IsCooled)
                 {
                     this._remainCD = this.Cooldown;

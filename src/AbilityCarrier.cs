@@ -190,7 +190,7 @@ public abstract class AbilityCarrier
 
 	public void AddPropAdjust(PropAdjustData data)
 	{
-		var a = new PropAdjust(data);
+		var a = new PropAdjust(data, Owner);
 		PropAdjusts.Add(a);
 	}
 

@@ -536,8 +536,8 @@ public class AC_CheckShieldState : AbilityCondition
             // Agents without a shield only match when None is requested.
             if (owner.Properties.HasShield)
             {
-                // Any shield state other than Valid counts as Breaked.
-                ACData_CheckShieldValidation.EShieldValidation shieldVal = owner.Properties.Shield.CurrState == ShieldProp.EShieldState.Valid ?
+                // Any shield state other than Normal counts as Breaked.
+                ACData_CheckShieldValidation.EShieldValidation shieldVal = owner.Properties.Shield.CurrState == ShieldProperty.EState.Normal ?
                     ACData_CheckShieldValidation.EShieldValidation.Valid : ACData_CheckShieldValidation.EShieldValidation.Breaked;
                 return RequestShieldValidation == shieldVal;
             }

@@ -114,7 +114,7 @@ public class AbilityManager
             if (skillData != null)
             {
                 // On Easy difficulty, skills flagged NotForEasy are silently skipped.
-                if (skillData.NotForEasy && Singleton<SaveDataManager>.Instance.CurrGameData.CharaData.Difficulty == EDifficultyType.Easy)
+                if (skillData.NotForEasy && (EDifficultyType)Singleton<SaveDataManager>.Instance.CurrGameData.CharaData.Difficulty == EDifficultyType.Easy)
                 {
                     return;
                 }

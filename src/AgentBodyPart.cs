@@ -1,5 +1,4 @@
 using UnityEngine;
-using XLib.XDev;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -159,7 +158,7 @@ public class AgentBodyPart : MonoBehaviour {
     }
 
     public EAttackResult TakeAttack(BaseAgent source, bool attackToRight, float damage, float strength, 
-        bool specifyDistance, float hitMoveDistance, EAttackType atkType, float bladeSoulPoint, int hitFxId, string hitSpriteFxName, Vector2? hitPos = null, 
+        bool specifyDistance, float hitMoveDistance, EAttackType atkType, float bladeSoulPoint = 0f, int hitFxId = -1, string hitSpriteFxName = "", Vector2? hitPos = null, 
         bool playHurtSound = true, int shieldDamage = 0) {
         if (CanTakeDamage && ParentAgent && !ParentAgent.IsInvicible && !ParentAgent.IsDead) {
             bool isWeak = ParentAgent.IsWeak;
@@ -187,7 +186,7 @@ public class AgentBodyPart : MonoBehaviour {
                 //不管有没有击飞，只要受击，必然扣除体力，产生混沌，碰撞大招技能
                 float actualTakeDamage = ParentAgent.TakeDamage(source, damage * TakeDamageFactor, false, hitPos);
 
-                Singleton<UIBattle>.Instance.CreateFloatingNumberAroundPos(ParentAgent.SideCode == ESideCode.Enemy ? EFloatingTextType.Attacked : EFloatingTextType.Self
+                Singleton<UIBattle>.Instance.CreateFloatingNumberAroundPos(ParentAgent.SideCode == ESideCode.Monster ? EFloatingTextType.DamageNumber_Enemy : EFloatingTextType.DamageNumber_Player
                     , (uint)Mathf.Round(actualTakeDamage)
                     , hitPos.HasValue ? (Vector3)hitPos.Value : _collider.bounds.center, 0.5f);
 
@@ -197,12 +196,12 @@ public class AgentBodyPart : MonoBehaviour {
                     ParentAgent.DizzyDuration *= 0.5f;
 
                 //源角色对self产生混沌
-                ParentAgent.AbilityMgr.ResponseCombatEvent(atkType == EAttackType.Mark ? ECombatEventType.PlayerJingzhunReflectConfuse : ECombatEventType.ConfusedAttack, source);
+                ParentAgent.AbilityMgr.ResponseCombatEvent(atkType == EAttackType.Mark ? ECombatEventType.HitByMark : ECombatEventType.BeAttacked, source);
 
                 // Camera shake and knockback only happen when strength exceeds toughness. Power 1
-                // gives a tiny shake, 2 a small one, and 3 or more a big one.
+                // gives a weak shake, 2 a normal one, and 3 or more a strong one.
                 if (hitFlyPower > 0) {
-                    ECameraShake shakeType = hitFlyPower == 1 ? ECameraShake.Tiny : hitFlyPower == 2 ? ECameraShake.Small : ECameraShake.Big;
+                    ECameraShake shakeType = hitFlyPower == 1 ? ECameraShake.Weak : hitFlyPower == 2 ? ECameraShake.Normal : ECameraShake.Strong;
                     Singleton<ManagerRoot>.Instance.CameraCtrl.Target.CameraShake(shakeType);
 
                     if (source) {
@@ -251,7 +250,7 @@ public class AgentBodyPart : MonoBehaviour {
                 }
             }
             // Weak targets skip damage and effects but still report WeakHit, not Miss.
-            return isWeak ? EAttackResult.WeakHit : EAttackResult.Hit;
+            return isWeak ? EAttackResult.HitWeakTarget : EAttackResult.Hit;
         }
         // This is returned when the part cannot take damage, has no parent, or the parent is
         // invincible or dead.
@@ -320,7 +319,7 @@ public class AgentBodyPart : MonoBehaviour {
             // A chaos attack hits players and enemies alike, whichever side the attacker is on.
             layerMask = XUtil.GetGGC().EnemyLayerMask | XUtil.GetGGC().FlyEnemyLayerMask | XUtil.GetGGC().PlayerLayerMask;
         } else {
-            layerMask = ParentAgent.SideCode == ESideCode.Enemy ? (XUtil.GetGGC().EnemyLayerMask | XUtil.GetGGC().FlyEnemyLayerMask) : XUtil.GetGGC().PlayerLayerMask;
+            layerMask = ParentAgent.SideCode == ESideCode.Monster ? (XUtil.GetGGC().EnemyLayerMask | XUtil.GetGGC().FlyEnemyLayerMask) : XUtil.GetGGC().PlayerLayerMask;
         }
         _contactFilter.SetLayerMask(layerMask);
         // The cast sweeps the collider along this frame's movement since LateUpdate stored
@@ -345,7 +344,7 @@ public class AgentBodyPart : MonoBehaviour {
             // so stacked numbers don't overlap.
             Vector2 origin = (Vector2)_collider.bounds.center + _collider.offset + new Vector2(Random.Range(-0.5f, 0.5f), Random.Range(0f, 0.5f));
 
-            Singleton<UIBattle>.Instance.CreateFloatingNumber(ParentAgent.SideCode == ESideCode.Enemy ? EFloatingTextType.Attacked : EFloatingTextType.Self
+            Singleton<UIBattle>.Instance.CreateFloatingNumber(ParentAgent.SideCode == ESideCode.Monster ? EFloatingTextType.DamageNumber_Enemy : EFloatingTextType.DamageNumber_Player
                 , (uint)Mathf.Round(actualTakeDamage), origin);
 
             if (source) source.OnCauseDamage(actualTakeDamage);

@@ -93,7 +93,7 @@ public class AnimPropAdjust : StateMachineBehaviour
 
     public void SaveConditionGroup()
     {
-        ConditionDataJson = JsonDataItem.ToJsonString<AbilityConditionGroup>(ConditionGroup);
+        ConditionDataJson = JsonDataItem.ToJsonString(ConditionGroup);
     }
 
     public void LoadConditionGroup()

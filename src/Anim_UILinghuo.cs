@@ -29,7 +29,7 @@ public class Anim_UILinghuo : StateMachineBehaviour {
 	{
 		 // Clears "play" when EventTime is reached; with LoopTrigger this is handled by
 		 // AnimOneShotTrigger per loop.
-		 float? animTime = _trigger.Update(animatorStateInfo.normalizedTime);
+		 bool? animTime = _trigger.Update(animatorStateInfo.normalizedTime);
 		if(animTime !=null)
 		{
 			if (m_AnimatorCtrl != null)

@@ -31,7 +31,7 @@ public class AreaEffectAbility : Ability
             {
                 // AsCarriorEvent picks which event type is re-raised; only abilities registered
                 // under that type on this carrier will fire.
-                Carrier.OnCombatEvent(AsCarriorEvent ? ECombatEventType.CarrierCastableStatusChanged : ECombatEventType.CarriorStackCountChanged, tar);
+                Carrier.OnCombatEvent(AsCarriorEvent ? ECombatEventType.CarrierEvent : ECombatEventType.CarrierHit, tar);
             }
             
 		}

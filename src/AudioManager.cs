@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
-using cfg.game;
 
 /// <summary>
 /// Singleton audio manager. It runs two exclusive crossfading channels (background music and
@@ -555,7 +554,7 @@ public class AudioManager : ManagerSingleton<AudioManager>
     public void PlayUISound(EUISound uiSoundType)
     {
         // Interface cues are muted while the main menu phase is active.
-        if (Singleton<ManagerRoot>.Instance.GM.GamePhase == EGamePhase.MainMenu)
+        if (Singleton<ManagerRoot>.Instance.GM.GamePhase == EGamePhase.TitleScreen)
         {
             return;
         }

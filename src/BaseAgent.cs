@@ -1360,7 +1360,7 @@ public abstract class BaseAgent : MonoBehaviour
 		return result;
 	}
 
-	public virtual EAttackResult BeAttack(BaseAgent source, bool attackToRight, float damage, float strength, bool specifyDistance, float hitMoveDistance, EAttackType atkType, float bladeSoulPoint, int hitFxId, string hitSpriteFxName, bool canBeDefence, bool canBeBlocked = true, Vector2? hitPos = default(Vector2?), bool playHurtSound = true, int shieldDamage = 0, bool attackByBullet = false)
+	public virtual EAttackResult BeAttack(BaseAgent source, bool attackToRight, float damage, float strength, bool specifyDistance, float hitMoveDistance, EAttackType atkType, float bladeSoulPoint = 0f, int hitFxId = -1, string hitSpriteFxName = "", bool canBeDefence = true, bool canBeBlocked = true, Vector2? hitPos = default(Vector2?), bool playHurtSound = true, int shieldDamage = 0, bool attackByBullet = false)
 	{
 		if (IsInvicible || Properties.IsDead || Singleton<UIManager>.Instance.IsInGameEvent)
 		{
@@ -1428,11 +1428,11 @@ public abstract class BaseAgent : MonoBehaviour
 				// stays dizzy.
 				DizzyDuration *= 0.5f;
 			}
-			AbilityMgr.ResponseCombatEvent((atkType != EAttackType.Mark) ? ECombatEventType.BeHit : ECombatEventType.BeMark, source);
+			AbilityMgr.ResponseCombatEvent((atkType != EAttackType.Mark) ? ECombatEventType.BeAttacked : ECombatEventType.HitByMark, source);
 			if (hitPower > 0)
 			{
-				// Camera shake by hit power: 1 is small, 2 is medium, anything 3 or above is big.
-				ECameraShake shakeType = ((hitPower == 1) ? ECameraShake.Small : ((hitPower != 2) ? ECameraShake.Big : ECameraShake.Medium));
+				// Camera shake by hit power: 1 is weak, 2 is normal, anything 3 or above is strong.
+				ECameraShake shakeType = ((hitPower == 1) ? ECameraShake.Weak : ((hitPower != 2) ? ECameraShake.Strong : ECameraShake.Normal));
 				Singleton<ManagerRoot>.Instance.CameraCtrl.Target.CameraShake(shakeType);
 				if ((bool)source)
 				{
@@ -1481,7 +1481,7 @@ public abstract class BaseAgent : MonoBehaviour
 			}
 		}
 		// A weak agent skips damage, knockback and defence entirely and reports HitWeak.
-		return (!isWeak) ? EAttackResult.Hit : EAttackResult.HitWeak;
+		return (!isWeak) ? EAttackResult.Hit : EAttackResult.HitWeakTarget;
 	}
 
 	public virtual void HitShake()
@@ -1506,7 +1506,7 @@ public abstract class BaseAgent : MonoBehaviour
 			{
 				UIBattle uiBattle = Singleton<UIBattle>.Instance;
 				// Side code 0 shows its numbers as ally, any other side as foe.
-				EFloatingTextType type = ((SideCode != 0) ? EFloatingTextType.Foe : EFloatingTextType.Ally);
+				EFloatingTextType type = ((SideCode != 0) ? EFloatingTextType.DamageNumber_Enemy : EFloatingTextType.DamageNumber_Player);
 				// The floating number is the rounded damage actually taken, not the requested
 				// amount.
 				uiBattle.CreateFloatingNumberAroundPos(type, (uint)Mathf.Round(takenDamage), new Vector3(floatPos.x, floatPos.y, base.transform.position.z));
@@ -1541,7 +1541,7 @@ public abstract class BaseAgent : MonoBehaviour
 		Vector2 floatPos = XUtil.GetRandomPositionAround2D(CenterPos, 0.5f);
 		if (showFloatNumber && Mathf.Abs(amount) > 0f)
 		{
-			Singleton<UIBattle>.Instance.CreateFloatingNumber((!(amount > 0f)) ? EFloatingTextType.MinusHp : EFloatingTextType.PlusHp, (uint)Mathf.Abs(amount), floatPos);
+			Singleton<UIBattle>.Instance.CreateFloatingNumber((!(amount > 0f)) ? EFloatingTextType.DamageNumber : EFloatingTextType.HealNumber, (uint)Mathf.Abs(amount), floatPos);
 		}
 	}
 
@@ -1557,7 +1557,7 @@ public abstract class BaseAgent : MonoBehaviour
 		Vector2 floatPos = XUtil.GetRandomPositionAround2D(CenterPos, 0.5f);
 		if (showFloatNumber && Mathf.Abs(changedHp) > 0f)
 		{
-			Singleton<UIBattle>.Instance.CreateFloatingNumber((!(changedHp > 0f)) ? EFloatingTextType.MinusHp : EFloatingTextType.PlusHp, (uint)Mathf.Abs(changedHp), floatPos);
+			Singleton<UIBattle>.Instance.CreateFloatingNumber((!(changedHp > 0f)) ? EFloatingTextType.DamageNumber : EFloatingTextType.HealNumber, (uint)Mathf.Abs(changedHp), floatPos);
 		}
 	}
 
@@ -1649,7 +1649,7 @@ public abstract class BaseAgent : MonoBehaviour
 		}
 	}
 
-	public virtual void OnSpawn(CharProperties prop, Vector3 pos, int physicsLayer, int skillCapacity)
+	public virtual void OnSpawn(CharProperties prop, Vector3 pos, int physicsLayer, int skillCapacity = 3)
 	{
 		if ((bool)_meshRenderer)
 		{

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using XmlDataConfigure;
 using XInputDotNetPure;
 
 public sealed class BattleManager2D : ManagerSingleton<BattleManager2D>
@@ -864,7 +863,7 @@ public sealed class BattleManager2D : ManagerSingleton<BattleManager2D>
 	public AIController SummonAgent(int monsterId, int summonId, int spawnTriggerId, ESideCode sideCode, 
 		Vector3 summonPos, bool hasLifeLimit, float lifeLimit, int disapearFx, Vector3 offsetOfDisapearFx, 
 		bool isFacingRight,
-		EAIHatePriority hatePriority, float? inheritHP)
+		EAIHatePriority hatePriority, float? inheritHP = null)
 	{
 		if (ConfigManager.MonsterConfigs.ConfigDict.Contains(monsterId))
 		{

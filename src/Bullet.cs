@@ -729,12 +729,12 @@ public class Bullet : MonoBehaviour
                             isAttackForward = _collider.bounds.center.x < checkPos.Value.x;
                         }
                     }
-                    var hitResult = targetAgent.BeAttack(Owner.Target, isAttackForward, Attack, Strength, SpecifyDistance, HitMoveDistance, AttackType, targetPlayHurtSound: TargetPlayHurtSound, canBeBlocked: CanBeBlocked, hitPos: checkPos, canBeDefence: CanBeDefence);
+                    var hitResult = targetAgent.BeAttack(Owner.Target, isAttackForward, Attack, Strength, SpecifyDistance, HitMoveDistance, AttackType, playHurtSound: TargetPlayHurtSound, canBeBlocked: CanBeBlocked, hitPos: checkPos, canBeDefence: CanBeDefence, attackByBullet: true);
                     if (AttackDispel)
                     {
                         if (hitResult == EAttackResult.Hit || hitResult == EAttackResult.HitWeakTarget)
                         {
-                            targetAgent.BeDispel(Owner.Target, VFXMode: true, isChaosFx: _velocity.Value.x > 0);
+                            targetAgent.BeDispel(Owner.Target, ignoreWeakAnim: true, dispelToRight: _velocity.Value.x > 0);
                         }
                     }
 
@@ -767,7 +767,7 @@ public class Bullet : MonoBehaviour
                     var targetPart = Singleton<BattleManager2D>.Instance.GetAgentPartByGameObject(target);
                     if (targetPart && XUtil.AreOppositeSide(SideCode, targetPart.ParentAgent.SideCode))
                     {
-                        var partResult = targetPart.TakeAttack(Owner.Target, movement.x > 0, Attack, Strength, SpecifyDistance, HitMoveDistance, AttackType, targetPlayHurtSound: TargetPlayHurtSound, hitPos: checkPos);
+                        var partResult = targetPart.TakeAttack(Owner.Target, movement.x > 0, Attack, Strength, SpecifyDistance, HitMoveDistance, AttackType, playHurtSound: TargetPlayHurtSound, hitPos: checkPos);
                         if (partResult != 0)
                         { // 击中目标
                             OnHittingValidTarget(currHit, targetPart.ParentAgent, movement);
@@ -780,7 +780,7 @@ public class Bullet : MonoBehaviour
                         }
                         if (AttackDispel && partResult == EAttackResult.Hit)
                         {
-                            targetPart.BeDispel(Owner.Target, VFXMode: true, isChaosFx: _velocity.Value.x > 0);
+                            targetPart.BeDispel(Owner.Target, ignoreWeakAnim: true, dispelToRight: _velocity.Value.x > 0);
                         }
                     }
                 }
@@ -888,7 +888,7 @@ public class Bullet : MonoBehaviour
         else
         {
             Singleton<SpriteFxManager>.Instance.PlaySpriteFxWithDirection(ExplodeSpriteFx, currHit.point, movement);
-            Singleton<FXManager>.Instance.PlayFx(ExplodeFxId, currHit.point, playerName: new string[] { name, "play explode fx", ExplodeFxId.ToString() });
+            Singleton<FXManager>.Instance.PlayFx(ExplodeFxId, currHit.point, ordererInfo: new string[] { name, "play explode fx", ExplodeFxId.ToString() });
             Singleton<AudioManager>.Instance.PlaySouldClip3D(HitSound, XUtil.GetAudioABNameByCharacter(), currHit.point);
         }
     }
@@ -916,7 +916,7 @@ public class Bullet : MonoBehaviour
         else
         {
             Singleton<SpriteFxManager>.Instance.PlaySpriteFxWithDirection(ExplodeSpriteFx, currHit.point, movement);
-            Singleton<FXManager>.Instance.PlayFx(ExplodeFxId, currHit.point, playerName: new string[] { name, "play explode fx", ExplodeFxId.ToString() });
+            Singleton<FXManager>.Instance.PlayFx(ExplodeFxId, currHit.point, ordererInfo: new string[] { name, "play explode fx", ExplodeFxId.ToString() });
             Singleton<AudioManager>.Instance.PlaySouldClip3D(HitSound, XUtil.GetAudioABNameByCharacter(), currHit.point);
         }
     }
@@ -944,12 +944,12 @@ public class Bullet : MonoBehaviour
             float childAttack = (ChildAttack + ChildInheritAttackFactor * Attack) * XUtil.GetAttackFactorByDifficulty();
             Singleton<BattleManager2D>.Instance.SpawnBullet(ChildBulletPrefab,
                 new OrderInfo_Bullet(birthPos, Vector3.zero, birthDirection,
-                Owner.Target, InverseSideCode ? XUtil.GetOppositeSideCode(SideCode) : SideCode, attackType: ChildAttackType,
-                attack: childAttack,
-                strength: ChildStrength + ChildInheritStrengthFactor * Strength,
+                Owner.Target, InverseSideCode ? XUtil.GetOppositeSideCode(SideCode) : SideCode, atkType: ChildAttackType,
+                atk: childAttack,
+                str: ChildStrength + ChildInheritStrengthFactor * Strength,
                 specifyDistance: ChildSpecifyDistance,
                 hitMoveDistance: ChildHitMoveDistance,
-                penetrate: ChildPenetrate,
+                peneLv: ChildPenetrate,
                 atkDispel: ChildAttackDispel));
         }
     }

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-using Rewired.UI.ControlMapper;
 using System;
 using System.Text;
 using System.Linq;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Editor_DecisionTree;
-using Gameplay.Stat;
-using XNode;
 
 /// <summary>
 /// Loads every asset in the "configs" bundle; typed configure objects are keyed by their type,

@@ -4,12 +4,6 @@ using UnityEngine;
 using System;
 using Artifact;
 
-public class MonsterGuideInfo
-{
-    public int nameMLId;
-    public string iconName;
-}
-
 public class GameInfo : Singleton<GameInfo>
 {
     public EGameStartType CurrentGameStart;

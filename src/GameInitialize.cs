@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using TortaDor.Background;
 
 /// <summary>
 /// Drives startup: logos on one coroutine, manager init in order on another, then loads the title

@@ -277,7 +277,7 @@ public class InputCommandItem
 
 }
 
-public class CommandMapingUtil
+public static class CommandMapingUtil
 {
     private static NormalCommandMaping m_NormalMaping = new NormalCommandMaping();
     public static NormalCommandMaping NormalMaping
@@ -289,7 +289,7 @@ public class CommandMapingUtil
     /// Counts how many valid keys in listKeycode are already bound across the items; one key bound
     /// to two items counts twice. Every item needs a non-null list.
     /// </summary>
-    public static int GetCountKeyCode(List<int> listKeycode, InputCommandItem[] commandItem)
+    public static int GetCountKeyCode(this List<int> listKeycode, InputCommandItem[] commandItem)
     {
         int count = 0;
         for (int i = 0; i < commandItem.Length; i++)
@@ -300,7 +300,7 @@ public class CommandMapingUtil
         return count;
     }
 
-    public static int GetCountXboxCode(List<int> listxbox, InputCommandItem[] commandItem)
+    public static int GetCountXboxCode(this List<int> listxbox, InputCommandItem[] commandItem)
     {
         int count = 0;
         for (int i = 0; i < commandItem.Length; i++)

@@ -315,7 +315,7 @@ public class KeyChangeMonitor : MonoBehaviour
 
     void Submit()
     {
-        if (Singleton<UserInputManager>.Instance.currentInput != EInputDevice.Unknown)
+        if (Singleton<UserInputManager>.Instance.currentInput != EInputDevice.None)
         {
             SubmitChangeVo();
         }

@@ -32,4 +32,10 @@ public class LanguageTextIdMap : ScriptableObject, IConfigureObj
     {
         return ConfigDict.ContainsKey(id) ? ConfigDict[id] : null;
     }
+
+    public Configure Select(string name)
+    {
+        // Lookup by name is not supported and always returns null.
+        return null;
+    }
 }

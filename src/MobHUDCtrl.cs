@@ -213,7 +213,7 @@ public class MobHUDCtrl : UIBase
                 HpBar.LineColor = HpColor3;
                 break;
             default:
-                if (_agent.SideCode == ESide.Player)
+                if (_agent.SideCode == ESideCode.Player)
                 {
                     HpBar.LineColor = HPPlayer0;
                 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;  // 必须引用这行代码
-using XGame.Input;
 
 /// <summary>
 ///  设置界面UI 

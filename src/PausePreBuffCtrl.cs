@@ -33,9 +33,9 @@ public class PausePreBuffCtrl : MonoBehaviour
                         Buff buffV = enumerator.Current.Value;
                         if (buffV.IsVisibleInHUD)
                         {
-                            // Debuff rows take every state type except Good, and buff rows take
-                            // only Good.
-                            if ((isDebuff && buffV.StateType != EBufStateType.Good) || (!isDebuff && buffV.StateType == EBufStateType.Good))
+                            // Debuff rows take every state type except None (good buffs), and buff
+                            // rows take only None.
+                            if ((isDebuff && buffV.StateType != EBuffState.None) || (!isDebuff && buffV.StateType == EBuffState.None))
                             {
                                 show = buffV;
                                 break;

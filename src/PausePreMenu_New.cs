@@ -1,5 +1,4 @@
 using UnityEngine;
-using XGame.Input;
 using System.Collections.Generic;
 
 public class PausePreMenu_New : MenuBase

@@ -1,6 +1,5 @@
 using Artifact;
 using System;
-using TableConfig;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,14 +5,46 @@ using Steamworks;
 [Serializable]
 public enum EAchievement
 {
-    _1,
-    _2,
-}
-
-[Serializable]
-public enum EStat
-{
-    OpenBoxTimes,
+    LYC_BOSS_XueLingJuYuan,
+    LYC_BOSS_RenMianYu,
+    LYC_BOSS_QingMianNingGui,
+    LYC_BOSS_EXiuLuo,
+    LYC_BOSS_ChuShi,
+    LYC_BOSS_SanMianLuoCha,
+    LYC_BOSS_YuanLingShuYao,
+    LYC_BOSS_QianZhiZhangMo,
+    LYC_BOSS_LongShen,
+    LYC_BOSS_YinXiaoWei,
+    LYC_BOSS_XiWuHou,
+    LYC_BOSS_BaiDuFuRen,
+    LYC_BOSS_XiaoWang,
+    LYC_BOSS_ZhangHuaiZhou,
+    XHX_BOSS_MangYeCha,
+    XHX_BOSS_MiLuLiShi,
+    XHX_BOSS_QuanYao,
+    XHX_BOSS_HeiJiangJun,
+    XHX_BOSS_TangMing,
+    XHX_BOSS_HaiGuLuoHan,
+    XHX_BOSS_YeChaGuiJiang,
+    XHX_BOSS_WuTouXiaoWei,
+    XHX_BOSS_GuiFo,
+    XHX_BOSS_XueYiKuiLei,
+    XHX_BOSS_FuZiKuiLei,
+    XHX_BOSS_XueMo,
+    XHX_BOSS_HunDun,
+    EvadeDuringDying,
+    BlockDuringDying,
+    BlockBulletMultipleTimes,
+    Dispel3EnemiesOrMoreAtOnce,
+    TopLevel_LYC,
+    TopLevel_XHX,
+    LYC_All_Hard_Challenges,
+    XHX_All_Hard_Challenges,
+    Clear_LYC,
+    ClearWithoutUpgrade,
+    ClearWithLimitedHeal,
+    ClearWithoutExSupply,
+    Clear_XHX,
 }
 
 public sealed class PlatformManager : ManagerSingleton<PlatformManager>
@@ -149,7 +181,7 @@ public sealed class PlatformManager : ManagerSingleton<PlatformManager>
     /// <summary>
     /// Calls with an int amount choose the int overload; pass a float literal to use this one.
     /// </summary>
-    public bool IncreaseStat(EStat stat, float amount = 1.0f)
+    public bool IncreaseStat(EStat stat, float amount)
     {
         float fValue = 0.0f;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Video;
-using ConfigLitJson;
 
 /// <summary>
 /// Singleton that starts asset bundle loads, queues requests made before their assets arrive, and

@@ -569,7 +569,7 @@ public abstract class ProtagnistAgent : BaseAgent
         // The floating number shows the absolute value truncated to uint. A change of 0 counts as
         // a cost.
         Singleton<UIBattle>.Instance.CreateFloatingNumber(amount > 0f ?
-            EFloatingTextType.EpValue : EFloatingTextType.EpCost, (uint)Mathf.Abs(amount), CenterPos);
+            EFloatingTextType.EpRecover : EFloatingTextType.EpReduce, (uint)Mathf.Abs(amount), CenterPos);
     }
 
     public override void ChangeEpByPercent(float percent)

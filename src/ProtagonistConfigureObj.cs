@@ -11,4 +11,10 @@ public class ProtagonistConfigureObj : ScriptableObject, IConfigureObj
     {
         return (ConfigDict.ContainsKey(id)) ? ConfigDict[id] : null;
     }
+
+    public Configure Select(string name)
+    {
+        // Lookup by name is not supported and always returns null.
+        return null;
+    }
 }

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using XEngineActor;
-using XNodeGraph;
 
-using XInputData;
 
 
 using Rewired;
@@ -44,7 +41,7 @@ public class RoleLevelUpMenu : MenuBase
         {
             get
             {
-                PlayerProperties self = Singleton<Battle.BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.Properties as PlayerProperties;
+                PlayerProperties self = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.Properties as PlayerProperties;
                 return self;
             }
         }
@@ -394,7 +391,7 @@ public class RoleLevelUpMenu : MenuBase
 
         void SetupContent(string bundleName, string videoName)
         {
-            MonoBehaviourSingleton<Loader.PreloadAssetMono>.Instance.LoadAssetVideoFromBundle(bundleName, videoName, OnVideoReturn);
+            MonoBehaviourSingleton<PreloadAssetMono>.Instance.LoadAssetVideoFromBundle(bundleName, videoName, OnVideoReturn);
         }
 
         void OnVideoReturn(string orderName, UnityEngine.Video.VideoClip clip)
@@ -733,7 +730,7 @@ public class RoleLevelUpMenu : MenuBase
             // The cost is read before the level rises, so it is the cost for the level being left.
             Singleton<SaveDataManager>.Instance.CurrProtagData.ModifySoul(-this.GetCurrExpUpgrade());
 
-            PlayerProperties playerProp = Singleton<Battle.BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.Properties as PlayerProperties;
+            PlayerProperties playerProp = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.Properties as PlayerProperties;
             if (playerProp != null)
             {
                 // The level is only raised when the agent has player properties, but the souls are
@@ -757,7 +754,7 @@ public class RoleLevelUpMenu : MenuBase
 
     void AftetLevelUp()
     {
-        PlayerProperties playerProp = Singleton<Battle.BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.Properties as PlayerProperties;
+        PlayerProperties playerProp = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.Properties as PlayerProperties;
         if (playerProp != null)
         {
             m_AgentLevel.SetNumber(playerProp.CharLevel);
@@ -792,7 +789,7 @@ public class RoleLevelUpMenu : MenuBase
     /// </summary>
     int GetCurrExpUpgrade()
     {
-        PlayerProperties playerProp = Singleton<Battle.BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.Properties as PlayerProperties;
+        PlayerProperties playerProp = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.Properties as PlayerProperties;
         if (playerProp != null)
         {
             return Singleton<ManagerRoot>.Instance.GlobalCfg.GetPlayerExp(playerProp.CharLevel);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SerializableType;
 
 //存档不能留下任何UE对象的引用，否则会导致整个场景都无法被销毁。
 [Serializable]

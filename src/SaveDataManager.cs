@@ -1,4 +1,3 @@
-using Kamgam.SimpleAssetBundleCreationInEditor;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;

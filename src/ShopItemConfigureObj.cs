@@ -18,4 +18,10 @@ public partial class ShopItemConfigureObj : ScriptableObject, IConfigureObj
     {
         return ConfigDict.ContainsKey(id) ? ConfigDict[id] : null;
     }
+
+    public Configure Select(string name)
+    {
+        // Lookup by name is not supported and always returns null.
+        return null;
+    }
 }

@@ -146,7 +146,7 @@ public class SpriteFxManager : ManagerSingleton<SpriteFxManager>
         OrderInfo_SpriteFx info = new OrderInfo_SpriteFx(this._topPlayId, angleZ, facingRight, size);
         string spritePath = "Prefabs/SpriteFxs/" + spriteFxName;
 
-        ManagerRoot.Instance.ObjPool.OrderObject(spritePath, orderReturnAction, info, posArg: playPos);
+        ManagerRoot.Instance.ObjPool.OrderObject(spritePath, orderReturnAction, info, spawnPos: playPos);
         // Added after OrderObject; if the pool calls back at once, OnOrderReturn does not find the
         // id yet and recycles the object.
         _order.Add(this._topPlayId);

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SerializableType;
 
 public partial class StoryItemConfigureObj : ScriptableObject, IConfigureObj
 {
@@ -18,5 +17,11 @@ public partial class StoryItemConfigureObj : ScriptableObject, IConfigureObj
     public Configure Select(Int32 id)
     {
         return ConfigDict.ContainsKey(id) ? ConfigDict[id] : null;
+    }
+
+    public Configure Select(string name)
+    {
+        // Lookup by name is not supported and always returns null.
+        return null;
     }
 }

@@ -26,7 +26,7 @@ public class TAInfo : Singleton<TAInfo>
         TaTime = 0;
     }
 
-    public void IncreaseTABoss(int num)
+    public void IncreaseTABoss(int num = 1)
     {
         TaBossNum += num;
     }

@@ -6,7 +6,6 @@ using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using XboxCtrlrInput;
 
 /// <summary>
 /// 时间攻击菜单

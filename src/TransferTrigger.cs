@@ -1,4 +1,3 @@
-using ChipmunkAudio;
 using System.Collections.Generic;
 using UnityEngine;
 

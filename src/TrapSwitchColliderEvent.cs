@@ -30,7 +30,7 @@ public class TrapSwitchColliderEvent : StateMachineBehaviour
 		if (_collider)
 		{
 			_trigger.Reset();
-			float? result = _trigger.Update(animatorStateInfo.normalizedTime);
+			bool? result = _trigger.Update(animatorStateInfo.normalizedTime);
 			if (result.HasValue)
 				SwitchCollider();
 		}
@@ -40,7 +40,7 @@ public class TrapSwitchColliderEvent : StateMachineBehaviour
 	{
 		if (_collider)
 		{
-			float? result = _trigger.Update(animatorStateInfo.normalizedTime);
+			bool? result = _trigger.Update(animatorStateInfo.normalizedTime);
 			if (result.HasValue)
 				SwitchCollider();
 		}

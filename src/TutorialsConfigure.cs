@@ -31,4 +31,10 @@ public partial class TutorialsConfigureObj : ScriptableObject, IConfigureObj
     {
         return ConfigDict.ContainsKey(id) ? ConfigDict[id] : null;
     }
+
+    public Configure Select(string name)
+    {
+        // Lookup by name is not supported and always returns null.
+        return null;
+    }
 }

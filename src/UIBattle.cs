@@ -68,7 +68,7 @@ public class UIBattle : Singleton<UIBattle>
 		ClearAllFloatingNumbers();
 	}
 
-	public void CreateFloatingNumberAroundPos(EFloatingTextType ftType, uint num, Vector3 originPos, float randomRadius)
+	public void CreateFloatingNumberAroundPos(EFloatingTextType ftType, uint num, Vector3 originPos, float randomRadius = 0.5f)
 	{
 		Vector3 pos = XUtil.GetRandomPositionAround3D(originPos, randomRadius);
 		CreateFloatingNumber(ftType, num, pos);

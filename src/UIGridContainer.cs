@@ -125,7 +125,7 @@ public class UIGridContainer<T> : UIContainer<T> where T : UIContainer<T>.UIGrid
     // 1+1 = 2.
     int row = Mathf.CeilToInt((float) itemIndex / (float) this.m_ColumnCount) + (itemIndex % this.m_ColumnCount != 0 ? 0 : 1);
     UIContainerInitializeVo.GridContainerVo initializeVo = (UIContainerInitializeVo.GridContainerVo) this.initializeVo;
-    UIContainer<T>.SlideVerticalDirection slideVertical = UIContainer<T>.SlideVerticalDirection.None;
+    SlideVerticalDirection slideVertical = SlideVerticalDirection.None;
     int num1 = Mathf.CeilToInt((float) this.m_ValidItemS.Count / (float) this.m_ColumnCount);
     int num2 = num1 - (this.m_TopRow + initializeVo.VisibleRow - 1);
     // Selecting the top visible row scrolls up one row, so a row above stays visible; it stops at
@@ -133,24 +133,24 @@ public class UIGridContainer<T> : UIContainer<T> where T : UIContainer<T>.UIGrid
     if (row < this.m_TopRow + 1)
     {
       this.m_TopRow = Mathf.Max(1, --row);
-      slideVertical = UIContainer<T>.SlideVerticalDirection.Up;
+      slideVertical = SlideVerticalDirection.Up;
     }
     else if (row > this.m_TopRow + initializeVo.VisibleRow - 2 && num2 > 0)
     {
       // Keeps one row below the selection, but never scrolls past the last full page.
       this.m_TopRow = Mathf.Min(num1 - initializeVo.VisibleRow + 1, row - (initializeVo.VisibleRow - 2));
-      slideVertical = UIContainer<T>.SlideVerticalDirection.Down;
+      slideVertical = SlideVerticalDirection.Down;
     }
-    this.SlideFollowDirection(slideVertical, UIContainer<T>.SlideHorizontalDirection.None);
+    this.SlideFollowDirection(slideVertical, SlideHorizontalDirection.None);
   }
 
-  private void SlideFollowDirection(UIContainer<T>.SlideVerticalDirection slideVertical, UIContainer<T>.SlideHorizontalDirection slideHorizontal)
+  private void SlideFollowDirection(SlideVerticalDirection slideVertical, SlideHorizontalDirection slideHorizontal)
   {
     float maxHeight = this.m_rTransCont.sizeDelta.y;
     if ((bool) ((Object) this._scrollTransform))
       maxHeight = Mathf.Max(0.0f, maxHeight - this._scrollTransform.sizeDelta.y);
     UIContainerInitializeVo.GridContainerVo initializeVo = (UIContainerInitializeVo.GridContainerVo) this.initializeVo;
-    if (slideVertical == UIContainer<T>.SlideVerticalDirection.Up || slideVertical == UIContainer<T>.SlideVerticalDirection.Down)
+    if (slideVertical == SlideVerticalDirection.Up || slideVertical == SlideVerticalDirection.Down)
     {
       // The vertical offset is (top row - 1) times the row pitch, capped at content height minus
       // the scroll area height so the view never overscrolls.
@@ -160,7 +160,7 @@ public class UIGridContainer<T> : UIContainer<T> where T : UIContainer<T>.UIGrid
     }
     else
     {
-      if (slideHorizontal != UIContainer<T>.SlideHorizontalDirection.Left && slideHorizontal != UIContainer<T>.SlideHorizontalDirection.Right)
+      if (slideHorizontal != SlideHorizontalDirection.Left && slideHorizontal != SlideHorizontalDirection.Right)
         return;
       Vector3? target = new Vector3?(this.m_LastContentPoint + Vector3.left * (float) (((double) this.m_LeftColumn - 1.0) * ((double) initializeVo.CellSize.x + (double) initializeVo.Space.x)));
       target = new Vector3?(new Vector3(target.Value.x, Mathf.Min(target.Value.y, maxHeight), target.Value.z));

@@ -537,17 +537,17 @@ public class UIManager : ManagerSingleton<UIManager>
  }
  public bool IsHUD(EMenuType uiType)
  {
-  // Type ranges are set by marker values: HUDs lie between HUDBegin and MenuBegin, menus between
-  // MenuBegin and TopMost, and windows above TopMost. The markers themselves belong to no channel.
-  return uiType > EMenuType.HUDBegin && uiType < EMenuType.MenuBegin;
+  // Type ranges are set by marker values: HUDs lie between FlagHUD and FlagMenu, menus between
+  // FlagMenu and FlagWindow, and windows above FlagWindow. The markers themselves belong to no channel.
+  return uiType > EMenuType.FlagHUD && uiType < EMenuType.FlagMenu;
  }
  public bool IsMenu(EMenuType uiType)
  {
-  return uiType > EMenuType.MenuBegin && uiType < EMenuType.TopMost;
+  return uiType > EMenuType.FlagMenu && uiType < EMenuType.FlagWindow;
  }
  private bool IsWindow(EMenuType uiType)
  {
-  return uiType > EMenuType.TopMost;
+  return uiType > EMenuType.FlagWindow;
  }
  private void UpdateChannels()
  {
@@ -768,7 +768,7 @@ public class UIManager : ManagerSingleton<UIManager>
    protagnistHUDCtrl.HUDHandler(propType, propPart, value);
   }
  }
- public void SetAgentForBossHUD(BaseAgent bossAgent, int bossName)
+ public void SetAgentForBossHUD(BaseAgent bossAgent, int bossName = 0)
  {
   BossHUDCtrl bossHUDCtrl = this.GetUI<BossHUDCtrl>(EMenuType.BossHUD);
   if (bossHUDCtrl)
@@ -1325,7 +1325,7 @@ public class UIManager : ManagerSingleton<UIManager>
    });
   }
  }
- public void ShowInteractionTip(int overrideMLId, XButton cursorBtn, Action hideCall)
+ public void ShowInteractionTip(int overrideMLId, XButton cursorBtn, Action hideCall = null)
  {
   this.ShowUI<IntercationTipWindow>(EMenuType.IntercationTipWindow, delegate(IntercationTipWindow tipWindow, OrderInfo Info)
   {
@@ -1376,7 +1376,7 @@ public class UIManager : ManagerSingleton<UIManager>
    }
   });
  }
- public void ShowTip(int overrideMLId, XButton cursorBtn, Action hideCall)
+ public void ShowTip(int overrideMLId, XButton cursorBtn, Action hideCall = null)
  {
   this.ShowUI<CustomTipWindow>(EMenuType.CustomTipWindow, delegate(CustomTipWindow customWindow, OrderInfo Info)
   {

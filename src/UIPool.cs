@@ -269,7 +269,7 @@ public class UIPool : Singleton<UIPool>
 
         public void LoadAssets(string abName)
         {
-            SimpleABManager.Instance.OrderAllAssets<UnityEngine.Object>(abName, (objs) =>
+            SimpleABManager.Instance.OrderAllAssets(abName, (objs) =>
             {
                 // Marked valid before sprites are added, at the start of the load callback.
                 IsValid = true;

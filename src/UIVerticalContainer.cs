@@ -91,31 +91,31 @@ public class UIVerticalContainer<T> : UIContainer<T> where T : UIContainer<T>.UI
     // Converts the zero-based index to a one-based row to match m_TopRow.
     int num1 = itemIndex + 1;
     UIContainerInitializeVo.VeriticalContainerVo initializeVo = (UIContainerInitializeVo.VeriticalContainerVo) this.initializeVo;
-    UIContainer<T>.SlideVerticalDirection slideVertical = UIContainer<T>.SlideVerticalDirection.None;
+    SlideVerticalDirection slideVertical = SlideVerticalDirection.None;
     int num2 = this.m_ValidItemS.Count;
     int num3 = num2 - (this.m_TopRow + initializeVo.VisibleRow - 1);
     if (num1 < this.m_TopRow + 1)
     {
       this.m_TopRow = Mathf.Max(1, --num1);
-      slideVertical = UIContainer<T>.SlideVerticalDirection.Up;
+      slideVertical = SlideVerticalDirection.Up;
     }
     else if (num1 > this.m_TopRow + initializeVo.VisibleRow - 2 && num3 > 0)
     {
       // Keeps one row below the selection, without passing the last page. Example: 10 items, 4
       // visible, row 6 gives min(7, 4) = 4.
       this.m_TopRow = Mathf.Min(num2 - initializeVo.VisibleRow + 1, num1 - (initializeVo.VisibleRow - 2));
-      slideVertical = UIContainer<T>.SlideVerticalDirection.Down;
+      slideVertical = SlideVerticalDirection.Down;
     }
-    this.SlideFollowDirection(slideVertical, UIContainer<T>.SlideHorizontalDirection.None);
+    this.SlideFollowDirection(slideVertical, SlideHorizontalDirection.None);
   }
 
-  private void SlideFollowDirection(UIContainer<T>.SlideVerticalDirection slideVertical, UIContainer<T>.SlideHorizontalDirection slideHorizontal)
+  private void SlideFollowDirection(SlideVerticalDirection slideVertical, SlideHorizontalDirection slideHorizontal)
   {
     float maxHeight = this.m_rTransCont.sizeDelta.y;
     if ((bool) ((Object) this._scrollTransform))
       maxHeight = Mathf.Max(0.0f, maxHeight - this._scrollTransform.sizeDelta.y);
     UIContainerInitializeVo.VeriticalContainerVo initializeVo = (UIContainerInitializeVo.VeriticalContainerVo) this.initializeVo;
-    if (slideVertical != UIContainer<T>.SlideVerticalDirection.Up && slideVertical != UIContainer<T>.SlideVerticalDirection.Down)
+    if (slideVertical != SlideVerticalDirection.Up && slideVertical != SlideVerticalDirection.Down)
       return;
     // Offset is (top row - 1) times (cell height + spacing), capped so the content never scrolls
     // past its end.

@@ -281,7 +281,7 @@ public static class XMath
         b = temp;
     }
 
-    public static Vector3 Parse2Vec3(string str)
+    public static Vector3 Parse2Vec3(this string str)
     {
         // Accepts text like "(1, 2, 3)". Extra components are ignored, fewer than three throw, and
         // float.Parse follows the current culture.
@@ -289,7 +289,7 @@ public static class XMath
         var split = str.Split(',');
         return new Vector3(float.Parse(split[0]), float.Parse(split[1]), float.Parse(split[2]));
     }
-    public static Vector2 Parse2Vec2(string str)
+    public static Vector2 Parse2Vec2(this string str)
     {
         str = str.Replace("(", string.Empty).Replace(")", string.Empty);
         var split = str.Split(',');

@@ -37,6 +37,11 @@ public class XParam<T> : IParameter where T : struct {
     }
 
     //--------IParameter--------
+    public T1? GetValue<T1>() where T1 : struct {
+        // Null when T1 is not this parameter's type.
+        return IsParamType<T1>() ? (T1)(object)ParamValue : (T1?)null;
+    }
+
     public bool IsParamType<T1>() {
         // Exact type match only: int does not match float.
         return typeof(T) == typeof(T1);

@@ -386,7 +386,7 @@ public static class XUtil
     /// 根据移动距离和移动时间计算初速度
     /// </summary>
     /// <param name="fallOff">如果勾选该项，假定为先快后慢的带衰减移动</param>
-    public static float CalculateForceMoveStartSpeed(float moveDistance, float moveDuration, bool fallOff)
+    public static float CalculateForceMoveStartSpeed(float moveDistance, float moveDuration = 0.2f, bool fallOff = true)
     {
         moveDuration = Mathf.Max(0.01f, moveDuration);
         return moveDistance / moveDuration * (fallOff ? 2 : 1);
@@ -518,7 +518,7 @@ public static class XUtil
     #region 阵营
     public static ESideCode GetOppositeSideCode(ESideCode code)
     {
-        return code == ESideCode.Player ? ESideCode.Enemy : ESideCode.Player;
+        return code == ESideCode.Player ? ESideCode.Monster : ESideCode.Player;
     }
     #endregion
 
@@ -640,7 +640,7 @@ public static class XUtil
     #endregion
 
     #region 颜色操作
-    public static Color SetColorAlpha(Color c, float a)
+    public static Color SetColorAlpha(this Color c, float a)
     {
         return new Color(c.r, c.g, c.b, a);
     }

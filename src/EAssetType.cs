@@ -1,0 +1,7 @@
+/// <summary>
+/// Asset bundles named by their member name.
+/// </summary>
+public enum EAssetType
+{
+    prefabui
+}
