@@ -153,7 +153,7 @@ public class AbilityManager
 
     }
 
-    public void FillAllSkills(float coolAmount)
+    public void FillAllSkills(float coolAmount = float.MaxValue)
     {
         foreach (var skillPair in _equipedSkills)
         {
@@ -246,7 +246,7 @@ public class AbilityManager
     /// Buffs are queued and only applied on the next UpdateBuffs, so adding one during a buff
     /// callback cannot change Buffs mid-enumeration. A zero count is ignored.
     /// </summary>
-    public void AddPreBuff(int buffId, float duration, int count, bool triggerDisapear = false)
+    public void AddPreBuff(int buffId, float duration = 100000000f, int count = 1, bool triggerDisapear = false)
     {
         if(count == 0)
         {
@@ -486,7 +486,7 @@ public class AbilityManager
     /// Order: default skill, then buffs, then equipped skills. The default skill ignores Seal;
     /// buffs under Seal respond only if they are Story buffs.
     /// </summary>
-    public void ResponseCombatEvent(ECombatEventType eventType, BaseAgent target)
+    public void ResponseCombatEvent(ECombatEventType eventType, BaseAgent target = null)
     {
         if (_defaultSkill != null)
         {

@@ -1545,7 +1545,7 @@ public abstract class BaseAgent : MonoBehaviour
 		}
 	}
 
-	public virtual void ChangeHpByPercent(float percent, bool byPassFactor, bool showFloatNumber = true)
+	public virtual void ChangeHpByPercent(float percent, bool byPassFactor = false, bool showFloatNumber = true)
 	{
 		float actualPercent = percent;
 		if (!byPassFactor)
@@ -2042,7 +2042,7 @@ public abstract class BaseAgent : MonoBehaviour
 	{
 	}
 
-	protected RaycastHit2D[] AttackCast(float castRange, Vector2 rangeOffset, EAttackShape attackShape, bool chaosAttack)
+	protected RaycastHit2D[] AttackCast(float castRange, Vector2 rangeOffset, EAttackShape attackShape, bool chaosAttack = false)
 	{
 		int layerMask = 0;
 		// Chaos attacks hit every side. Side 0 hits enemy layers, and any other side hits the

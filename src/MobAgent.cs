@@ -263,7 +263,7 @@ public abstract class MobAgent : BaseAgent
                 // A knockback hit is applied only when the weak animation is skipped and a
                 // direction is given.
                 if (ignoreWeakAnim && dispelToRight != null)
-                    ActHit(source, dispelToRight.Value, 2, false);
+                    ActHit(source, dispelToRight.Value, 2, false, 0f);
                 source.AbilityMgr.ResponseCombatEvent(ECombatEventType.DispelSuccess, this);
                 // Bosses give no soul reward on dispel.
                 source.OnDispelSuccess(CurrentController.Target.IsBoss? 0 : Properties.SoulReward);

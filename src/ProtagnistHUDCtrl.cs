@@ -474,8 +474,8 @@ public class ProtagnistHUDCtrl : UIBase
         HpBar = new MultipleHUDBar(BarInfoHp);
         EpBar = new MultipleHUDBar(BarInfoEp);
         // Both bars start full until real values arrive.
-        HpBar.Refresh(1, 1, 1);
-        EpBar.Refresh(1, 1, 1);
+        HpBar.Refresh(1, 1, 1, 1);
+        EpBar.Refresh(1, 1, 1, 1);
         EpBar.LineColor = Color.white;
     }
 

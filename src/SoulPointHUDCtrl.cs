@@ -61,7 +61,7 @@ public class SoulPointHUDCtrl : UIBase
         }
     }
 
-    public void RefreshSoulNumber(int totalNumber, int addNumber, float addNumberAlpha)
+    public void RefreshSoulNumber(int totalNumber, int addNumber = 0, float addNumberAlpha = 0f)
     {
         PlaySoulEffect();
         _currTotal = totalNumber;

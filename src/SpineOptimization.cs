@@ -26,7 +26,7 @@ public class SpineOptimization : MonoBehaviour
     /// Does nothing before the game starts, leaving the renderer null so Update and LateUpdate stay
     /// inactive. LOD and RenderTick exclude each other, and LOD wins.
     /// </summary>
-    public void Initialize(bool activeVisibleScreen, bool activeRenderTick, bool activeLOD, bool autoIntervalLOD = false)
+    public void Initialize(bool activeVisibleScreen, bool activeRenderTick = false, bool activeLOD = false, bool autoIntervalLOD = false)
     {
         // 没游戏开始前就不优化了。不调用
         if (!Singleton<GameInfo>.Instance.GameStarted)

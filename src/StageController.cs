@@ -180,7 +180,7 @@ public class StageController : MonoBehaviour
     #endregion
 
     // 获得有效的Stage中的位置
-    public Vector2 GetValidPositionInStage(Vector2 inPos, float halfWidth)
+    public Vector2 GetValidPositionInStage(Vector2 inPos, float halfWidth = 0f)
     {
         
         // halfWidth shrinks the horizontal range only, so an object that wide stays fully inside

@@ -828,7 +828,7 @@ public class StageManager : ManagerSingleton<StageManager>
     {
         if (enter)
         {
-            System.Collections.Generic.List<string> followingNPCs = SaveDataManager.Instance.CurrProtagData.FollowingNPCPrefabPath;
+            System.Collections.Generic.HashSet<string> followingNPCs = SaveDataManager.Instance.CurrProtagData.FollowingNPCPrefabPath;
             foreach (string name in followingNPCs)
             {
                 ManagerRoot.Instance.ObjPool.OrderObject(name, OnFollowerNPCReturn);

@@ -574,7 +574,7 @@ public class UIManager : ManagerSingleton<UIManager>
  {
   return this._windowChannel.IsAnyShowing || this._menuChannel.IsAnyShowing;
  }
- public void ShowUI<T>(EMenuType uiType, Action<T, OrderInfo> order) where T : UIBase
+ public void ShowUI<T>(EMenuType uiType, Action<T, OrderInfo> order = null) where T : UIBase
  {
   if (this.IsMenu(uiType))
   {

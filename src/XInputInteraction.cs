@@ -141,11 +141,11 @@ public class XInputInteraction{
         
         public void UseVibration()
         {
-            if (XInputDotNetPure.GamePad.GetState(playerIndex).IsConnected)
+            if (XInputDotNetPure.GamePad.GetState((XInputDotNetPure.PlayerIndex)playerIndex).IsConnected)
             {
                 // Sends the level to both the XInput pad and every Rewired joystick that supports
                 // vibration, so one pad may get it twice.
-                XInputDotNetPure.GamePad.SetVibration(playerIndex, LeftTrigger.motor, RightTrigger.motor);
+                XInputDotNetPure.GamePad.SetVibration((XInputDotNetPure.PlayerIndex)playerIndex, LeftTrigger.motor, RightTrigger.motor);
             }
 
             if (_rewiredPlayer != null)
