@@ -9,7 +9,7 @@ using UnityEngine;
 public class InputCommandState
 {
     private EInputState _state = EInputState.None;
-    private int _pressFrame = -1;
+    private int _downFrame = -1;
     private bool _isDone;
     private Action<InputCommandState> _onStateChange;
 
@@ -72,7 +72,7 @@ public class InputCommandState
         bool isDown = _state == EInputState.Press || _state == EInputState.Hold;
         if ((state == EInputState.Press || state == EInputState.Hold) && !isDown)
         {
-            _pressFrame = Time.frameCount;
+            _downFrame = Time.frameCount;
             HoldTime = 0f;
             ChangeState(state);
         }
@@ -83,24 +83,21 @@ public class InputCommandState
     }
 
     /// <summary>
-    /// Advances one frame: a press stays Press through the frame it came in, so handlers of that
-    /// frame see it, and turns to Hold after; a hold counts HoldTime and tells the listeners again;
-    /// a release falls back to None.
+    /// Advances one frame: a command that is down counts HoldTime and, after the frame it went down
+    /// in (so that frame's handlers see Press), is Hold and tells the listeners again; a release
+    /// falls back to None.
     /// </summary>
     public void UpdateCommandState(float deltaTime)
     {
         switch (_state)
         {
             case EInputState.Press:
+            case EInputState.Hold:
                 HoldTime += deltaTime;
-                if (_pressFrame != Time.frameCount)
+                if (_downFrame != Time.frameCount)
                 {
                     ChangeState(EInputState.Hold);
                 }
-                break;
-            case EInputState.Hold:
-                HoldTime += deltaTime;
-                ChangeState(EInputState.Hold);
                 break;
             case EInputState.Release:
                 _state = EInputState.None;
