@@ -61,9 +61,9 @@ namespace UnityEngine
                     foreach (FieldInfo f in t.GetFields(Declared))
                     {
                         bool copied = t.Assembly == s_engine
-                            ? !f.IsNotSerialized && (IsSerializable(f.FieldType) || f.FieldType.IsValueType || f.FieldType.IsArray || IsList(f.FieldType) || IsDictionary(f.FieldType))
-                            : !f.IsNotSerialized && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializable(f.FieldType);
-                        if (copied)
+                            ? IsSerializable(f.FieldType) || f.FieldType.IsValueType || f.FieldType.IsArray || IsList(f.FieldType) || IsDictionary(f.FieldType)
+                            : !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializable(f.FieldType);
+                        if (copied && !f.IsDefined(typeof(NonSerializedAttribute), false))
                         {
                             list.Add(f);
                         }

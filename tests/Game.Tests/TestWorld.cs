@@ -32,6 +32,15 @@ public static class TestWorld
         return dir;
     }
 
+    /// <summary>Presses a key for one frame and lets it go on the next.</summary>
+    public static void Press(KeyCode key)
+    {
+        Input.SetKeyInternal(key, true);
+        Engine.Step();
+        Input.SetKeyInternal(key, false);
+        Engine.Step();
+    }
+
     /// <summary>Steps frames until the condition holds; fails after maxFrames.</summary>
     public static int RunUntil(Func<bool> condition, int maxFrames = 600)
     {
