@@ -92,10 +92,17 @@ public class CommandLayout : MonoBehaviour, IMultipleLanguage
             CurrentInput = UserInputManager.Instance.currentInput;
             EventManager.AddListener(EEventComamnd.ChangeInput, ChangeInput);
         }
+        if (UIManager.Instance.UIMultipleLanguage)
+        {
+            UIManager.Instance.UIMultipleLanguage.AddChangeLanguageAct(OnChangeLanguage);
+        }
     }
     public void RemoveMultipleLanguage()
     {
-
+        if (UIManager.Instance.UIMultipleLanguage)
+        {
+            UIManager.Instance.UIMultipleLanguage.RemoveChangeLanguageAct(OnChangeLanguage);
+        }
     }
     private void ChangeInput(object obj)
     {

@@ -236,11 +236,9 @@ public class FXController : MonoBehaviour
 		else
 		{
 			this.UpdateChildDelay();
-			// The recycle timer advances only on scaled time; an unscaled-time effect keeps
-			// advancing _timer instead.
-			if (this.IsStoped && !this._particleComp.main.useUnscaledTime)
+			if (this.IsStoped)
 			{
-				this._recycleTimer += Time.deltaTime;
+				this._recycleTimer += ((!this._particleComp.main.useUnscaledTime) ? Time.deltaTime : Time.unscaledDeltaTime);
 			}
 			else
 			{

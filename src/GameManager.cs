@@ -81,15 +81,15 @@ public class GameManager : MonoBehaviour
                             Singleton<GameInfo>.Instance.SetLevelMode(ELevelMode.None);
                         }
 
-                        // Runs once, guarded by the saved flag: the flag is set and save slots 3
-                        // to 9 are removed.
+                        // Runs once, guarded by the saved flag: the flag is set and save slots 6
+                        // to 9, beyond the six live ones, are removed.
                         var isClearExtendSave = Singleton<SaveDataManager>.Instance.GameSettings.IsClearExtendSave;
                         if (!isClearExtendSave)
                         {
                             Singleton<SaveDataManager>.Instance.GameSettings.IsClearExtendSave = true;
 
                             // 清除扩展存档 
-                            for (int slotId = 3; slotId < 10; slotId++)
+                            for (int slotId = 6; slotId < 10; slotId++)
                             {
                                 Singleton<SaveDataManager>.Instance.RemoveSavedData(slotId);
                             }

@@ -354,7 +354,8 @@ public class JsonDataItem
         } else if (val is long) {
             writer.Write((long) val);
         } else if (val is float) {
-            writer.Write((float) val);
+            // As a double, so LitJson keeps the decimal point ("2.0") that IsDataTypesMatch reads back as a float.
+            writer.Write((double)(float) val);
         } else if (val is double) {
             writer.Write((double) val);
         } else if (val is bool) {

@@ -17,13 +17,13 @@ public class SaveData : JsonDataItem
         var now = DateTime.Now;
         // The format is fixed, with a 24-hour clock, so the string reads the same on every
         // machine.
-        SaveTime = now.ToString("yyyy/MM/dd HH:mm:ss");
+        SaveTime = now.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         CharaData = new ProtagSaveData();
     }
     public SaveData(EProtagnist eProtagnist)
     {
         var now = DateTime.Now;
-        SaveTime = now.ToString("yyyy/MM/dd HH:mm:ss");
+        SaveTime = now.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         CharaData = new ProtagSaveData(eProtagnist);
     }
 

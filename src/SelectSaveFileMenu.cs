@@ -522,7 +522,7 @@ public class SelectSaveFileMenu : MenuBase
         {
             // SaveTime is parsed for sorting and shown as the raw string below; a string
             // DateTime.Parse cannot read throws here.
-            SaveDataTime = DateTime.Parse(data.SaveTime);
+            SaveDataTime = DateTime.Parse(data.SaveTime, System.Globalization.CultureInfo.InvariantCulture);
             ImageExtend.OrderSetSprite(_imgDifficulty, "SaveFileDifficultyRed");
 
             // CN builds keep the difficulty badge upright with a narrow 40x50 text box; other

@@ -916,7 +916,7 @@ public class UIManager : ManagerSingleton<UIManager>
  }
  /// <summary>
  /// Input goes to the video first, then to windows and menus, then to the active interaction, then
- /// to HUDs. The call at 897 sends to the channels a second time while any menu or window shows.
+ /// to HUDs.
  /// </summary>
  public void HandleInputCommand(InputCommandState inCmdState)
  {
@@ -926,7 +926,6 @@ public class UIManager : ManagerSingleton<UIManager>
   {
    this._currIntercation.HandleInputCommand(inCmdState);
   }
-  this.SendInputCommandToMenu_ByPassInteractive(inCmdState);
   this.SendInputCommandToHUD(inCmdState);
  }
  private void SendInputCommandToHUD(InputCommandState inCmdState)

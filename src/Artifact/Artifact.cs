@@ -74,11 +74,8 @@ namespace Artifact
             private set {
                 if (_manaCapAdjust != value) {
                     _manaCapAdjust = value;
-                    // Mana is compared with the adjustment alone, not with the full capacity, so a
-                    // small positive adjustment can cut mana far below BaseManaCapacity +
-                    // adjustment.
-                    if(_manaCapAdjust < RemainMana)
-                        RemainMana = _manaCapAdjust;
+                    if(ManaCapacity < RemainMana)
+                        RemainMana = ManaCapacity;
                 }
             }
         }
@@ -210,9 +207,8 @@ namespace Artifact
         public void RefreshByActivedSkillNodes()
         {
             _activedSkillIdsInRuntimeData.Clear();
-            // Resetting to zero may lower mana through the ManaCapacityAdjust setter before the
-            // active nodes are summed back up, e.g. mana 50 becomes 0 even if nodes restore an
-            // adjustment of 40.
+            // Resetting to zero may lower mana to BaseManaCapacity through the ManaCapacityAdjust
+            // setter before the active nodes are summed back up.
             ManaCapacityAdjust = 0;
             foreach (var n in _skillNodes)
             {

@@ -25,6 +25,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
+        /// <summary>As in Unity, a MonoBehaviour counts only once its OnEnable has been sent (not yet while a parent's OnEnable runs).</summary>
+        public bool isActiveAndEnabled => this is MonoBehaviour b ? b.m_onEnabled : m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
     }
 }

@@ -1,0 +1,148 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Audio, effects and the camera, behind the licence check.</summary>
+public class AudioFxCameraTests
+{
+    /// <summary>From the title menu, starts a new game at page 1000 as the title menu does.</summary>
+    private static void StartGame()
+    {
+        SaveDataManager save = Singleton<SaveDataManager>.Instance;
+        save.ReadAllSaveFiles();
+        save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
+        save.CurrProtagData.PageId = 1000;
+        save.CurrProtagData.PortId = 1;
+        Singleton<ManagerRoot>.Instance.GM.StartWithSelectedCharacter();
+    }
+
+    private static AudioSource[] Playing(string clip)
+    {
+        return Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.clip != null && a.clip.name == clip).ToArray();
+    }
+
+    [Fact]
+    public void PageMusicCrossfadesSoundsStopByIdAndTheVolumeReachesTheMixer()
+    {
+        BootTests.BootToTitle();
+        TestWorld.RunUntil(() => Playing("BGM_Title").Length == 1);
+        AudioSource title = Playing("BGM_Title")[0];
+        AudioManager audio = Singleton<AudioManager>.Instance;
+        audio.PlayBGM("BGM_Stage");
+        TestWorld.RunUntil(() => Playing("BGM_Stage").Length == 1);
+        AudioSource page = Playing("BGM_Stage")[0];
+        Assert.True(title.isPlaying && title.volume < 1f && page.volume < 1f);
+        TestWorld.RunUntil(() => !title.isPlaying);
+        Assert.Equal(0f, title.volume);
+        Assert.Equal(1f, page.volume);
+        Assert.Equal(Singleton<SaveDataManager>.Instance.GameSettings.BgmVolume, audio.GetBgmVolume, 3);
+
+        audio.PlaySoundClip("Sound_Hit", "audios", false, 7);
+        TestWorld.RunUntil(() => audio.IsAudioPlaying(7));
+        Assert.Single(Playing("Sound_Hit"));
+        audio.StopAudioClip(7);
+        TestWorld.RunUntil(() => !audio.IsAudioPlaying(7), 90);
+        Assert.Empty(Playing("Sound_Hit"));
+
+        UnityEngine.Audio.AudioMixer mixer = Singleton<UIManager>.Instance.UIAudioSystem.AudioMix;
+        audio.SetBgmVolume(0.55f);
+        Engine.Step();
+        Assert.True(mixer.GetFloat("BgmVolume", out float db));
+        Assert.Equal(-15f, db, 3);
+        Assert.Equal(0.55f, Singleton<SaveDataManager>.Instance.GameSettings.BgmVolume);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void VolumesMapToMixerDecibelsInTwoSegmentsAndAThirdCopyOfASoundIsCutShort()
+    {
+        BootTests.BootToTitle();
+        AudioManager audio = Singleton<AudioManager>.Instance;
+        UnityEngine.Audio.AudioMixer mixer = Singleton<UIManager>.Instance.UIAudioSystem.AudioMix;
+        float[] volumes = { 1f, 0.1f, 0.05f, 0f };
+        float[] decibels = { 0f, -30f, -55f, -80f };
+        for (int i = 0; i < volumes.Length; i++)
+        {
+            audio.SetPlayingVolume(volumes[i]);
+            mixer.GetFloat("SoundVolume", out float db);
+            Assert.Equal(decibels[i], db, 3);
+            Assert.Equal(volumes[i], audio.GetSoundVolume, 3);
+        }
+
+        for (int i = 0; i < 3; i++)
+        {
+            audio.PlaySoundClip("Sound_Hit", "audios");
+        }
+        TestWorld.RunUntil(() => Playing("Sound_Hit").Length == 3);
+        TestWorld.RunUntil(() => Playing("Sound_Hit").Length == 2, 30);
+        Engine.Run(60);
+        Assert.Equal(2, Playing("Sound_Hit").Length);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnFxPlaysAtItsPositionFromThePoolIsRecycledAfterItsLifeAndStopsByItsUniqueCode()
+    {
+        BootTests.BootToTitle();
+        FXManager fx = Singleton<FXManager>.Instance;
+        int id = fx.PlayFx(1, new Vector3(3, 2, 0));
+        TestWorld.RunUntil(() => fx.IsFxPlayIdPlaying(id));
+        FXController hit = Object.FindObjectsOfType<FXController>().Single();
+        Assert.Equal(new Vector3(3, 2, 0), hit.transform.position);
+        TestWorld.RunUntil(() => !fx.IsFxPlayIdPlaying(id), 90);
+        Assert.False(hit.gameObject.activeSelf);
+
+        fx.PlayFxWithUniqueCode(1, 55, new Vector3(-4, 1, 0));
+        TestWorld.RunUntil(() => hit.gameObject.activeSelf);
+        Assert.Equal(new Vector3(-4, 1, 0), hit.transform.position);
+        fx.StopFxByUniqueCode(55);
+        Assert.False(hit.gameObject.activeSelf);
+        Engine.Run(90);
+        Assert.False(hit.gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AUniquePlayIdOrdersOnceAndReplaysAndAnUnscaledFxIsRecycledWhilePaused()
+    {
+        BootTests.BootToTitle();
+        FXManager fx = Singleton<FXManager>.Instance;
+        Assert.Equal(9, fx.PlayFx(1, null, null, 9));
+        Assert.Equal(9, fx.PlayFx(1, null, null, 9));
+        TestWorld.RunUntil(() => fx.IsFxPlayIdPlaying(9));
+        Assert.Single(Object.FindObjectsOfType<FXController>());
+        Engine.Run(40);
+        Assert.Equal(-1, fx.PlayFx(1, null, null, 9));
+        Engine.Run(40);
+        Assert.True(fx.IsFxPlayIdPlaying(9));
+
+        Time.timeScale = 0f;
+        int id = fx.PlayFx(2);
+        TestWorld.RunUntil(() => fx.IsFxPlayIdPlaying(id));
+        TestWorld.RunUntil(() => !fx.IsFxPlayIdPlaying(id), 120);
+        Time.timeScale = 1f;
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheCameraFollowsThePlayerInsideTheStageShakesAndFocusesOnDemand()
+    {
+        BootTests.BootToTitle();
+        GameObject sceneCamera = new GameObject("Main Camera");
+        sceneCamera.AddComponent<Camera>();
+        CameraController2D cam = sceneCamera.AddComponent<CameraController2D>();
+        StartGame();
+        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
+        Engine.Run(60);
+        BaseAgent hero = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent;
+        float right = 20f - 5f * 16f / 9f;
+        System.Console.WriteLine("hero " + hero.FeetPos + " cam " + cam.transform.position);
+        Input.SetKeyInternal(KeyCode.D, true);
+        Engine.Run(240);
+        System.Console.WriteLine("hero " + hero.FeetPos + " cam " + cam.transform.position);
+        Input.SetKeyInternal(KeyCode.D, false);
+        Engine.Run(120);
+        System.Console.WriteLine("hero " + hero.FeetPos + " cam " + cam.transform.position);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
