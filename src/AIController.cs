@@ -309,7 +309,7 @@ public class AIController : BaseController
 				break;
 			case EDecisionCode.Defence:
 				// The direction key is held for duration, while the action key is a single press.
-				SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
+				SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
 				SetInputBuffer(EInGameCommand.Agent_Defence, (newOne) ? EInputState.Press : EInputState.Release);
 				break;
 			case EDecisionCode.MoveToTarget:
@@ -317,8 +317,8 @@ public class AIController : BaseController
 				{
 					// Flying agents are also steered directly, besides the pressed direction keys.
 					CurrentAgent.FlyToTaget(duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
 					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Up : EInGameCommand.Agent_Down, EInputState.Press, duration);
 					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Down : EInGameCommand.Agent_Up, EInputState.Release);
 				}
@@ -334,8 +334,8 @@ public class AIController : BaseController
 				if (newOne)
 				{
 					CurrentAgent.FlyToTaget(duration, true);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Release);
 					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Down : EInGameCommand.Agent_Up, EInputState.Press, duration);
 					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Up : EInGameCommand.Agent_Down, EInputState.Release);
 				}
@@ -352,7 +352,7 @@ public class AIController : BaseController
 			case EDecisionCode.JumpToTarget:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
 					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Up : EInGameCommand.Agent_Down, EInputState.Press, duration);
 					SetInputBuffer(EInGameCommand.Agent_Jump, EInputState.Press);
 				}
@@ -360,7 +360,7 @@ public class AIController : BaseController
 			case EDecisionCode.JumpAwayFromTarget:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Press, duration);
 					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Up : EInGameCommand.Agent_Down, EInputState.Press, duration);
 					SetInputBuffer(EInGameCommand.Agent_Jump, EInputState.Press);
 				}
@@ -368,8 +368,8 @@ public class AIController : BaseController
 			case EDecisionCode.Attack:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
 					SetInputBuffer(EInGameCommand.Agent_Attack_Interact, EInputState.Press);
 				}
 				else
@@ -382,8 +382,8 @@ public class AIController : BaseController
 			case EDecisionCode.UpAttack:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
 					SetInputBuffer(EInGameCommand.Agent_Up, EInputState.Press, duration);
 					SetInputBuffer(EInGameCommand.Agent_Attack_Interact, EInputState.Press);
 				}
@@ -398,8 +398,8 @@ public class AIController : BaseController
 			case EDecisionCode.DownAttack:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
 					SetInputBuffer(EInGameCommand.Agent_Down, EInputState.Press, duration);
 					SetInputBuffer(EInGameCommand.Agent_Attack_Interact, EInputState.Press);
 				}
@@ -414,8 +414,8 @@ public class AIController : BaseController
 			case EDecisionCode.Skill:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
 					SetInputBuffer(EInGameCommand.Agent_UsePotion, EInputState.Press);
 				}
 				else
@@ -428,8 +428,8 @@ public class AIController : BaseController
 			case EDecisionCode.UpSkill:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
 					SetInputBuffer(EInGameCommand.Agent_Up, EInputState.Press, duration);
 					SetInputBuffer(EInGameCommand.Agent_UsePotion, EInputState.Press);
 				}
@@ -444,8 +444,8 @@ public class AIController : BaseController
 			case EDecisionCode.DownSkill:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
 					SetInputBuffer(EInGameCommand.Agent_Down, EInputState.Press, duration);
 					SetInputBuffer(EInGameCommand.Agent_UsePotion, (newOne) ? EInputState.Press : EInputState.Release);
 				}
@@ -460,8 +460,8 @@ public class AIController : BaseController
 			case EDecisionCode.FlyAwayFromTarget:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Release);
 					SetInputBuffer(EInGameCommand.Agent_Up, EInputState.Press, duration);
 				}
 				else
@@ -474,8 +474,8 @@ public class AIController : BaseController
 			case EDecisionCode.MoveToTargetHori:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
 				}
 				else
 				{
@@ -486,8 +486,8 @@ public class AIController : BaseController
 			case EDecisionCode.MoveAwayFromTargetHori:
 				if (newOne)
 				{
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Release);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Release);
 				}
 				else
 				{
@@ -516,30 +516,30 @@ public class AIController : BaseController
 				}
 				break;
 			case EDecisionCode.Block:
-				SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
+				SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
 				SetInputBuffer(EInGameCommand.Agent_Block, (newOne) ? EInputState.Press : EInputState.Release);
 				break;
 			case EDecisionCode.UpBlock:
-				SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
+				SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
 				SetInputBuffer(EInGameCommand.Agent_Up, (newOne) ? EInputState.Press : EInputState.Release);
 				SetInputBuffer(EInGameCommand.Agent_Block, (newOne) ? EInputState.Press : EInputState.Release);
 				break;
 			case EDecisionCode.DownBlock:
-				SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
+				SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
 				SetInputBuffer(EInGameCommand.Agent_Down, (newOne) ? EInputState.Press : EInputState.Release);
 				SetInputBuffer(EInGameCommand.Agent_Block, (newOne) ? EInputState.Press : EInputState.Release);
 				break;
 			case EDecisionCode.Dispel:
-				SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
+				SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
 				SetInputBuffer(EInGameCommand.Agent_Dispel, (newOne) ? EInputState.Press : EInputState.Release);
 				break;
 			case EDecisionCode.UpDispel:
-				SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
+				SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
 				SetInputBuffer(EInGameCommand.Agent_Up, (newOne) ? EInputState.Press : EInputState.Release);
 				SetInputBuffer(EInGameCommand.Agent_Dispel, (newOne) ? EInputState.Press : EInputState.Release);
 				break;
 			case EDecisionCode.DownDispel:
-				SetInputBuffer(targetFeetPos.x < selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
+				SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, (newOne) ? EInputState.Press : EInputState.Release, duration);
 				SetInputBuffer(EInGameCommand.Agent_Down, (newOne) ? EInputState.Press : EInputState.Release);
 				SetInputBuffer(EInGameCommand.Agent_Dispel, (newOne) ? EInputState.Press : EInputState.Release);
 				break;

@@ -297,6 +297,12 @@ public abstract class Ability
                 while (this.IsReadyToTrigger)
                 {
                     this.Trigger(null);
+                    // An ability aimed at the event target has none here and fires nothing, so
+                    // the cooldown was not restarted: stop instead of retrying forever.
+                    if (this.IsCooled)
+                    {
+                        break;
+                    }
                 }
                 // If conditions or costs stopped the trigger, the timer restarts anyway. A blocked
                 // Periodicity ability then rechecks once per cooldown instead of every frame.

@@ -488,6 +488,11 @@ public class AbilityManager
     /// </summary>
     public void ResponseCombatEvent(ECombatEventType eventType, BaseAgent target = null)
     {
+        if (_owner)
+        {
+            _owner.RaiseCombatEvent(eventType, target);
+        }
+
         if (_defaultSkill != null)
         {
             _defaultSkill.OnCombatEvent(eventType, target);

@@ -730,6 +730,17 @@ public abstract class BaseAgent : MonoBehaviour
 		_onCombatEvent -= listoner;
 	}
 
+	/// <summary>
+	/// Tells the combat-event listeners of an event this agent's abilities respond to.
+	/// </summary>
+	public void RaiseCombatEvent(ECombatEventType eventType, BaseAgent target)
+	{
+		if (_onCombatEvent != null)
+		{
+			_onCombatEvent(eventType, target);
+		}
+	}
+
 	public void TeleportToPosition(Vector2 newPos, bool asFeetPos = true)
 	{
 		if (asFeetPos)

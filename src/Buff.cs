@@ -291,10 +291,10 @@ public class Buff : AbilityCarrier
                 _fxPlayId = Owner.PlayAttachedFx(FxId, FxOffset);
             }
         }
-        if (SpriteFxName.Length > 0)
+        // A sprite fx still playing or queued is kept, so the one id stopped on take-off is the
+        // only one started.
+        if (SpriteFxName.Length > 0 && !Singleton<SpriteFxManager>.Instance.IsPlayIdInOrderOrPlaying(_spriteFxPlayId))
         {
-            // The sprite fx is started anew on every refresh and the play id overwritten, so only
-            // the latest one is stopped on take-off.
             _spriteFxPlayId = Owner.PlayAttachedSpriteFx(SpriteFxName, FxOffset);
         }
     }

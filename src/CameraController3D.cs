@@ -33,7 +33,7 @@ public class CameraController3D : BaseCameraController
 		this.CameraComp.nearClipPlane = 0.1f;
 		this.CameraComp.farClipPlane = Singleton<ManagerRoot>.Instance.GlobalCfg.Camera3DFarClip;
 		this.CameraComp.orthographic = false;
-		this.CameraComp.cullingMask &= ~(Singleton<ManagerRoot>.Instance.GlobalCfg.UILayerMask & Singleton<ManagerRoot>.Instance.GlobalCfg.DistortionLayerMask);
+		this.CameraComp.cullingMask &= ~(Singleton<ManagerRoot>.Instance.GlobalCfg.UILayerMask | Singleton<ManagerRoot>.Instance.GlobalCfg.DistortionLayerMask);
 		base.transform.position = Vector3.forward * Singleton<ManagerRoot>.Instance.GlobalCfg.Camera3DPosZ;
 		base.transform.eulerAngles = new Vector3(Singleton<ManagerRoot>.Instance.GlobalCfg.Camera3DRotX, 0f, 0f);
 		// The distortion camera copies the main camera's projection so the two overlay pixel for

@@ -101,7 +101,7 @@ public abstract class CharProperties
     /// <summary>
     /// Recovery speed rises linearly with positive toughness and shrinks toward 0 with negative
     /// toughness, with no jump at 0. With a factor of 0.1: toughness 10 gives 1 + 10 × 0.1 = 2, and
-    /// toughness -10 gives 1/(1+1) - 1 = -0.5.
+    /// toughness -10 gives 1/(1+1) = 0.5.
     /// </summary>
     public virtual float DizzyRecoverSpeed {
         get
@@ -113,7 +113,7 @@ public abstract class CharProperties
 
 			// For negative toughness the divisor is always greater than 1, so this branch can
 			// never divide by zero.
-			return 1.0f / (1.0f - Toughness * XUtil.GetGGC().DizzyRecoverFactor) - 1;
+			return 1.0f / (1.0f - Toughness * XUtil.GetGGC().DizzyRecoverFactor);
         }
     }
 

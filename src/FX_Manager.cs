@@ -284,8 +284,7 @@ public class FXManager : ManagerSingleton<FXManager>
     }
 
 	/// <summary>
-	/// The order carries fxDataId as its Id, not the rolling id, and the UI callback never clears
-	/// _fxOrder, so the rolling id stays on order.
+	/// The order carries the rolling id, which the UI callback moves from _fxOrder to _playingFx.
 	/// </summary>
 	public void PlayFxWithUniqueCode_UI(int fxDataId, int uniqueCode, Vector2 uiOffsex)
 	{
@@ -301,7 +300,7 @@ public class FXManager : ManagerSingleton<FXManager>
 			{
 				_autoRollingPlayId--;
 				string prefabPath = "Prefabs/FX/" + fxConfigure.PrefabName;
-				var orderInfo = new OrderInfo_Fx_UI(fxDataId, uiOffsex);
+				var orderInfo = new OrderInfo_Fx_UI(_autoRollingPlayId, uiOffsex);
 				Singleton<ManagerRoot>.Instance.ObjPool.OrderObject(prefabPath, OnFXOrderReturn_UI, orderInfo);
 				_fxOrder.Add(_autoRollingPlayId);
 				fxId = _autoRollingPlayId;
@@ -444,6 +443,8 @@ public class FXManager : ManagerSingleton<FXManager>
 		if (fxInfo)
 		{
 			offsex = fxInfo.UIOffsex.Value;
+			_fxOrder.Remove(fxInfo.Id);
+			_playingFx.Add(fxInfo.Id, obj.GetComponent<FXController>());
 		}
 
 		Singleton<UIManager>.Instance.ShowUI<PlayFxHUDCtrl>(EMenuType.PlayFxHUD,

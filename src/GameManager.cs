@@ -457,9 +457,8 @@ public class GameManager : MonoBehaviour
     {
         if (!Application.isEditor)
         {
-            // Outside the editor the process is killed, so anything that would run after this in
-            // shutdown does not run.
-            Process.GetCurrentProcess().Kill();
+            // Outside the editor the player's loop is asked to end after this frame.
+            Application.Quit();
         }
     }
     #endregion

@@ -87,7 +87,7 @@ public class GameOverWindowCtrl : WindowBase
         // last.
         _gameoverTipIndex = XMath.RepeatInteger(_gameoverTipIndex+=1, 0, XUtil.GetRealseCfg().GameOverTips.Count - 1);
         // Guards the lookup when the tip list is empty.
-        if (_gameoverTipIndex < XUtil.GetRealseCfg().GameOverTips.Count) {
+        if (XUtil.GetRealseCfg().GameOverTips.Count > 0) {
             _txtNormalTip.SetMultipleLText(XUtil.GetRealseCfg().GameOverTips[_gameoverTipIndex]);
             _txtMonsterTip.SetMultipleLText(XUtil.GetRealseCfg().GameOverTips[_gameoverTipIndex]);
         }

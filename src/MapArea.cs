@@ -187,7 +187,9 @@ public class MapArea : MonoBehaviour {
         while ( iter.MoveNext()) {
             var missionConfig = AbsSingleton<ConfigManager>.Instance.GetMissionConfig(iter.Current);
             if ( missionConfig != null) {
-                ActiveMission(missionConfig.DestPageId , missionConfig.IsMainQuest > 0);
+                // Map nodes are named by map page id, so the real page id is converted first.
+                var pageData = ConfigManager.PageDatas.GetData(missionConfig.DestPageId);
+                ActiveMission(pageData ? pageData.GetPageIdInMap : missionConfig.DestPageId , missionConfig.IsMainQuest > 0);
             }
         }
     }

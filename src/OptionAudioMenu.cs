@@ -75,8 +75,8 @@ public class OptionAudioMenu : MenuBase
 			case EInGameCommand.UI_Left:
 				{
 					// The arrow is consumed even when no row is selected yet, so it does not reach
-					// the base menu. Unlike the video page, the input state is not checked.
-					if (_currentItem != null)
+					// the base menu. As on the video page, only the press moves the slider.
+					if (_currentItem != null && inCmdState.InputState == EInputState.Press)
 					{
 						_currentItem.HandleLeft();
 					}
@@ -86,7 +86,7 @@ public class OptionAudioMenu : MenuBase
 			case EInGameCommand.Game_RightArrow:
 			case EInGameCommand.UI_Right:
 				{
-					if (_currentItem != null)
+					if (_currentItem != null && inCmdState.InputState == EInputState.Press)
 					{
 						_currentItem.HandleRight();
 					}

@@ -365,15 +365,20 @@ public class PauseInventoryMenu_New : MenuBase
                 new Action<IntercationUseTipWindow, OrderInfo>((IntercationUseTipWindow ui, OrderInfo info) =>
                 {
                     ui.SetStoryItem(item.itemStory);
+                    ui.AddSubmitAct(AddSelectedItemBuffs);
                     ui.AddSubmitAct(ReSelectLastBagItem);
                     ui.AddHideAct(ReSelectLastBagItem);
                 }));
         }
+    }
 
-        // This block has no else-guard against the branches above, so it runs for every Use click.
-        // That includes the skip-battle item and items whose confirmation window is still open.
-        // The three AddBuff lists are read by shared index, so they must be the same length or
-        // nothing is applied.
+    /// <summary>
+    /// Runs when the use window is confirmed, for the selected (used) item. The three AddBuff lists
+    /// are read by shared index, so they must be the same length or nothing is applied.
+    /// </summary>
+    private void AddSelectedItemBuffs()
+    {
+        BagItem item = m_BagGrid.SelectItem;
         int addBuffCount = item.itemStory.ConfigData.AddBuff.Count;
         int addBuffDurationCount = item.itemStory.ConfigData.AddBuff_Duration.Count;
         int addBuffCountCount = item.itemStory.ConfigData.AddBuff_Count.Count;
@@ -390,7 +395,7 @@ public class PauseInventoryMenu_New : MenuBase
                 int addBuffDuration = item.itemStory.ConfigData.AddBuff_Duration[i];
                 int addBuffAddCount = item.itemStory.ConfigData.AddBuff_Count[i];
                 // Buffs go to the player's current agent through PlayerCtrl, so a player
-                // controller must exist when Use is clicked.
+                // controller must exist when the use is confirmed.
                 Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.AbilityMgr.AddPreBuff(addBuffID, addBuffDuration, addBuffAddCount, false);
             }
         }

@@ -226,9 +226,7 @@ public class Skill : AbilityCarrier
     /// </summary>
     public float GetActuralCooldown()
     {
-        // A list of one entry is ignored and DefaultCooldown is used, since the check needs more
-        // than one.
-        if (_skillLevel > 1 && ExtraLevelCooldown.Count > 1)
+        if (_skillLevel > 1 && ExtraLevelCooldown.Count > 0)
         {
             // Level 2 reads index 0; levels past the list end reuse the last entry. Example: 3
             // entries, level 7 gives min(7,4)-2 = index 2.

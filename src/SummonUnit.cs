@@ -38,8 +38,7 @@ public class SummonUnit : MonoBehaviour
 
     void Update ()
     {
-        // Counts even when HasLifeLimit is false. Once the limit is reached, FinishSummon runs
-        // again every frame while this component stays enabled.
+        // Counts even when HasLifeLimit is false.
         LifeTimer += Time.deltaTime;
 
         if (HasReachLifeLimit)
@@ -62,6 +61,8 @@ public class SummonUnit : MonoBehaviour
 
     private void FinishSummon()
     {
+        // Finishes once: a unit kept on death stays active, so it must not finish every frame.
+        enabled = false;
         Singleton<BattleManager2D>.Instance.OnSummonAgentReachLifeLimit(gameObject);
         Singleton<FXManager>.Instance.PlayFx(FxOnDisapear, transform.position + OffsetOfDisapearFx);
     }

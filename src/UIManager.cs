@@ -564,7 +564,12 @@ public class UIManager : ManagerSingleton<UIManager>
  public void SendCommandToUI(InputCommandState inCmdState)
  {
   this._windowChannel.SendCommand(inCmdState);
-  this._menuChannel.SendCommand(inCmdState);
+  // A window is modal: while one shows (until its hide is applied), the menu under it takes no
+  // commands, so the second command of a key (Cancel and Escape) cannot close the menu too.
+  if (!this._windowChannel.IsAnyShowing)
+  {
+   this._menuChannel.SendCommand(inCmdState);
+  }
  }
  public bool IsAnyShowingMenu()
  {
@@ -1728,7 +1733,9 @@ public class UIManager : ManagerSingleton<UIManager>
    if (this.CurrShowUI != EMenuType.None)
    {
     UIBase uI = this.GetUI(this.CurrShowUI);
-    if (uI == null)
+    // A screen made current this frame is not shown before LateUpdate; it takes commands from then
+    // on, so a second command of the same key (Cancel and Escape) cannot close it too.
+    if (uI == null || !uI.IsShowing)
     {
      return;
     }

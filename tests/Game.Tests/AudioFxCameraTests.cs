@@ -97,7 +97,12 @@ public class AudioFxCameraTests
         Assert.Equal(new Vector3(-4, 1, 0), hit.transform.position);
         fx.StopFxByUniqueCode(55);
         Assert.False(hit.gameObject.activeSelf);
-        Engine.Run(90);
+
+        fx.PlayFxWithUniqueCode_UI(1, 77, new Vector2(10, 20));
+        TestWorld.RunUntil(() => hit.gameObject.activeSelf);
+        Assert.NotNull(hit.transform.parent.GetComponent<PlayFxHUDCtrl>());
+        Assert.Equal(new Vector3(10, 20, 0), hit.transform.localPosition);
+        fx.StopFxByUniqueCode(77);
         Assert.False(hit.gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
@@ -125,24 +130,64 @@ public class AudioFxCameraTests
     }
 
     [Fact]
-    public void TheCameraFollowsThePlayerInsideTheStageShakesAndFocusesOnDemand()
+    public void TheCameraFollowsThePlayerRightInsideTheStageShakesAndFocusesOnDemand()
     {
         BootTests.BootToTitle();
         GameObject sceneCamera = new GameObject("Main Camera");
         sceneCamera.AddComponent<Camera>();
-        CameraController2D cam = sceneCamera.AddComponent<CameraController2D>();
+        sceneCamera.AddComponent<CameraController2D>();
         StartGame();
         TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
-        Engine.Run(60);
+        BaseCameraController cam = Singleton<ManagerRoot>.Instance.CameraCtrl.Target;
+        Transform view = cam.transform;
+        float edge = 20f - 5f * 16f / 9f;
         BaseAgent hero = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent;
-        float right = 20f - 5f * 16f / 9f;
-        System.Console.WriteLine("hero " + hero.FeetPos + " cam " + cam.transform.position);
-        Input.SetKeyInternal(KeyCode.D, true);
-        Engine.Run(240);
-        System.Console.WriteLine("hero " + hero.FeetPos + " cam " + cam.transform.position);
-        Input.SetKeyInternal(KeyCode.D, false);
+        Engine.Run(30);
+        hero.FeetPos = new Vector2(-19f, 0f);
+        Engine.Run(300);
+        Assert.Equal(-edge, view.position.x, 3);
+        float last = view.position.x;
+        for (int i = 0; i < 200; i++)
+        {
+            hero.FeetPos += new Vector2(0.15f, 0f);
+            Engine.Step();
+            Assert.InRange(view.position.x, last, edge);
+            Assert.Equal(5f, view.position.y);
+            last = view.position.x;
+        }
         Engine.Run(120);
-        System.Console.WriteLine("hero " + hero.FeetPos + " cam " + cam.transform.position);
+        Assert.Equal(edge, view.position.x, 3);
+        hero.FeetPos = new Vector2(0f, 0f);
+        Engine.Run(240);
+        Vector3 rest = view.position;
+        cam.CameraShake(2f, 5f, 0.3f);
+        float shaken = 0f;
+        for (int i = 0; i < 18; i++)
+        {
+            Engine.Step();
+            shaken = Mathf.Max(shaken, Mathf.Abs(view.position.x - rest.x));
+        }
+        Assert.True(shaken > 0.05f);
+        Engine.Step();
+        Assert.Equal(rest, view.position);
+
+        cam.ForceFocusAt(new Vector2(6, 5), null, 2f);
+        TestWorld.RunUntil(() => Mathf.Abs(view.position.x - 6f) < 0.05f, 120);
+        Assert.True(cam.IsForceFocusing);
+        TestWorld.RunUntil(() => !cam.IsForceFocusing, 60);
+        TestWorld.RunUntil(() => Mathf.Abs(view.position.x - rest.x) < 0.05f, 120);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheThreeDCameraDrawsEveryLayerButTheUiAndDistortionOnes()
+    {
+        BootTests.BootToTitle();
+        GameObject sceneCamera = new GameObject("Main Camera");
+        Camera camera = sceneCamera.AddComponent<Camera>();
+        sceneCamera.AddComponent<CameraController3D>();
+        GameGlobalConfig cfg = Singleton<ManagerRoot>.Instance.GlobalCfg;
+        Assert.Equal(~(cfg.UILayerMask | cfg.DistortionLayerMask), camera.cullingMask);
         Assert.Empty(Engine.Exceptions);
     }
 }

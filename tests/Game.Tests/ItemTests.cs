@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,143 @@ public class ItemTests
         save.ReadAllSaveFiles();
         save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
         return save.CurrProtagData;
+    }
+
+    /// <summary>Starts the new game's save at page 1001 as the title menu does and waits for the hero.</summary>
+    private static ProtagnistAgent StartGame()
+    {
+        ProtagRuntimeData data = NewGame();
+        SaveDataManager save = Singleton<SaveDataManager>.Instance;
+        data.PageId = 1001;
+        data.PortId = 1;
+        save.SaveCurrentData();
+        save.ReadAllSaveFiles();
+        save.PlayWithSaveSlot(0);
+        Singleton<ManagerRoot>.Instance.GM.StartWithSelectedCharacter();
+        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady && Singleton<BattleManager2D>.Instance.IsPlayerAgentValid);
+        Engine.Run(2);
+        return (ProtagnistAgent)Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent;
+    }
+
+    /// <summary>Boots again with the files of the persistent folder so far, and continues slot 0 as the title menu does.</summary>
+    private static ProtagnistAgent ContinueSavedGame()
+    {
+        string dir = System.Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+        BootTests.BootToTitle();
+        string now = System.Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+        foreach (string file in System.IO.Directory.GetFiles(dir, "*", System.IO.SearchOption.AllDirectories))
+        {
+            string to = System.IO.Path.Combine(now, System.IO.Path.GetRelativePath(dir, file));
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(to));
+            System.IO.File.Copy(file, to, true);
+        }
+        SaveDataManager save = Singleton<SaveDataManager>.Instance;
+        save.ReadAllSaveFiles();
+        save.PlayWithSaveSlot(0);
+        Singleton<ManagerRoot>.Instance.GM.StartWithSelectedCharacter();
+        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady && Singleton<BattleManager2D>.Instance.IsPlayerAgentValid);
+        Engine.Run(2);
+        return (ProtagnistAgent)Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent;
+    }
+
+    [Fact]
+    public void AMonsterKilledByThePlayerYieldsItsSoulsOverFramesAndItsDrop()
+    {
+        ProtagnistAgent hero = StartGame();
+        ProtagRuntimeData data = Singleton<SaveDataManager>.Instance.CurrProtagData;
+        BattleManager2D battle = Singleton<BattleManager2D>.Instance;
+        GameObject sceneCamera = new GameObject("Main Camera");
+        sceneCamera.AddComponent<Camera>();
+        sceneCamera.AddComponent<CameraController2D>();
+        hero.AgentAnimator.SetBool("inBattleStance", true);
+        battle.EncounterWithEnemy(new SpawnInfo(2004, false, hero.FeetPos + new Vector2(1, 0)));
+        TestWorld.RunUntil(() => battle.GetEnemyS().Count > 0);
+        Engine.Run(5);
+        MobAgent mob = (MobAgent)battle.GetEnemyS().Values.First().CurrentAgent;
+        int souls = mob.MonsterProp.Experence;
+
+        mob.TakeDamage(hero, 1000);
+        Engine.Step();
+        hero.OnAnimFrame("dispel");
+        Engine.Run(10);
+        System.Console.WriteLine("DBG normal " + Singleton<GameInfo>.Instance.IsNormalMode + " dead " + mob.IsDead + " soul " + data.Soul + " exp " + souls + " drops " + Object.FindObjectsOfType<DropRewardTrigger>().Length);
+        foreach (var e in Engine.Exceptions) System.Console.WriteLine("EXC " + e);
+        TestWorld.RunUntil(() => Object.FindObjectsOfType<SoulPointUnit>().Length > 0);
+        Assert.Equal(0, data.Soul);
+        for (int i = 0; i < 200; i += 20) { foreach (var u in Object.FindObjectsOfType<SoulPointUnit>()) System.Console.WriteLine("DBG " + i + " " + u.transform.position + " hero " + hero.CenterPos + " soul " + data.Soul + "/" + souls + " act " + u.isActiveAndEnabled); Engine.Run(20); }
+        TestWorld.RunUntil(() => data.Soul == souls);
+        TestWorld.RunUntil(() => data.Essence == 1);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void WalkingIntoAPickupGrantsItsItemOnceAndNotAgainAfterALoad()
+    {
+        StartGame();
+        BattleManager2D battle = Singleton<BattleManager2D>.Instance;
+        battle.TeleportPlayerAgentTo(new Vector2(-8, 0));
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.ShowMessageWindow));
+        Assert.Equal(1, Singleton<SaveDataManager>.Instance.CurrProtagData.GetStoryItemCount(3003));
+        TestWorld.Press(KeyCode.Return);
+        battle.TeleportPlayerAgentTo(new Vector2(-15, 0));
+        Engine.Run(5);
+        battle.TeleportPlayerAgentTo(new Vector2(-8, 0));
+        Engine.Run(5);
+        Assert.Equal(1, Singleton<SaveDataManager>.Instance.CurrProtagData.GetStoryItemCount(3003));
+        Singleton<SaveDataManager>.Instance.SaveCurrentData();
+
+        ContinueSavedGame();
+        battle = Singleton<BattleManager2D>.Instance;
+        battle.TeleportPlayerAgentTo(new Vector2(-8, 0));
+        Engine.Run(5);
+        Assert.Equal(1, Singleton<SaveDataManager>.Instance.CurrProtagData.GetStoryItemCount(3003));
+        Assert.False(Object.FindObjectOfType<PickUpItemTrigger>().PresentObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void APotionHealsOnceThenWaitsForItsCooldown()
+    {
+        ProtagnistAgent hero = StartGame();
+        ProtagRuntimeData data = Singleton<SaveDataManager>.Instance.CurrProtagData;
+        hero.ChangeHp(-60, true);
+
+        TestWorld.Press(KeyCode.O);
+        Assert.Equal(80, hero.Properties.Hp.PropValue);
+        Assert.Equal(9, data.PotionCount);
+
+        TestWorld.Press(KeyCode.O);
+        Assert.Equal(80, hero.Properties.Hp.PropValue);
+        Assert.Equal(9, data.PotionCount);
+
+        Engine.Run((int)(XUtil.GetGGC().PotionCD * 60));
+        TestWorld.Press(KeyCode.O);
+        Assert.Equal(100, hero.Properties.Hp.PropValue);
+        Assert.Equal(8, data.PotionCount);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void LevelingUpSpendsTheSoulsAskedForAndRaisesHpAndEp()
+    {
+        ProtagnistAgent hero = StartGame();
+        ProtagRuntimeData data = Singleton<SaveDataManager>.Instance.CurrProtagData;
+        data.ModifySoul(250);
+        hero.ChangeHp(-60, true);
+        UI.ShowUI(EMenuType.RoleLevelUpMenu);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.RoleLevelUpMenu));
+
+        TestWorld.Press(KeyCode.Return);
+        Assert.Equal(2, data.Level);
+        Assert.Equal(250 - XUtil.GetGGC().GetPlayerExp(1), data.Soul);
+        Assert.Equal(110, hero.Properties.Hp.PropCap);
+        Assert.Equal(110, hero.Properties.Hp.PropValue);
+        Assert.Equal(hero.PlayerProp.Ep.PropCap, hero.PlayerProp.Ep.PropValue);
+
+        TestWorld.Press(KeyCode.Return);
+        Assert.Equal(2, data.Level);
+        Assert.Equal(50, data.Soul);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
@@ -41,9 +179,60 @@ public class ItemTests
         TestWorld.Press(KeyCode.D);
         TestWorld.Press(KeyCode.Return);
         Assert.False(sword.GetSkillNode("C").IsActivated);
-        Assert.True(UI.IsShowingUI(EMenuType.CustomTipWindow));
-        TestWorld.Press(KeyCode.Escape);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.CustomTipWindow));
+        TestWorld.Press(KeyCode.Return);
 
+        TestWorld.Press(KeyCode.A);
+        TestWorld.Press(KeyCode.Return);
+        Assert.True(sword.GetSkillNode("B").IsActivated);
+        Assert.Equal(150, data.Soul);
+
+        TestWorld.Press(KeyCode.A);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.IntercationArtifactTipWindow));
+        Input.SetKeyInternal(KeyCode.Return, true);
+        TestWorld.RunUntil(() => !UI.IsShowingUI(EMenuType.IntercationArtifactTipWindow));
+        Input.SetKeyInternal(KeyCode.Return, false);
+        Engine.Step();
+        Assert.False(sword.GetSkillNode("A").IsActivated);
+        Assert.False(sword.GetSkillNode("B").IsActivated);
+        Assert.Equal(240, data.Soul);
+        Assert.Equal(100, sword.ManaCapacity);
+        Assert.Equal(100, sword.RemainMana);
+
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void NodesNeedEveryUnlockItemAndSoulsAndManaStaysWithinCapacityThroughALoad()
+    {
+        ProtagRuntimeData data = NewGame();
+        Artifact.Artifact sword = data.AddArtifact("Sword");
+
+        Assert.False(sword.ActiveSkillNode("A"));
+        data.ModifySoul(150);
+        Assert.True(sword.ActiveSkillNode("A"));
+        Assert.True(sword.ActiveSkillNode("B"));
+
+        data.ModifyEssence(2);
+        Assert.False(sword.UnlockSkillNode("C"));
+        Assert.Equal(2, data.Essence);
+        data.ChangeStoryItemCount(XUtil.GetGGC().CanPianItemId, 1);
+        Assert.True(sword.UnlockSkillNode("C"));
+        Assert.Equal(0, data.Essence);
+        Assert.Equal(0, data.GetStoryItemCount(XUtil.GetGGC().CanPianItemId));
+
+        sword.RemainMana = 500;
+        Assert.Equal(120, sword.RemainMana);
+        SaveDataManager save = Singleton<SaveDataManager>.Instance;
+        save.SaveCurrentData();
+        save.ReadAllSaveFiles();
+        save.PlayWithSaveSlot(0);
+        Artifact.Artifact loaded = save.CurrProtagData.GetOwnedArtifact("Sword");
+        Assert.True(loaded.GetSkillNode("B").IsActivated);
+        Assert.True(loaded.GetSkillNode("C").IsUnlocked);
+        Assert.Equal(120, loaded.ManaCapacity);
+        Assert.InRange(loaded.RemainMana, sword.BaseManaCapacity, loaded.ManaCapacity);
         Assert.Empty(Engine.Exceptions);
     }
 }

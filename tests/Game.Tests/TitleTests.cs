@@ -29,21 +29,23 @@ public class TitleTests
         PressTo(KeyCode.Return, EMenuType.GameFirstTxtMenu);
         Input.SetKeyInternal(KeyCode.Return, true);
         int held = TestWorld.RunUntil(() => GM.GamePhase == EGamePhase.GameScene, 120);
-        System.Console.WriteLine("DBG held " + held);
         Input.SetKeyInternal(KeyCode.Return, false);
 
         Assert.Empty(Engine.Exceptions);
+        Assert.InRange(held, 60, 120);
         GameRuntimeData save = Singleton<SaveDataManager>.Instance.GetGameData(0);
+        Assert.Same(Singleton<SaveDataManager>.Instance.CurrGameData, save);
         Assert.Equal(EProtagnist.XiaHouXue, save.CharaData.CharacterEnum);
         Assert.Equal((int)EDifficultyType.Normal, save.CharaData.Difficulty);
     }
 
     /// <summary>Saves a game in the slot through the game's own calls and shows the title again, as a later start would.</summary>
-    private static void SaveSlotAndReshowTitle(int slot, int pageId)
+    private static void SaveSlotAndReshowTitle(int slot, int pageId, bool cleared = false)
     {
         SaveDataManager saves = Singleton<SaveDataManager>.Instance;
         saves.PlayWithSaveSlot_New(slot, EProtagnist.LuYunChuan);
         saves.CurrProtagData.PageId = pageId;
+        saves.CurrProtagData.Cleared = cleared;
         saves.CurrProtagData.PlayedTime = 100f;
         saves.SaveCurrentData();
         UI.HideUI(EMenuType.TitleMenu);
@@ -83,9 +85,7 @@ public class TitleTests
         TestWorld.Press(KeyCode.S);
         PressTo(KeyCode.Return, EMenuType.OptionAudioMenu);
         TestWorld.Press(KeyCode.A);
-        System.Console.WriteLine("DBG vol " + Singleton<AudioManager>.Instance.GetSoundVolume);
-        TestWorld.Press(KeyCode.Escape); Engine.Step();
-        System.Console.WriteLine("DBG " + UI.IsShowingUI(EMenuType.PauseOptionMenu) + UI.IsShowingUI(EMenuType.TitleMenu)+ UI.IsShowingUI(EMenuType.OptionAudioMenu));
+        PressTo(KeyCode.Escape, EMenuType.PauseOptionMenu);
         TestWorld.Press(KeyCode.S);
         TestWorld.Press(KeyCode.S);
         PressTo(KeyCode.Return, EMenuType.OptionLanguageMenu);
@@ -109,6 +109,164 @@ public class TitleTests
         Assert.Equal(first, ml.CurrentLanguage);
         PressTo(KeyCode.Escape, EMenuType.PauseOptionMenu);
         Assert.Equal(second, ml.CurrentLanguage);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void QuitFromTheTitleEndsTheLoop()
+    {
+        BootTests.BootToTitle();
+        TestWorld.Press(KeyCode.S);
+        TestWorld.Press(KeyCode.S);
+        TestWorld.Press(KeyCode.S);
+
+        Input.SetKeyInternal(KeyCode.Return, true);
+
+        Assert.Equal(1, Engine.Run(60));
+        Assert.True(Engine.QuitRequested);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ATipOverAMenuTakesConfirmAndCancelInTheMenuGoesBack()
+    {
+        BootTests.BootToTitle();
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.PauseOptionMenu);
+        int submits = 0, cancels = 0;
+        UI.ShowTip(1433, null, () => submits++, () => cancels++);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.CustomTipWindow));
+
+        TestWorld.Press(KeyCode.Return);
+
+        Assert.Equal(1, submits);
+        Assert.False(UI.IsShowingUI(EMenuType.CustomTipWindow));
+        Assert.True(UI.IsShowingUI(EMenuType.PauseOptionMenu));
+        Assert.False(UI.GetUIVisibleMark(EMenuType.OptionGameMenu));
+        PressTo(KeyCode.Escape, EMenuType.TitleMenu);
+        Assert.False(UI.IsShowingUI(EMenuType.PauseOptionMenu));
+        Assert.Equal(0, cancels);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ShowAndHideAreAppliedInLateUpdateWithABackStackAndOneHandlerPerKey()
+    {
+        BootTests.BootToTitle();
+        UI.ShowUI(EMenuType.PauseOptionMenu);
+        Assert.True(UI.GetUIVisibleMark(EMenuType.PauseOptionMenu));
+        Assert.False(UI.IsShowingUI(EMenuType.PauseOptionMenu));
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.PauseOptionMenu));
+        Assert.False(UI.IsShowingUI(EMenuType.TitleMenu));
+
+        // Escape gives both UI_Cancel and UI_Escape: the tip closes, the menu under it stays.
+        int cancels = 0;
+        UI.ShowTip(1433, null, () => { }, () => cancels++);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.CustomTipWindow));
+        TestWorld.Press(KeyCode.Escape);
+        Assert.Equal(1, cancels);
+        Assert.False(UI.IsShowingUI(EMenuType.CustomTipWindow));
+        Assert.True(UI.IsShowingUI(EMenuType.PauseOptionMenu));
+
+        UI.HideUI(EMenuType.PauseOptionMenu);
+        Assert.True(UI.IsShowingUI(EMenuType.PauseOptionMenu));
+        Engine.Step();
+        Assert.False(UI.IsShowingUI(EMenuType.PauseOptionMenu));
+        Assert.True(UI.IsShowingUI(EMenuType.TitleMenu));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AUsedSlotAsksToHoldBeforeOverwritingAndAClearedSaveContinuesInANewWorld()
+    {
+        BootTests.BootToTitle();
+        SaveDataManager saves = Singleton<SaveDataManager>.Instance;
+        SaveSlotAndReshowTitle(1, 1001, true);
+
+        TestWorld.Press(KeyCode.W);
+        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
+        Engine.Step();
+        PressTo(KeyCode.Return, EMenuType.IntercationHoldTipWindow);
+        TestWorld.Press(KeyCode.Escape);
+        Assert.False(UI.IsShowingUI(EMenuType.IntercationHoldTipWindow));
+        Assert.True(UI.IsShowingUI(EMenuType.SelectSaveFileMenu));
+        PressTo(KeyCode.Escape, EMenuType.TitleMenu);
+        Assert.True(saves.GetGameData(1).CharaData.Cleared);
+
+        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
+        Engine.Step();
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.S);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.RunUntil(() => GM.GamePhase == EGamePhase.GameScene);
+
+        Assert.Equal(1, saves.CurrSlotIndex);
+        Assert.Equal(2, saves.CurrProtagData.Worlds);
+        Assert.False(saves.CurrProtagData.Cleared);
+        Assert.Equal((int)EDifficultyType.Normal, saves.CurrProtagData.Difficulty);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TimeAttackStaysLockedUntilAClearAndTheStaffRollIsSkippedByHoldingConfirm()
+    {
+        BootTests.BootToTitle();
+        TitleMenu title = UI.GetUI<TitleMenu>(EMenuType.TitleMenu);
+        for (int i = 0; i < 4; i++)
+        {
+            TestWorld.Press(KeyCode.S);
+        }
+        Assert.True(title.ObjTimeAttackTip.activeSelf);
+        TestWorld.Press(KeyCode.Return);
+        Engine.Step();
+        Assert.False(UI.GetUIVisibleMark(EMenuType.TimeAttackMenu));
+        Assert.True(UI.IsShowingUI(EMenuType.TitleMenu));
+
+        TestWorld.Press(KeyCode.W);
+        TestWorld.Press(KeyCode.W);
+        Assert.False(title.ObjTimeAttackTip.activeSelf);
+        PressTo(KeyCode.Return, EMenuType.FinWindowCtrl);
+        Input.SetKeyInternal(KeyCode.Return, true);
+        int held = TestWorld.RunUntil(() => !UI.IsShowingUI(EMenuType.FinWindowCtrl), 200);
+        Input.SetKeyInternal(KeyCode.Return, false);
+        Assert.InRange(held, 120, 200);
+        Assert.True(UI.IsShowingUI(EMenuType.TitleMenu));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void VideoOptionsAppliedInTheOptionsAreSavedOnLeaving()
+    {
+        BootTests.BootToTitle();
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.PauseOptionMenu);
+        for (int i = 0; i < 4; i++)
+        {
+            TestWorld.Press(KeyCode.S);
+        }
+        PressTo(KeyCode.Return, EMenuType.OptionVideoMenu);
+        TestWorld.Press(KeyCode.D);
+        TestWorld.Press(KeyCode.S);
+        TestWorld.Press(KeyCode.D);
+        for (int i = 0; i < 3; i++)
+        {
+            TestWorld.Press(KeyCode.S);
+        }
+        TestWorld.Press(KeyCode.Return);
+        PressTo(KeyCode.Escape, EMenuType.PauseOptionMenu);
+        PressTo(KeyCode.Escape, EMenuType.TitleMenu);
+
+        bool fullScreen = Screen.fullScreen;
+        int width = Screen.width;
+        // The display stand-in is static: put it back for the other tests.
+        Screen.SetResolution(1920, 1080, true);
+
+        GameSettingSaveData file = XUtil.ReadJDIFromFile<GameSettingSaveData>(Singleton<SaveDataManager>.Instance.GameSettingPath, out bool failed);
+        Assert.False(failed);
+        Assert.Equal(1600, file.OptionResolutionX);
+        Assert.Equal(900, file.OptionResolutionY);
+        Assert.False(fullScreen);
+        Assert.Equal(1600, width);
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -1,0 +1,163 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Monster spawning, decision trees and battles in page 1002, whose spawn trigger releases a chaser (and a hard-only one).</summary>
+public class MonsterAITests
+{
+    private static BattleManager2D Battle => Singleton<BattleManager2D>.Instance;
+
+    private static BaseAgent Hero => Battle.PlayerCtrl.CurrentAgent;
+
+    private static List<MobAgent> Mobs => Battle.GetEnemyS().Values.Select(ai => (MobAgent)ai.CurrentAgent).ToList();
+
+    /// <summary>Boots to the title, puts the game scene's camera in place and starts a saved game at page 1002, port 1 (x -10), as the title menu does.</summary>
+    private static void StartInSpawnPage(int difficulty = 1)
+    {
+        BootTests.BootToTitle();
+        GameObject sceneCamera = new GameObject("Main Camera");
+        sceneCamera.AddComponent<Camera>();
+        sceneCamera.AddComponent<CameraController2D>();
+        SaveDataManager save = Singleton<SaveDataManager>.Instance;
+        save.ReadAllSaveFiles();
+        save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
+        save.CurrProtagData.PageId = 1002;
+        save.CurrProtagData.PortId = 1;
+        save.CurrProtagData.Difficulty = difficulty;
+        save.SaveCurrentData();
+        save.ReadAllSaveFiles();
+        save.PlayWithSaveSlot(0);
+        Singleton<ManagerRoot>.Instance.GM.StartWithSelectedCharacter();
+        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
+        Engine.Run(2);
+    }
+
+    /// <summary>Enters the given agent's walk state as its animator controller would (the stand-in has none): the state's AnimMoveEvent.</summary>
+    private static void EnterWalkState(BaseAgent agent)
+    {
+        new AnimMoveEvent().OnStateEnter(agent.AgentAnimator, default, 0);
+    }
+
+    /// <summary>Once the battle has begun, the hero's animator reaches its battle stance (the flag its controller sets), which releases the batches; waits for the monsters.</summary>
+    private static void WaitForMonsters(int count)
+    {
+        TestWorld.RunUntil(() => Battle.IsInBattle);
+        Hero.AgentAnimator.SetBool("inBattleStance", true);
+        TestWorld.RunUntil(() => Battle.GetEnemyS().Count == count);
+    }
+
+    /// <summary>Walks the hero right into the spawn trigger at x -7.</summary>
+    private static void WalkIntoSpawnTrigger()
+    {
+        EnterWalkState(Hero);
+        Input.SetKeyInternal(KeyCode.D, true);
+        TestWorld.RunUntil(() => Battle.IsInBattle, 120);
+        Input.SetKeyInternal(KeyCode.D, false);
+    }
+
+    [Fact]
+    public void WalkingIntoTheSpawnTriggerSpawnsItsMonstersAndStartsTheBattle()
+    {
+        StartInSpawnPage();
+        Assert.False(Battle.IsInBattle);
+
+        WalkIntoSpawnTrigger();
+        WaitForMonsters(1);
+
+        Assert.Empty(Engine.Exceptions);
+        MobAgent mob = Mobs.Single();
+        Assert.Equal(2002, mob.MonsterProp.ConfigData.Id);
+        Assert.Equal(0f, mob.FeetPos.x);
+        Assert.Equal(ESideCode.Monster, mob.SideCode);
+        Assert.Equal(100f * XUtil.GetGGC().NormalEnemyHpFactor, mob.Properties.Hp.PropValue);
+        Assert.False(mob.IsFacingRight);
+        Assert.True(mob.gameObject.activeSelf);
+        Assert.True(Battle.IsInBattle);
+    }
+
+    [Fact]
+    public void AMonsterWalksAsItsTreeDecidesAndAttacksInReach()
+    {
+        StartInSpawnPage();
+        Battle.EncounterWithEnemy(new SpawnInfo(2002, false, new Vector3(-5, 0, 0)));
+        Battle.EncounterWithEnemy(new SpawnInfo(2003, false, new Vector3(-14, 0, 0)));
+        WaitForMonsters(2);
+        MobAgent chaser = Mobs.Single(m => m.CharacterId == 2002);
+        MobAgent flee = Mobs.Single(m => m.CharacterId == 2003);
+        EnterWalkState(chaser);
+        EnterWalkState(flee);
+
+        float chaserGap = chaser.FeetPos.x - Hero.FeetPos.x, fleeGap = Hero.FeetPos.x - flee.FeetPos.x;
+        Engine.Run(30);
+        System.Console.WriteLine("gaps " + chaserGap + " " + fleeGap + " -> " + (chaser.FeetPos.x - Hero.FeetPos.x) + " " + (Hero.FeetPos.x - flee.FeetPos.x));
+        Assert.True(chaser.FeetPos.x - Hero.FeetPos.x < chaserGap - 0.5f);
+        Assert.True(Hero.FeetPos.x - flee.FeetPos.x > fleeGap + 0.5f);
+        TestWorld.RunUntil(() => chaser.AgentAnimator.GetBool("attack"), 300);
+        System.Console.WriteLine("attack at gap " + (chaser.FeetPos.x - Hero.FeetPos.x));
+        Assert.True(chaser.FeetPos.x - Hero.FeetPos.x < 1.5f);
+        Assert.False(chaser.IsFacingRight);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheTreeOfAMonstersAITypeIsBuiltFromDTData()
+    {
+        BootTests.BootToTitle();
+
+        DecisionTree dt = DecisionTree.CreateDTWithTypeID(2);
+
+        Assert.Equal("Chase", dt.TreeName);
+        System.Console.WriteLine(dt.RootSelector.CombineLogString().Replace("\n", "|").Replace("\t", "~"));
+        Assert.IsType<DT_Simple>(DecisionTree.CreateDTWithTypeID(0));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void KillingTheLastMonsterEndsTheBattle()
+    {
+        StartInSpawnPage();
+        List<bool> told = new List<bool>();
+        Battle.AddBattleStateListoner(told.Add);
+        WalkIntoSpawnTrigger();
+        WaitForMonsters(1);
+        MobAgent mob = Mobs.Single();
+        Battle.SpawnBullet("Bullet_Sword", new OrderInfo_Bullet(mob.CenterPos, Vector3.zero, Vector3.up, mob, ESideCode.Monster));
+        TestWorld.RunUntil(() => Object.FindObjectsOfType<Bullet>().Any(b => b.gameObject.activeSelf));
+        Bullet bullet = Object.FindObjectsOfType<Bullet>().Single(b => b.gameObject.activeSelf);
+
+        mob.Properties.GetKilled();
+        TestWorld.RunUntil(() => !Battle.IsInBattle);
+        Engine.Run(2);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(new[] { true, false }, told);
+        Assert.False(bullet.gameObject.activeSelf);
+        Assert.Empty(Battle.GetEnemyS());
+        Assert.False(mob.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ABossDeathKillsTheRestAndGrantsItsAchievement()
+    {
+        StartInSpawnPage();
+        Battle.EncounterWithEnemy(new SpawnInfo(3000, true, new Vector3(-5, 0, 0)));
+        Battle.EncounterWithEnemy(new SpawnInfo(2002, false, new Vector3(5, 0, 0)));
+        WaitForMonsters(2);
+        MobAgent boss = Mobs.Single(m => m.CharacterId == 3000);
+        MobAgent other = Mobs.Single(m => m.CharacterId == 2002);
+        Assert.True(Battle.IsBossAlive);
+        Steamworks.SteamUserStats.GetAchievement("LYC_BOSS_RenMianYu", out bool before);
+        Assert.False(before);
+
+        boss.Properties.GetKilled();
+        TestWorld.RunUntil(() => !Battle.IsInBattle);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.True(other.Properties.IsDead);
+        Assert.False(Battle.IsBossAlive);
+        Steamworks.SteamUserStats.GetAchievement("LYC_BOSS_RenMianYu", out bool after);
+        Assert.True(after);
+        Assert.True(Singleton<UIManager>.Instance.IsShowingUI(EMenuType.KillBossHint));
+    }
+}

@@ -1,0 +1,216 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The pause menus in the game scene, opened by the player's commands.</summary>
+public class PauseTests
+{
+    private static UIManager UI => Singleton<UIManager>.Instance;
+
+    private static GameManager GM => Singleton<ManagerRoot>.Instance.GM;
+
+    private static SaveDataManager Save => Singleton<SaveDataManager>.Instance;
+
+    /// <summary>Boots to the title, saves slot 0 at page 1001 and starts that saved game as the title menu does.</summary>
+    private static void StartSavedGame()
+    {
+        BootTests.BootToTitle();
+        Save.ReadAllSaveFiles();
+        Save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
+        Save.CurrProtagData.PageId = 1001;
+        Save.CurrProtagData.PortId = 1;
+        Save.SaveCurrentData();
+        Save.ReadAllSaveFiles();
+        Save.PlayWithSaveSlot(0);
+        GM.StartWithSelectedCharacter();
+        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
+        Engine.Run(2);
+    }
+
+    /// <summary>Presses a key and waits until the menu shows.</summary>
+    private static void PressTo(KeyCode key, EMenuType menu)
+    {
+        TestWorld.Press(key);
+        TestWorld.RunUntil(() => UI.IsShowingUI(menu));
+    }
+
+    [Fact]
+    public void PauseOpensThePauseMenuAndCancelResumesPlay()
+    {
+        StartSavedGame();
+
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        Engine.Step();
+        Assert.True(GM.IsGamePaused);
+        TestWorld.Press(KeyCode.Escape);
+        Engine.Step();
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.False(UI.IsShowingUI(EMenuType.PausePreMenu_New));
+        Assert.False(GM.IsGamePaused);
+    }
+
+    /// <summary>Pauses and opens the inventory from the pause menu's Story entry.</summary>
+    private static void OpenInventory()
+    {
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        for (int i = 0; i < 4; i++)
+        {
+            TestWorld.Press(KeyCode.S);
+        }
+        PressTo(KeyCode.Return, EMenuType.PauseInventoryMenu_new);
+        TestWorld.Press(KeyCode.E);
+    }
+
+    [Fact]
+    public void UsingAConsumableGivesItsSoulsAndBuffOnlyWhenConfirmedAndLowersItsCount()
+    {
+        StartSavedGame();
+        ProtagRuntimeData data = Save.CurrProtagData;
+        data.ChangeStoryItemCount(6001, 3);
+        int souls = data.Soul;
+        AbilityManager abilities = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.AbilityMgr;
+
+        OpenInventory();
+        TestWorld.Press(KeyCode.Return);
+        PressTo(KeyCode.Return, EMenuType.IntercationUseTipWindow);
+        PressTo(KeyCode.Escape, EMenuType.PauseInventoryMenu_new);
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        TestWorld.Press(KeyCode.Escape);
+        Engine.Run(2);
+        Assert.False(abilities.Buffs.ContainsKey(1));
+        Assert.Equal(3, data.GetStoryItemCount(6001));
+
+        OpenInventory();
+        TestWorld.Press(KeyCode.Return);
+        PressTo(KeyCode.Return, EMenuType.IntercationUseTipWindow);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.Escape);
+        TestWorld.Press(KeyCode.Escape);
+        Engine.Run(2);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(2, data.GetStoryItemCount(6001));
+        Assert.Equal(souls + 10, data.Soul);
+        Assert.True(abilities.Buffs.ContainsKey(1));
+    }
+
+    [Fact]
+    public void CombiningStoryItemsByTheirRuleGivesTheTargetItem()
+    {
+        StartSavedGame();
+        ProtagRuntimeData data = Save.CurrProtagData;
+        data.ChangeStoryItemCount(6002, 2);
+
+        OpenInventory();
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.IntercationSynthesisTipWindow);
+        TestWorld.Press(KeyCode.Return);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(0, data.GetStoryItemCount(6002));
+        Assert.Equal(1, data.GetStoryItemCount(6003));
+    }
+
+    [Fact]
+    public void WearingAnAmuletPutsItInTheFirstSlotTheWorldHasUnlocked()
+    {
+        StartSavedGame();
+        ProtagRuntimeData data = Save.CurrProtagData;
+        data.ChangeStoryItemCount(6004, 1);
+
+        OpenInventory();
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.PausePreMenu_New);
+        Engine.Step();
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(new[] { 0, 6004 }, new[] { data.GetStoryIdBySlot(0), data.GetStoryIdBySlot(1) });
+    }
+
+    /// <summary>The image of a map node's part, found by the node's name (its map page id).</summary>
+    private static UnityEngine.UI.Image MapNode(string node, string part)
+    {
+        return Object.FindObjectsOfType<MapArea_Page>().First(p => p.name == node).transform.Find(part).GetComponent<UnityEngine.UI.Image>();
+    }
+
+    [Fact]
+    public void AnAcceptedMissionShowsInTheListWithItsPageFlaggedOnTheMap()
+    {
+        StartSavedGame();
+        Save.AddMissionMark(1);
+
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.PauseMissionMenu);
+        Engine.Step();
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        PressTo(KeyCode.Return, EMenuType.PauseMissionMenu);
+        Assert.True(MapNode("10", "MissionFrag").enabled);
+        Assert.True(MapNode("1001", "Active").enabled);
+        TestWorld.Press(KeyCode.S);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.True(MapNode("10", "Frame").enabled);
+        Assert.False(MapNode("1001", "Frame").enabled);
+    }
+
+    /// <summary>Pauses, moves down to the pause menu's entry at the index and opens it.</summary>
+    private static void OpenFromPause(int entry, EMenuType menu)
+    {
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        for (int i = 0; i < entry; i++)
+        {
+            TestWorld.Press(KeyCode.S);
+        }
+        PressTo(KeyCode.Return, menu);
+    }
+
+    [Fact]
+    public void TheMonsterGuideListsTheMonstersMetFirstAndClearsNewOnceViewed()
+    {
+        StartSavedGame();
+        Save.CurrProtagData.AddUnLockMonster(6101);
+        Assert.True(Singleton<GameInfo>.Instance.IsNewMonster(6101));
+
+        OpenFromPause(3, EMenuType.PauseMonsterGuideMenu);
+        UnityEngine.UI.Image[] icons = UI.GetUI<PauseMonsterGuideMenu>(EMenuType.PauseMonsterGuideMenu).GetComponentsInChildren<UnityEngine.UI.Image>(true).Where(i => i.name == "Icon" && i.transform.parent.name != "Item").ToArray();
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.False(Singleton<GameInfo>.Instance.IsNewMonster(6101));
+        Assert.Equal(Color.white, icons[0].color);
+        Assert.NotEqual(Color.white, icons[1].color);
+    }
+
+    [Fact]
+    public void AchievementsShowTheStatsSteamHolds()
+    {
+        StartSavedGame();
+        PlatformManager platform = Singleton<PlatformManager>.Instance;
+        platform.Init();
+        platform.ResetAllStatsAndAchievements();
+        Save.CurrProtagData.ModifySoul(42);
+
+        OpenFromPause(5, EMenuType.PauseAchievementMenu);
+
+        Assert.Empty(Engine.Exceptions);
+        PauseAchievementMenu menu = UI.GetUI<PauseAchievementMenu>(EMenuType.PauseAchievementMenu);
+        Assert.Equal("42", menu.transform.Find("GlobalRecord/NumTotalSouls/Value").GetComponent<XTextMeshUGUI>().text);
+    }
+
+    [Fact]
+    public void ExitToTitleOutsideBattleSavesTheSlotAndShowsTheTitle()
+    {
+        StartSavedGame();
+        Save.CurrProtagData.ModifySoul(7);
+
+        OpenFromPause(7, EMenuType.TitleMenu);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(EGamePhase.TitleScreen, GM.GamePhase);
+        Save.ReadAllSaveFiles();
+        Assert.Equal(7, Save.GetGameData(0).CharaData.Soul);
+    }
+}
