@@ -221,7 +221,7 @@ public class IntercationSynthesisTipWindow : CustomTipWindow
         // The delay shrinks from the start value to the end value over LerpIntervalTime seconds;
         // with 2, 1 and 2 that is 0.5 seconds per second.
         float increasePreSecond = (InitHoldInterval - EndHoldInterval) / LerpIntervalTime;
-        _currHoldInterval = XMath.LinearLerp(_currHoldInterval, EndHoldInterval, increasePreSecond, true);
+        _currHoldInterval = XMath.LinearLerp(_currHoldInterval, EndHoldInterval, increasePreSecond * Time.unscaledDeltaTime, true);
     }
 
     private bool IsTickChangeCount()

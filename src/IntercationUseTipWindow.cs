@@ -158,7 +158,7 @@ public class IntercationUseTipWindow :CustomTipWindow
     private void UpdateInterval()
     {
         float increasePreSecond = (InitHoldInterval - EndHoldInterval) / LerpIntervalTime;
-        _currHoldInterval = XMath.LinearLerp(_currHoldInterval, EndHoldInterval, increasePreSecond, true);
+        _currHoldInterval = XMath.LinearLerp(_currHoldInterval, EndHoldInterval, increasePreSecond * Time.unscaledDeltaTime, true);
     }
 
     private bool IsTickChangeCount()

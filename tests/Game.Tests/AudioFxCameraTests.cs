@@ -133,6 +133,7 @@ public class AudioFxCameraTests
     public void TheCameraFollowsThePlayerRightInsideTheStageShakesAndFocusesOnDemand()
     {
         BootTests.BootToTitle();
+        // The game scene's camera (engine scenes have no content here).
         GameObject sceneCamera = new GameObject("Main Camera");
         sceneCamera.AddComponent<Camera>();
         sceneCamera.AddComponent<CameraController2D>();
@@ -140,6 +141,7 @@ public class AudioFxCameraTests
         TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
         BaseCameraController cam = Singleton<ManagerRoot>.Instance.CameraCtrl.Target;
         Transform view = cam.transform;
+        // The stage is 40 wide, the view 10 high at 16:9: the view's centre stays within 20 - 8.89 of the middle.
         float edge = 20f - 5f * 16f / 9f;
         BaseAgent hero = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent;
         Engine.Run(30);
@@ -147,14 +149,19 @@ public class AudioFxCameraTests
         Engine.Run(300);
         Assert.Equal(-edge, view.position.x, 3);
         float last = view.position.x;
-        for (int i = 0; i < 200; i++)
+        // The walk state's behaviour stands in for the animator controller (none is written).
+        AnimMoveEvent walk = new AnimMoveEvent();
+        walk.OnStateEnter(hero.AgentAnimator, default, 0);
+        Input.SetKeyInternal(KeyCode.D, true);
+        TestWorld.RunUntil(() =>
         {
-            hero.FeetPos += new Vector2(0.15f, 0f);
-            Engine.Step();
             Assert.InRange(view.position.x, last, edge);
             Assert.Equal(5f, view.position.y);
             last = view.position.x;
-        }
+            return hero.FeetPos.x >= 10f;
+        });
+        Input.SetKeyInternal(KeyCode.D, false);
+        walk.OnStateExit(hero.AgentAnimator, default, 0);
         Engine.Run(120);
         Assert.Equal(edge, view.position.x, 3);
         hero.FeetPos = new Vector2(0f, 0f);

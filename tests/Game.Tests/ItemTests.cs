@@ -25,8 +25,16 @@ public class ItemTests
         data.PageId = 1001;
         data.PortId = 1;
         save.SaveCurrentData();
+        return PlaySlot0();
+    }
+
+    /// <summary>Reads the saves and plays slot 0 in normal mode as the save-slot menu does; waits until the hero is placed.</summary>
+    private static ProtagnistAgent PlaySlot0()
+    {
+        SaveDataManager save = Singleton<SaveDataManager>.Instance;
         save.ReadAllSaveFiles();
         save.PlayWithSaveSlot(0);
+        Singleton<GameInfo>.Instance.SetLevelMode(ELevelMode.Normal);
         Singleton<ManagerRoot>.Instance.GM.StartWithSelectedCharacter();
         TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady && Singleton<BattleManager2D>.Instance.IsPlayerAgentValid);
         Engine.Run(2);
@@ -45,13 +53,7 @@ public class ItemTests
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(to));
             System.IO.File.Copy(file, to, true);
         }
-        SaveDataManager save = Singleton<SaveDataManager>.Instance;
-        save.ReadAllSaveFiles();
-        save.PlayWithSaveSlot(0);
-        Singleton<ManagerRoot>.Instance.GM.StartWithSelectedCharacter();
-        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady && Singleton<BattleManager2D>.Instance.IsPlayerAgentValid);
-        Engine.Run(2);
-        return (ProtagnistAgent)Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent;
+        return PlaySlot0();
     }
 
     [Fact]
@@ -73,12 +75,8 @@ public class ItemTests
         mob.TakeDamage(hero, 1000);
         Engine.Step();
         hero.OnAnimFrame("dispel");
-        Engine.Run(10);
-        System.Console.WriteLine("DBG normal " + Singleton<GameInfo>.Instance.IsNormalMode + " dead " + mob.IsDead + " soul " + data.Soul + " exp " + souls + " drops " + Object.FindObjectsOfType<DropRewardTrigger>().Length);
-        foreach (var e in Engine.Exceptions) System.Console.WriteLine("EXC " + e);
         TestWorld.RunUntil(() => Object.FindObjectsOfType<SoulPointUnit>().Length > 0);
         Assert.Equal(0, data.Soul);
-        for (int i = 0; i < 200; i += 20) { foreach (var u in Object.FindObjectsOfType<SoulPointUnit>()) System.Console.WriteLine("DBG " + i + " " + u.transform.position + " hero " + hero.CenterPos + " soul " + data.Soul + "/" + souls + " act " + u.isActiveAndEnabled); Engine.Run(20); }
         TestWorld.RunUntil(() => data.Soul == souls);
         TestWorld.RunUntil(() => data.Essence == 1);
         Assert.Empty(Engine.Exceptions);
@@ -93,8 +91,14 @@ public class ItemTests
         TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.ShowMessageWindow));
         Assert.Equal(1, Singleton<SaveDataManager>.Instance.CurrProtagData.GetStoryItemCount(3003));
         TestWorld.Press(KeyCode.Return);
-        battle.TeleportPlayerAgentTo(new Vector2(-15, 0));
-        Engine.Run(5);
+        StageManager stages = Singleton<StageManager>.Instance;
+        Engine.Run(20);
+        battle.TeleportPlayerAgentTo(new Vector2(-18, 0));
+        TestWorld.RunUntil(() => stages.CurrPageId == 1000 && stages.IsReady);
+        Engine.Run(20);
+        battle.TeleportPlayerAgentTo(new Vector2(18, 0));
+        TestWorld.RunUntil(() => stages.CurrPageId == 1001 && stages.IsReady);
+        Engine.Run(2);
         battle.TeleportPlayerAgentTo(new Vector2(-8, 0));
         Engine.Run(5);
         Assert.Equal(1, Singleton<SaveDataManager>.Instance.CurrProtagData.GetStoryItemCount(3003));
@@ -106,6 +110,33 @@ public class ItemTests
         Engine.Run(5);
         Assert.Equal(1, Singleton<SaveDataManager>.Instance.CurrProtagData.GetStoryItemCount(3003));
         Assert.False(Object.FindObjectOfType<PickUpItemTrigger>().PresentObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ANewArtifactFromAnEventIsAnnouncedAndWornButAnOwnedOneIsNot()
+    {
+        StartGame();
+        ProtagRuntimeData data = Singleton<SaveDataManager>.Instance.CurrProtagData;
+        var gain = (GE_AddRemoveItem)GameEvent.Factory(EGameEventType.AddRemoveItem);
+        gain.ItemType = EGameItemType.Equip;
+        gain.Name = "Sword";
+
+        gain.Active();
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.GetActifactWindow));
+        Assert.Equal("Sword", data.EquipedArtifact.UniqueName);
+        Engine.Run((int)((XUtil.GetGGC().HideTutorialWindow + 1) * 60) + 5);
+        TestWorld.Press(KeyCode.Return);
+        Assert.True(gain.IsFinished);
+        Assert.False(UI.IsShowingUI(EMenuType.GetActifactWindow));
+
+        var again = (GE_AddRemoveItem)GameEvent.Factory(EGameEventType.AddRemoveItem);
+        again.ItemType = EGameItemType.Equip;
+        again.Name = "Sword";
+        again.Active();
+        Assert.True(again.IsFinished);
+        Engine.Step();
+        Assert.False(UI.IsShowingUI(EMenuType.GetActifactWindow));
         Assert.Empty(Engine.Exceptions);
     }
 

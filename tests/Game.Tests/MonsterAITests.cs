@@ -147,8 +147,9 @@ public class MonsterAITests
         MobAgent boss = Mobs.Single(m => m.CharacterId == 3000);
         MobAgent other = Mobs.Single(m => m.CharacterId == 2002);
         Assert.True(Battle.IsBossAlive);
-        Steamworks.SteamUserStats.GetAchievement("LYC_BOSS_RenMianYu", out bool before);
-        Assert.False(before);
+        PlatformManager platform = Singleton<PlatformManager>.Instance;
+        platform.Init();
+        platform.ResetAllStatsAndAchievements();
 
         boss.Properties.GetKilled();
         TestWorld.RunUntil(() => !Battle.IsInBattle);
@@ -156,8 +157,38 @@ public class MonsterAITests
         Assert.Empty(Engine.Exceptions);
         Assert.True(other.Properties.IsDead);
         Assert.False(Battle.IsBossAlive);
-        Steamworks.SteamUserStats.GetAchievement("LYC_BOSS_RenMianYu", out bool after);
-        Assert.True(after);
+        Assert.True(platform.GetAchievement(EAchievement.LYC_BOSS_RenMianYu, out bool granted) && granted);
         Assert.True(Singleton<UIManager>.Instance.IsShowingUI(EMenuType.KillBossHint));
+    }
+
+    [Fact]
+    public void TargetSearchesAndHardOnlySpawnPointsKeepToTheirRules()
+    {
+        StartInSpawnPage(XEnum.DifficultyBalanceLevelConfig.Level_Hard);
+        WalkIntoSpawnTrigger();
+        WaitForMonsters(2);
+        MobAgent near = Mobs.Single(m => m.FeetPos.x == 0f), far = Mobs.Single(m => m.FeetPos.x == 2f);
+        AIController summon = Battle.SummonAgent(2002, 1, -1, ESideCode.Player, new Vector3(-15, 0, 0), false, 0f, -1, Vector3.zero, true, EAIHatePriority.High);
+        TestWorld.RunUntil(() => summon.CurrentAgent);
+        BaseAgent ally = summon.CurrentAgent;
+
+        // The hero's search: the closest within reach, weak ones skipped unless asked for.
+        Assert.Same(near, Battle.GetClosestEnemy(Hero.CenterPos, 20f, ESideCode.Player));
+        Assert.Null(Battle.GetClosestEnemy(Hero.CenterPos, 5f, ESideCode.Player));
+        near.Properties.Hp.PropValue = 0f;
+        Assert.Same(far, Battle.GetClosestEnemy(Hero.CenterPos, 20f, ESideCode.Player));
+        Assert.Same(near, Battle.GetClosestEnemy(Hero.CenterPos, 20f, ESideCode.Player, true, false));
+
+        // A monster's search: a high-hate ally out of reach wins over the hero in reach; a normal one does not.
+        Assert.Same(ally, Battle.GetClosestEnemy(far.CenterPos, 12f, ESideCode.Monster));
+        ally.HatePriority = EAIHatePriority.Normal;
+        Assert.Same(Hero, Battle.GetClosestEnemy(far.CenterPos, 12f, ESideCode.Monster));
+
+        // The front search: a live ally is found whether or not only the living are asked for; a weak one is skipped.
+        Vector2 by = ally.CenterPos + Vector2.right;
+        Assert.Same(ally, Battle.GetClosestEnemy(by, false, 20f, 5f, ESideCode.Monster, false, true, false));
+        ally.Properties.Hp.PropValue = 0f;
+        Assert.Same(Hero, Battle.GetClosestEnemy(by, false, 20f, 5f, ESideCode.Monster, true, true, false));
+        Assert.Empty(Engine.Exceptions);
     }
 }

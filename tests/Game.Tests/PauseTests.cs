@@ -213,4 +213,76 @@ public class PauseTests
         Save.ReadAllSaveFiles();
         Assert.Equal(7, Save.GetGameData(0).CharaData.Soul);
     }
+
+    [Fact]
+    public void ItemCountsStopAtZeroSingleItemsStayAndTooFewPiecesCombineToNothing()
+    {
+        StartSavedGame();
+        ProtagRuntimeData data = Save.CurrProtagData;
+        data.ChangeStoryItemCount(6001, 3);
+        data.ChangeStoryItemCount(6001, -5);
+        data.ChangeStoryItemCount(6005, 1);
+        data.ChangeStoryItemCount(6005, -1);
+        Assert.False(data.StoryItems.ContainsKey(6001));
+        Assert.Equal(1, data.GetStoryItemCount(6005));
+
+        data.ChangeStoryItemCount(6002, 1);
+        OpenInventory();
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.IntercationSynthesisTipWindow);
+        TestWorld.Press(KeyCode.Return);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(1, data.GetStoryItemCount(6002));
+        Assert.Equal(0, data.GetStoryItemCount(6003));
+    }
+
+    /// <summary>Holds D for 75 frames in the open window and gives the count it shows.</summary>
+    private static string HoldRight(EMenuType window)
+    {
+        Input.SetKeyInternal(KeyCode.D, true);
+        Engine.Run(75);
+        Input.SetKeyInternal(KeyCode.D, false);
+        Engine.Step();
+        return UI.GetUI<UIBase>(window).transform.Find("Number").GetComponent<XTextMeshUGUI>().text;
+    }
+
+    [Fact]
+    public void HoldingRightInTheUseAndCombineWindowsSpeedsUpOverSecondsNotFrames()
+    {
+        StartSavedGame();
+        Save.CurrProtagData.ChangeStoryItemCount(6001, 10);
+        Save.CurrProtagData.ChangeStoryItemCount(6002, 20);
+        OpenInventory();
+        TestWorld.Press(KeyCode.Return);
+        PressTo(KeyCode.Return, EMenuType.IntercationUseTipWindow);
+        Assert.Equal("2", HoldRight(EMenuType.IntercationUseTipWindow));
+        PressTo(KeyCode.Escape, EMenuType.PauseInventoryMenu_new);
+        TestWorld.Press(KeyCode.D);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.IntercationSynthesisTipWindow);
+        Assert.Equal("2", HoldRight(EMenuType.IntercationSynthesisTipWindow));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AWearSlotUnlocksOnceTheWorldAndChapterReachItsRule()
+    {
+        StartSavedGame();
+        ProtagRuntimeData data = Save.CurrProtagData;
+        data.ChangeStoryItemCount(6004, 1);
+        data.Worlds = 2;
+        data.ChapterIndex = 1;
+
+        OpenInventory();
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.PausePreMenu_New);
+        Engine.Step();
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(6004, data.GetStoryIdBySlot(0));
+    }
 }

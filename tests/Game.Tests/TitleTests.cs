@@ -269,4 +269,29 @@ public class TitleTests
         Assert.Equal(1600, width);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void GameOptionsToggledInTheOptionsAreSavedOnLeaving()
+    {
+        BootTests.BootToTitle();
+        GameSettingRuntimeData settings = Singleton<SaveDataManager>.Instance.GameSettings;
+        bool showPlayer = settings.ShowPlayer, cameraShake = settings.EnableCameraShake;
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.PauseOptionMenu);
+        PressTo(KeyCode.Return, EMenuType.OptionGameMenu);
+        TestWorld.Press(KeyCode.D);
+        for (int i = 0; i < 7; i++)
+        {
+            TestWorld.Press(KeyCode.S);
+        }
+        TestWorld.Press(KeyCode.A);
+        PressTo(KeyCode.Escape, EMenuType.PauseOptionMenu);
+        PressTo(KeyCode.Escape, EMenuType.TitleMenu);
+
+        GameSettingSaveData file = XUtil.ReadJDIFromFile<GameSettingSaveData>(Singleton<SaveDataManager>.Instance.GameSettingPath, out bool failed);
+        Assert.False(failed);
+        Assert.Equal(!showPlayer, file.ShowPlayer);
+        Assert.Equal(!cameraShake, file.EnableCameraShake);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
