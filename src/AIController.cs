@@ -239,7 +239,8 @@ public class AIController : BaseController
 	}
 
 	/// <summary>
-	/// Setting ControlByPlayer to false also removes the user input listener if one was added.
+	/// Setting ControlByPlayer to false also removes the user input listener if one was added; the
+	/// forbid-control listener the constructor registered is removed too.
 	/// </summary>
 	public override void Destroy()
 	{
@@ -247,6 +248,7 @@ public class AIController : BaseController
 		ControlByPlayer = false;
 		DT.Clear();
 		_cmdStates.Clear();
+		Singleton<ManagerRoot>.Instance.GM.RemoveForbidControlListoner(OnForbidControl);
 	}
 
 	public override void ReleaseAllInput()

@@ -33,8 +33,8 @@ public abstract class BaseController
     public bool IsBoss { get; protected set; }
 
     /// <summary>
-    /// Registers for forbid-control events at construction; removal happens only in the finalizer,
-    /// so the listener lives until garbage collection.
+    /// Registers for forbid-control events at construction; AIController.Destroy removes the
+    /// listener, other controllers remove it only in the finalizer.
     /// </summary>
     public BaseController()
     {

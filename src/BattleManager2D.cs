@@ -441,10 +441,8 @@ public sealed class BattleManager2D : ManagerSingleton<BattleManager2D>
 					bool isTargetToRight = (isFacingRight && srcPos.x < ag.CenterPos.x) 
 						|| (!isFacingRight && srcPos.x > ag.CenterPos.x);
 					float destSQ = Vector2.SqrMagnitude(ag.CenterPos - srcPos);
-					// Candidates are considered only when aliveOnly is true; with it false no
-					// summon is ever chosen here.
-					if(aliveOnly && !ag.Properties.IsDead
-						&& (ignoreWeak || !ag.Properties.IsWeak)
+					if((!aliveOnly || !ag.Properties.IsDead)
+						&& (!ignoreWeak || !ag.Properties.IsWeak)
 						&& Mathf.Abs(ag.CenterPos.x - srcPos.x) < horiDistance
 						&& Mathf.Abs(ag.CenterPos.y - srcPos.y) < vertDistance 
 						&& destSQ < closestDest

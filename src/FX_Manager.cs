@@ -284,7 +284,7 @@ public class FXManager : ManagerSingleton<FXManager>
     }
 
 	/// <summary>
-	/// The order carries the rolling id, which the UI callback moves from _fxOrder to _playingFx.
+	/// The order carries the rolling id, which the UI callback clears from _fxOrder.
 	/// </summary>
 	public void PlayFxWithUniqueCode_UI(int fxDataId, int uniqueCode, Vector2 uiOffsex)
 	{
@@ -444,7 +444,6 @@ public class FXManager : ManagerSingleton<FXManager>
 		{
 			offsex = fxInfo.UIOffsex.Value;
 			_fxOrder.Remove(fxInfo.Id);
-			_playingFx.Add(fxInfo.Id, obj.GetComponent<FXController>());
 		}
 
 		Singleton<UIManager>.Instance.ShowUI<PlayFxHUDCtrl>(EMenuType.PlayFxHUD,

@@ -100,6 +100,7 @@ public class GE_AddRemoveItem : GameEvent_Interactive
                         else
                         {
                             Debug.LogWarning("无效的法器Id: " + Id);
+                            OnFinish();
                         }
                     }
                 }
@@ -128,6 +129,7 @@ public class GE_AddRemoveItem : GameEvent_Interactive
                         else
                         {
                             Debug.LogWarning("无效的物品Id: " + Id);
+                            OnFinish();
                         }
                     }
                 }

@@ -51,6 +51,11 @@ public class GE_ChangeMissionMark : GameEvent_Interactive
                     Singleton<GameInfo>.Instance.AddMission(MissionId);
                     OnFinish();
                 }
+                else
+                {
+                    Singleton<GameInfo>.Instance.RemoveMission(MissionId);
+                    OnFinish();
+                }
             }
             else
             {

@@ -589,8 +589,8 @@ public class InstanceRewardWindow : MenuBase
 		switch ((ERewardType)rewardType)
 		{
 		case ERewardType.Story:
-			// A Story reward always adds one of item 3000; the configured value is not used here.
-			Singleton<SaveDataManager>.Instance.CurrProtagData.ChangeStoryItemCount(3000, 1);
+			// A Story reward adds the configured count of essence, as its row shows.
+			Singleton<SaveDataManager>.Instance.CurrProtagData.ChangeStoryItemCount(XUtil.GetGGC().EssenceItemId, int.Parse(rewardId));
 			break;
 		case ERewardType.Soul:
 		{

@@ -58,7 +58,7 @@ public class MapArea_Page : MonoBehaviour
         InitView();
         UpdatePlayerPoint();
         // 设置页面名
-        if (Singleton<SaveDataManager>.Instance.IsPageBeenTraveled(PageID))
+        if (IsTraveledInMap())
         {
             if (FirstPageNameId > 0)
             {
@@ -107,6 +107,27 @@ public class MapArea_Page : MonoBehaviour
     /// Caches child parts once; every child path listed must exist, or the line that hides the
     /// three images throws.
     /// </summary>
+    /// <summary>
+    /// Traveled pages are real page ids and this node's PageID is a map page id, so each traveled
+    /// page is converted before comparing.
+    /// </summary>
+    private bool IsTraveledInMap()
+    {
+        var pages = Singleton<SaveDataManager>.Instance.GetTraveledPages();
+        if (pages != null)
+        {
+            foreach (var pageId in pages)
+            {
+                JsonConfig.PageData pageData = ConfigManager.PageDatas.GetData(pageId);
+                if ((pageData is null ? pageId : pageData.GetPageIdInMap) == PageID)
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+
     private void InitView()
     {
         if (!m_bInitView)

@@ -104,7 +104,7 @@ public class RandomFxTrigger : MonoBehaviour {
 
         // Random offset within SpawnDistribute on each axis, added to the position plus
         // SpawnOffset.
-        Vector3 randomPos = transform.position + SpawnOffset + XMath.RandomVector3(SpawnDistribute, SpawnDistribute);
+        Vector3 randomPos = transform.position + SpawnOffset + XMath.RandomVector3(Vector3.zero, SpawnDistribute);
 
         int inboxFxId = Singleton<FXManager>.Instance.PlayFx(fxId, randomPos);
 

@@ -37,9 +37,9 @@ public class AudioFxCameraTests
         Assert.Equal(1f, page.volume);
         Assert.Equal(Singleton<SaveDataManager>.Instance.GameSettings.BgmVolume, audio.GetBgmVolume, 3);
 
-        audio.PlaySoundClip("Sound_Hit", "audios", false, 7);
+        audio.PlaySouldClip3D("Sound_Hit", "audios", new Vector3(4, 3, 0), false, 7);
         TestWorld.RunUntil(() => audio.IsAudioPlaying(7));
-        Assert.Single(Playing("Sound_Hit"));
+        Assert.Equal(new Vector3(4, 3, 0), Playing("Sound_Hit").Single().transform.position);
         audio.StopAudioClip(7);
         TestWorld.RunUntil(() => !audio.IsAudioPlaying(7), 90);
         Assert.Empty(Playing("Sound_Hit"));
@@ -54,9 +54,11 @@ public class AudioFxCameraTests
     }
 
     [Fact]
-    public void VolumesMapToMixerDecibelsInTwoSegmentsAndAThirdCopyOfASoundIsCutShort()
+    public void VolumesMapToMixerDecibelsInTwoSegmentsAThirdCopyOfASoundIsCutShortAndANewStageUnloadsFadedMusic()
     {
         BootTests.BootToTitle();
+        TestWorld.RunUntil(() => Playing("BGM_Title").Length == 1);
+        AudioClip title = Playing("BGM_Title")[0].clip;
         AudioManager audio = Singleton<AudioManager>.Instance;
         UnityEngine.Audio.AudioMixer mixer = Singleton<UIManager>.Instance.UIAudioSystem.AudioMix;
         float[] volumes = { 1f, 0.1f, 0.05f, 0f };
@@ -77,6 +79,11 @@ public class AudioFxCameraTests
         TestWorld.RunUntil(() => Playing("Sound_Hit").Length == 2, 30);
         Engine.Run(60);
         Assert.Equal(2, Playing("Sound_Hit").Length);
+
+        StartGame();
+        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
+        Assert.True(title == null);
+        Assert.Single(Playing("BGM_Stage"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -98,12 +105,12 @@ public class AudioFxCameraTests
         fx.StopFxByUniqueCode(55);
         Assert.False(hit.gameObject.activeSelf);
 
+        // On the UI it shows under the fx HUD at its offset, and its rolling id (the third, -5) leaves the order.
         fx.PlayFxWithUniqueCode_UI(1, 77, new Vector2(10, 20));
         TestWorld.RunUntil(() => hit.gameObject.activeSelf);
         Assert.NotNull(hit.transform.parent.GetComponent<PlayFxHUDCtrl>());
         Assert.Equal(new Vector3(10, 20, 0), hit.transform.localPosition);
-        fx.StopFxByUniqueCode(77);
-        Assert.False(hit.gameObject.activeSelf);
+        Assert.False(fx.IsFxPlayIdInOrder(-5));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -126,6 +133,66 @@ public class AudioFxCameraTests
         TestWorld.RunUntil(() => fx.IsFxPlayIdPlaying(id));
         TestWorld.RunUntil(() => !fx.IsFxPlayIdPlaying(id), 120);
         Time.timeScale = 1f;
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ASpriteFxPlaysWhereAskedEndsWhenItsStateFadesOutAndStopsByItsUniqueCode()
+    {
+        BootTests.BootToTitle();
+        SpriteFxManager sprites = Singleton<SpriteFxManager>.Instance;
+        int id = sprites.PlaySpriteFx("SFx_Spark", new Vector3(2, 1, 0), null, false, 2f);
+        TestWorld.RunUntil(() => Object.FindObjectsOfType<SpriteAnimPlayer>().Any(p => p.IsPlaying));
+        SpriteAnimPlayer spark = Object.FindObjectsOfType<SpriteAnimPlayer>().Single(p => p.IsPlaying);
+        Assert.Equal(new Vector3(-2, 2, 1), spark.transform.localScale);
+        Assert.Equal(new Vector3(2, 1, 0), spark.transform.position);
+        Animator animator = spark.GetComponent<Animator>();
+        Assert.True(animator.GetBool("play"));
+        // The state's behaviour stands in for the animator controller: leaving the state fades the effect out.
+        SpriteFxAnimStateEvent state = new SpriteFxAnimStateEvent();
+        state.OnStateEnter(animator, default, 0);
+        state.OnStateExit(animator, default, 0);
+        Engine.Step();
+        Assert.False(sprites.IsPlayIdInOrderOrPlaying(id));
+        Assert.False(spark.gameObject.activeSelf);
+
+        sprites.PlaySpriteFxWithUniqueCode("SFx_Spark", 5, Vector3.zero);
+        TestWorld.RunUntil(() => spark.gameObject.activeSelf);
+        sprites.StopSpriteFxByUniqueCode(5);
+        Assert.False(spark.gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ARandomFxTriggerSpreadsItsFxAroundItselfWhileThePlayerIsInside()
+    {
+        BootTests.BootToTitle();
+        StartGame();
+        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
+        Engine.Run(30);
+        Vector3 at = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.transform.position;
+        GameObject sparks = new GameObject("Sparks");
+        sparks.SetActive(false);
+        sparks.transform.position = at;
+        sparks.AddComponent<BoxCollider2D>().size = new Vector2(4, 4);
+        RandomFxTrigger trigger = sparks.AddComponent<RandomFxTrigger>();
+        trigger.FxList.Add(1);
+        trigger.SpawnIntervalMin = trigger.SpawnIntervalMax = 0.05f;
+        sparks.SetActive(true);
+        int seen = 0;
+        for (int i = 0; i < 60; i++)
+        {
+            Engine.Step();
+            foreach (FXController spark in Object.FindObjectsOfType<FXController>().Where(f => f.gameObject.activeInHierarchy))
+            {
+                Vector3 offset = spark.transform.position - at;
+                Assert.InRange(offset.x, -1f, 1f);
+                Assert.InRange(offset.y, -1f, 1f);
+                Assert.InRange(offset.z, -1f, 1f);
+                seen++;
+            }
+        }
+        Assert.True(seen > 10);
         Assert.Empty(Engine.Exceptions);
     }
 

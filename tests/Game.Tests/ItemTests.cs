@@ -91,14 +91,8 @@ public class ItemTests
         TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.ShowMessageWindow));
         Assert.Equal(1, Singleton<SaveDataManager>.Instance.CurrProtagData.GetStoryItemCount(3003));
         TestWorld.Press(KeyCode.Return);
-        StageManager stages = Singleton<StageManager>.Instance;
-        Engine.Run(20);
-        battle.TeleportPlayerAgentTo(new Vector2(-18, 0));
-        TestWorld.RunUntil(() => stages.CurrPageId == 1000 && stages.IsReady);
-        Engine.Run(20);
-        battle.TeleportPlayerAgentTo(new Vector2(18, 0));
-        TestWorld.RunUntil(() => stages.CurrPageId == 1001 && stages.IsReady);
-        Engine.Run(2);
+        battle.TeleportPlayerAgentTo(new Vector2(-15, 0));
+        Engine.Run(5);
         battle.TeleportPlayerAgentTo(new Vector2(-8, 0));
         Engine.Run(5);
         Assert.Equal(1, Singleton<SaveDataManager>.Instance.CurrProtagData.GetStoryItemCount(3003));
@@ -141,10 +135,12 @@ public class ItemTests
     }
 
     [Fact]
-    public void APotionHealsOnceThenWaitsForItsCooldown()
+    public void APotionHealsAHurtHeroOnceThenWaitsForItsCooldown()
     {
         ProtagnistAgent hero = StartGame();
         ProtagRuntimeData data = Singleton<SaveDataManager>.Instance.CurrProtagData;
+        TestWorld.Press(KeyCode.O);
+        Assert.Equal(10, data.PotionCount);
         hero.ChangeHp(-60, true);
 
         TestWorld.Press(KeyCode.O);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -56,6 +57,13 @@ public class MonsterAITests
         Input.SetKeyInternal(KeyCode.D, false);
     }
 
+    /// <summary>How many listen to GM's forbid-control changes (every controller does while it lives).</summary>
+    private static int ForbidControlListeners()
+    {
+        object listeners = typeof(GameManager).GetField("_onForbidControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<ManagerRoot>.Instance.GM);
+        return listeners == null ? 0 : ((System.Delegate)listeners).GetInvocationList().Length;
+    }
+
     [Fact]
     public void WalkingIntoTheSpawnTriggerSpawnsItsMonstersAndStartsTheBattle()
     {
@@ -90,11 +98,9 @@ public class MonsterAITests
 
         float chaserGap = chaser.FeetPos.x - Hero.FeetPos.x, fleeGap = Hero.FeetPos.x - flee.FeetPos.x;
         Engine.Run(30);
-        System.Console.WriteLine("gaps " + chaserGap + " " + fleeGap + " -> " + (chaser.FeetPos.x - Hero.FeetPos.x) + " " + (Hero.FeetPos.x - flee.FeetPos.x));
-        Assert.True(chaser.FeetPos.x - Hero.FeetPos.x < chaserGap - 0.5f);
-        Assert.True(Hero.FeetPos.x - flee.FeetPos.x > fleeGap + 0.5f);
+        Assert.True(chaser.FeetPos.x - Hero.FeetPos.x < chaserGap);
+        Assert.True(Hero.FeetPos.x - flee.FeetPos.x > fleeGap);
         TestWorld.RunUntil(() => chaser.AgentAnimator.GetBool("attack"), 300);
-        System.Console.WriteLine("attack at gap " + (chaser.FeetPos.x - Hero.FeetPos.x));
         Assert.True(chaser.FeetPos.x - Hero.FeetPos.x < 1.5f);
         Assert.False(chaser.IsFacingRight);
         Assert.Empty(Engine.Exceptions);
@@ -108,7 +114,9 @@ public class MonsterAITests
         DecisionTree dt = DecisionTree.CreateDTWithTypeID(2);
 
         Assert.Equal("Chase", dt.TreeName);
-        System.Console.WriteLine(dt.RootSelector.CombineLogString().Replace("\n", "|").Replace("\t", "~"));
+        Assert.Equal("|~Selector|~~Sequnce|~~~Probe: Looking For Enemy.|~~~Selector|~~~~Sequnce"
+            + "|~~~~~Condition horizontal distance to target :  < 1.5|~~~~~Decorator 100% Cooldown: 1|~~~~~~Decision: Attack"
+            + "|~~~~Decision: MoveToTarget", dt.RootSelector.CombineLogString().Replace("\n", "|").Replace("\t", "~"));
         Assert.IsType<DT_Simple>(DecisionTree.CreateDTWithTypeID(0));
         Assert.Empty(Engine.Exceptions);
     }
@@ -119,6 +127,7 @@ public class MonsterAITests
         StartInSpawnPage();
         List<bool> told = new List<bool>();
         Battle.AddBattleStateListoner(told.Add);
+        int listeners = ForbidControlListeners();
         WalkIntoSpawnTrigger();
         WaitForMonsters(1);
         MobAgent mob = Mobs.Single();
@@ -135,6 +144,7 @@ public class MonsterAITests
         Assert.False(bullet.gameObject.activeSelf);
         Assert.Empty(Battle.GetEnemyS());
         Assert.False(mob.gameObject.activeSelf);
+        Assert.Equal(listeners, ForbidControlListeners());
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The pause menus in the game scene, opened by the player's commands.</summary>
@@ -131,9 +132,9 @@ public class PauseTests
     }
 
     /// <summary>The image of a map node's part, found by the node's name (its map page id).</summary>
-    private static UnityEngine.UI.Image MapNode(string node, string part)
+    private static T MapNode<T>(string node, string part) where T : Component
     {
-        return Object.FindObjectsOfType<MapArea_Page>().First(p => p.name == node).transform.Find(part).GetComponent<UnityEngine.UI.Image>();
+        return Object.FindObjectsOfType<MapArea_Page>().First(p => p.name == node).transform.Find(part).GetComponent<T>();
     }
 
     [Fact]
@@ -141,6 +142,7 @@ public class PauseTests
     {
         StartSavedGame();
         Save.AddMissionMark(1);
+        Save.CurrProtagData.TraveledPages.Add(1000);
 
         PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
         TestWorld.Press(KeyCode.S);
@@ -148,13 +150,14 @@ public class PauseTests
         Engine.Step();
         PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
         PressTo(KeyCode.Return, EMenuType.PauseMissionMenu);
-        Assert.True(MapNode("10", "MissionFrag").enabled);
-        Assert.True(MapNode("1001", "Active").enabled);
+        Assert.True(MapNode<Image>("10", "MissionFrag").enabled);
+        Assert.Equal(UI.UIMultipleLanguage.GetValueOfId(1057), MapNode<XTextMeshUGUI>("10", "Name").text);
+        Assert.True(MapNode<Image>("1001", "Active").enabled);
         TestWorld.Press(KeyCode.S);
 
         Assert.Empty(Engine.Exceptions);
-        Assert.True(MapNode("10", "Frame").enabled);
-        Assert.False(MapNode("1001", "Frame").enabled);
+        Assert.True(MapNode<Image>("10", "Frame").enabled);
+        Assert.False(MapNode<Image>("1001", "Frame").enabled);
     }
 
     /// <summary>Pauses, moves down to the pause menu's entry at the index and opens it.</summary>
@@ -176,7 +179,7 @@ public class PauseTests
         Assert.True(Singleton<GameInfo>.Instance.IsNewMonster(6101));
 
         OpenFromPause(3, EMenuType.PauseMonsterGuideMenu);
-        UnityEngine.UI.Image[] icons = UI.GetUI<PauseMonsterGuideMenu>(EMenuType.PauseMonsterGuideMenu).GetComponentsInChildren<UnityEngine.UI.Image>(true).Where(i => i.name == "Icon" && i.transform.parent.name != "Item").ToArray();
+        Image[] icons = UI.GetUI<PauseMonsterGuideMenu>(EMenuType.PauseMonsterGuideMenu).GetComponentsInChildren<Image>(true).Where(i => i.name == "Icon" && i.transform.parent.name != "Item").ToArray();
 
         Assert.Empty(Engine.Exceptions);
         Assert.False(Singleton<GameInfo>.Instance.IsNewMonster(6101));
@@ -284,5 +287,54 @@ public class PauseTests
 
         Assert.Empty(Engine.Exceptions);
         Assert.Equal(6004, data.GetStoryIdBySlot(0));
+    }
+
+    [Fact]
+    public void TheRoleMenuWearsAnArtifactInASlotSavesItOnLeavingAndOpensItsSkillTree()
+    {
+        StartSavedGame();
+        Save.CurrProtagData.AddArtifact("Sword");
+
+        OpenFromPause(0, EMenuType.PauseRoleMenu);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.Return);
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        Save.ReadAllSaveFiles();
+        Assert.Equal("Sword", Save.GetGameData(0).CharaData.ArtifactSlots[0]);
+
+        PressTo(KeyCode.Return, EMenuType.PauseRoleMenu);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.ArtifactSkillWindow);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheTeachingListShowsTheFirstTutorialAndClearsItsNewMark()
+    {
+        StartSavedGame();
+        Singleton<GameInfo>.Instance.AddNewModule(ENewModule.Teaching, -1);
+        Assert.True(Singleton<GameInfo>.Instance.CheckValidModule(ENewModule.Teaching));
+
+        OpenFromPause(2, EMenuType.TutorialsMenu);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.False(Singleton<GameInfo>.Instance.CheckValidModule(ENewModule.Teaching));
+        Assert.Equal(UI.UIMultipleLanguage.GetValueOfId(1057), UI.GetUI<TutorialsMenu>(EMenuType.TutorialsMenu).transform.Find("Title").GetComponent<XTextMeshUGUI>().text);
+    }
+
+    [Fact]
+    public void TheOptionsOpenFromThePauseMenuAndCancelGoesBackToIt()
+    {
+        StartSavedGame();
+
+        OpenFromPause(6, EMenuType.PauseOptionMenu);
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        Engine.Step();
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.False(UI.IsShowingUI(EMenuType.PauseOptionMenu));
+        Assert.True(GM.IsGamePaused);
     }
 }

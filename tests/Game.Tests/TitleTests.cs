@@ -15,6 +15,23 @@ public class TitleTests
         TestWorld.RunUntil(() => UI.IsShowingUI(menu));
     }
 
+    /// <summary>Presses a key the given number of times.</summary>
+    private static void Tap(KeyCode key, int times = 1)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            TestWorld.Press(key);
+        }
+    }
+
+    /// <summary>The settings file as the game reads it.</summary>
+    private static GameSettingSaveData SettingsFile()
+    {
+        GameSettingSaveData file = XUtil.ReadJDIFromFile<GameSettingSaveData>(Singleton<SaveDataManager>.Instance.GameSettingPath, out bool failed);
+        Assert.False(failed);
+        return file;
+    }
+
     [Fact]
     public void NewGameFromTheTitleReachesTheGameSceneWithTheNewSaveInTheSlot()
     {
@@ -80,30 +97,25 @@ public class TitleTests
 
         TestWorld.Press(KeyCode.S);
         PressTo(KeyCode.Return, EMenuType.PauseOptionMenu);
-        TestWorld.Press(KeyCode.S);
-        TestWorld.Press(KeyCode.S);
-        TestWorld.Press(KeyCode.S);
+        Tap(KeyCode.S, 3);
         PressTo(KeyCode.Return, EMenuType.OptionAudioMenu);
         TestWorld.Press(KeyCode.A);
         PressTo(KeyCode.Escape, EMenuType.PauseOptionMenu);
-        TestWorld.Press(KeyCode.S);
-        TestWorld.Press(KeyCode.S);
+        Tap(KeyCode.S, 2);
         PressTo(KeyCode.Return, EMenuType.OptionLanguageMenu);
         TestWorld.Press(KeyCode.S);
         string second = ml.CurrentLanguage;
         PressTo(KeyCode.Return, EMenuType.PauseOptionMenu);
         PressTo(KeyCode.Escape, EMenuType.TitleMenu);
 
-        GameSettingSaveData file = XUtil.ReadJDIFromFile<GameSettingSaveData>(Singleton<SaveDataManager>.Instance.GameSettingPath, out bool failed);
-        Assert.False(failed);
+        GameSettingSaveData file = SettingsFile();
         Assert.NotEqual(first, second);
         Assert.Equal(second, file.ValidMLName);
         Assert.Equal(0.99f, file.SoundVolume, 0.001f);
 
         TestWorld.Press(KeyCode.S);
         PressTo(KeyCode.Return, EMenuType.PauseOptionMenu);
-        TestWorld.Press(KeyCode.S);
-        TestWorld.Press(KeyCode.S);
+        Tap(KeyCode.S, 2);
         PressTo(KeyCode.Return, EMenuType.OptionLanguageMenu);
         TestWorld.Press(KeyCode.S);
         Assert.Equal(first, ml.CurrentLanguage);
@@ -116,9 +128,7 @@ public class TitleTests
     public void QuitFromTheTitleEndsTheLoop()
     {
         BootTests.BootToTitle();
-        TestWorld.Press(KeyCode.S);
-        TestWorld.Press(KeyCode.S);
-        TestWorld.Press(KeyCode.S);
+        Tap(KeyCode.S, 3);
 
         Input.SetKeyInternal(KeyCode.Return, true);
 
@@ -212,18 +222,14 @@ public class TitleTests
     {
         BootTests.BootToTitle();
         TitleMenu title = UI.GetUI<TitleMenu>(EMenuType.TitleMenu);
-        for (int i = 0; i < 4; i++)
-        {
-            TestWorld.Press(KeyCode.S);
-        }
+        Tap(KeyCode.S, 4);
         Assert.True(title.ObjTimeAttackTip.activeSelf);
         TestWorld.Press(KeyCode.Return);
         Engine.Step();
         Assert.False(UI.GetUIVisibleMark(EMenuType.TimeAttackMenu));
         Assert.True(UI.IsShowingUI(EMenuType.TitleMenu));
 
-        TestWorld.Press(KeyCode.W);
-        TestWorld.Press(KeyCode.W);
+        Tap(KeyCode.W, 2);
         Assert.False(title.ObjTimeAttackTip.activeSelf);
         PressTo(KeyCode.Return, EMenuType.FinWindowCtrl);
         Input.SetKeyInternal(KeyCode.Return, true);
@@ -240,18 +246,12 @@ public class TitleTests
         BootTests.BootToTitle();
         TestWorld.Press(KeyCode.S);
         PressTo(KeyCode.Return, EMenuType.PauseOptionMenu);
-        for (int i = 0; i < 4; i++)
-        {
-            TestWorld.Press(KeyCode.S);
-        }
+        Tap(KeyCode.S, 4);
         PressTo(KeyCode.Return, EMenuType.OptionVideoMenu);
         TestWorld.Press(KeyCode.D);
         TestWorld.Press(KeyCode.S);
         TestWorld.Press(KeyCode.D);
-        for (int i = 0; i < 3; i++)
-        {
-            TestWorld.Press(KeyCode.S);
-        }
+        Tap(KeyCode.S, 3);
         TestWorld.Press(KeyCode.Return);
         PressTo(KeyCode.Escape, EMenuType.PauseOptionMenu);
         PressTo(KeyCode.Escape, EMenuType.TitleMenu);
@@ -261,8 +261,7 @@ public class TitleTests
         // The display stand-in is static: put it back for the other tests.
         Screen.SetResolution(1920, 1080, true);
 
-        GameSettingSaveData file = XUtil.ReadJDIFromFile<GameSettingSaveData>(Singleton<SaveDataManager>.Instance.GameSettingPath, out bool failed);
-        Assert.False(failed);
+        GameSettingSaveData file = SettingsFile();
         Assert.Equal(1600, file.OptionResolutionX);
         Assert.Equal(900, file.OptionResolutionY);
         Assert.False(fullScreen);
@@ -280,18 +279,33 @@ public class TitleTests
         PressTo(KeyCode.Return, EMenuType.PauseOptionMenu);
         PressTo(KeyCode.Return, EMenuType.OptionGameMenu);
         TestWorld.Press(KeyCode.D);
-        for (int i = 0; i < 7; i++)
-        {
-            TestWorld.Press(KeyCode.S);
-        }
+        Tap(KeyCode.S, 7);
         TestWorld.Press(KeyCode.A);
         PressTo(KeyCode.Escape, EMenuType.PauseOptionMenu);
         PressTo(KeyCode.Escape, EMenuType.TitleMenu);
 
-        GameSettingSaveData file = XUtil.ReadJDIFromFile<GameSettingSaveData>(Singleton<SaveDataManager>.Instance.GameSettingPath, out bool failed);
-        Assert.False(failed);
+        GameSettingSaveData file = SettingsFile();
         Assert.Equal(!showPlayer, file.ShowPlayer);
         Assert.Equal(!cameraShake, file.EnableCameraShake);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void Operator1OnAUsedSlotDeletesTheSaveAfterTheTip()
+    {
+        BootTests.BootToTitle();
+        SaveDataManager saves = Singleton<SaveDataManager>.Instance;
+        SaveSlotAndReshowTitle(4, 1001);
+        TestWorld.Press(KeyCode.W);
+        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
+        Engine.Step();
+
+        PressTo(KeyCode.J, EMenuType.IntercationTipWindow);
+        TestWorld.Press(KeyCode.Return);
+
+        Assert.Null(saves.GetGameData(4));
+        Assert.False(System.IO.File.Exists(saves.GetSaveFilePath(4)));
+        Assert.True(UI.IsShowingUI(EMenuType.SelectSaveFileMenu));
         Assert.Empty(Engine.Exceptions);
     }
 }
