@@ -436,7 +436,7 @@ public class ConsoleCtrlInGame : WindowBase
                             // The HUD flash is shown only when EP actually rose. It compares the
                             // post-change percent with the old raw value and flashes the raw
                             // difference.
-                            if (epProp.PropPercent > oldEp)
+                            if (epProp.PropValue > oldEp)
                             {
                                 ProtagnistHUDCtrl playerHUD = Singleton<UIManager>.Instance.GetUI<ProtagnistHUDCtrl>(EMenuType.ProtagnistHUD);
                                 if (playerHUD)

@@ -104,10 +104,6 @@ public class MapArea_Page : MonoBehaviour
     }
 
     /// <summary>
-    /// Caches child parts once; every child path listed must exist, or the line that hides the
-    /// three images throws.
-    /// </summary>
-    /// <summary>
     /// Traveled pages are real page ids and this node's PageID is a map page id, so each traveled
     /// page is converted before comparing.
     /// </summary>
@@ -128,6 +124,10 @@ public class MapArea_Page : MonoBehaviour
         return false;
     }
 
+    /// <summary>
+    /// Caches child parts once; every child path listed must exist, or the line that hides the
+    /// three images throws.
+    /// </summary>
     private void InitView()
     {
         if (!m_bInitView)

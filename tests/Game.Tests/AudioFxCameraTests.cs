@@ -170,6 +170,7 @@ public class AudioFxCameraTests
         StartGame();
         TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
         Engine.Run(30);
+        // A trigger as a stage holds it, set around the hero once placed; it spreads within SpawnDistribute (1, 1, 1).
         Vector3 at = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.transform.position;
         GameObject sparks = new GameObject("Sparks");
         sparks.SetActive(false);
@@ -211,6 +212,7 @@ public class AudioFxCameraTests
         // The stage is 40 wide, the view 10 high at 16:9: the view's centre stays within 20 - 8.89 of the middle.
         float edge = 20f - 5f * 16f / 9f;
         BaseAgent hero = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent;
+        // Once placed at its port (the right end), the hero is set down at the left end.
         Engine.Run(30);
         hero.FeetPos = new Vector2(-19f, 0f);
         Engine.Run(300);

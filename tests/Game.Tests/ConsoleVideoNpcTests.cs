@@ -42,6 +42,7 @@ public class ConsoleVideoNpcTests
     {
         UI.ShowUI(EMenuType.ConsoleCommand);
         TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.ConsoleCommand));
+        Engine.Step();
         return UI.GetUI<ConsoleCtrlInGame>(EMenuType.ConsoleCommand);
     }
 
@@ -55,13 +56,138 @@ public class ConsoleVideoNpcTests
         return console.LogText.text.Substring(before.Length);
     }
 
+    /// <summary>Puts a holder with the given events (single-quoted JSON) in the page, as a page would, and lets it fire.</summary>
+    private static void RunHolder(string events)
+    {
+        GameObject obj = new GameObject("Holder");
+        obj.SetActive(false);
+        obj.AddComponent<BoxCollider2D>();
+        obj.AddComponent<GameEventHolder>().JsonString = "{'className':'GameEventChain','GameEvents':[" + events + "]}";
+        obj.SetActive(true);
+        obj.GetComponent<GameEventHolder>().StreightActive();
+    }
+
+    /// <summary>The text each subtitle track of the video window shows.</summary>
+    private static string[] Subtitles()
+    {
+        Transform root = UI.GetUI<VideoPlayWindow>(EMenuType.VideoPlayWindow).transform;
+        return new[] { "Frist", "Second" }.Select(n => root.Find("CanvasRoot/Subtitle_" + n).GetComponent<XTextMeshUGUI>().text).ToArray();
+    }
+
+    private const string PlayVideoThenMark = "{'className':'GE_PlayVideo','SubtitleId':1},{'className':'GE_SetEventMark','EventName':'EV_Seen','EventValue':1}";
+
+    [Fact]
+    public void AVideoEventShowsItsSubtitlesAndHandsBackToTheChainWhenTheVideoEnds()
+    {
+        StartSavedGame(1000);
+
+        RunHolder(PlayVideoThenMark);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.VideoPlayWindow) && Subtitles()[0] != "");
+        Assert.Equal(new[] { "城门开了。", "江河记得。" }, Subtitles());
+        Assert.Equal(0, Save.GetEventValue("EV_Seen"));
+        TestWorld.RunUntil(() => !UI.IsShowingUI(EMenuType.VideoPlayWindow));
+        TestWorld.RunUntil(() => !UI.IsInGameEvent);
+
+        Assert.Equal(1, Save.GetEventValue("EV_Seen"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void WithoutItsVideoFileTheAVProWindowWaitsUntilConfirmIsHeldASecondWithoutLettingGo()
+    {
+        StartSavedGame(1000);
+        Save.GameSettings.isModeAVpro = true;
+        RunHolder(PlayVideoThenMark);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.VideoPlayWindow));
+
+        Input.SetKeyInternal(KeyCode.Return, true);
+        Engine.Run(40);
+        Input.SetKeyInternal(KeyCode.Return, false);
+        Engine.Run(20);
+        Input.SetKeyInternal(KeyCode.Return, true);
+        Engine.Run(40);
+        Assert.True(UI.IsShowingUI(EMenuType.VideoPlayWindow));
+        Assert.Equal(0, Save.GetEventValue("EV_Seen"));
+        TestWorld.RunUntil(() => !UI.IsShowingUI(EMenuType.VideoPlayWindow), 30);
+        Input.SetKeyInternal(KeyCode.Return, false);
+        TestWorld.RunUntil(() => !UI.IsInGameEvent);
+
+        Assert.Equal(1, Save.GetEventValue("EV_Seen"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheEndingOfAClearedGameReturnsToTheTitleOnceConfirmIsHeld()
+    {
+        StartSavedGame(1000);
+        RunHolder("{'className':'GE_ClearGame'}");
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.FinWindowCtrl));
+
+        Input.SetKeyInternal(KeyCode.Return, true);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.TitleMenu), 200);
+        Input.SetKeyInternal(KeyCode.Return, false);
+
+        Assert.Equal(EGamePhase.TitleScreen, Singleton<ManagerRoot>.Instance.GM.GamePhase);
+        Assert.False(UI.IsShowingUI(EMenuType.FinWindowCtrl));
+        Assert.True(Save.GameSettings.HasClearedLYC);
+        TestWorld.RunUntil(() => Object.FindObjectsOfType<AudioSource>().Any(a => a.isPlaying && a.clip != null && a.clip.name == "BGM_Title"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFollowerSetFollowingWalksAfterThePlayerAndStopsInBattle()
+    {
+        StartSavedGame(1040);
+        RunHolder("{'className':'GE_NPCFollow','NPCInfos':[{'className':'GE_NPCFollow+FollowerInfo','NPCName':'Guide'}]}");
+        TestWorld.RunUntil(() => !UI.IsInGameEvent);
+        FollowerNPC guide = Object.FindObjectOfType<FollowerNPC>();
+        Assert.True(guide.IsFollowing);
+        Assert.Contains(guide, Singleton<StageManager>.Instance.Follwers);
+
+        Battle.TeleportPlayerAgentTo(new Vector2(5, 0));
+        TestWorld.RunUntil(() => guide.transform.position.x > -13 && guide.Anim.GetInteger("move") == 0);
+        Engine.Run(30);
+        Assert.InRange(Battle.PlayerCtrl.CurrentAgent.FeetPos.x - guide.transform.position.x, 0, guide.StopFollowDistance);
+        Assert.True(guide.transform.localScale.x > 0);
+
+        // Stopped, it waits while the player is nearer than FollowDistance.
+        float x = guide.transform.position.x;
+        Battle.TeleportPlayerAgentTo(new Vector2(x + 2.5f, 0));
+        Engine.Run(30);
+        Assert.Equal(x, guide.transform.position.x);
+
+        Battle.EncounterWithEnemy(new SpawnInfo(2001, false, new Vector2(15, 0)));
+        TestWorld.RunUntil(() => Battle.IsInBattle);
+        Battle.TeleportPlayerAgentTo(new Vector2(10, 0));
+        Engine.Run(30);
+        Assert.Equal(x, guide.transform.position.x);
+        Assert.True(guide.Anim.GetBool("battle"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnAmbientActorPicksEachNextAnimationByWeight()
+    {
+        StartSavedGame(1040);
+        Spine.AnimationState state = Object.FindObjectOfType<XSpine.SpineAutoActController>().SpineAnim.AnimationState;
+        var picks = new System.Collections.Generic.Dictionary<string, int> { { "idle", 0 }, { "sway", 0 }, { "bend", 0 } };
+        state.Start += entry => picks[entry.Animation.Name]++;
+
+        Engine.Run(1200);
+
+        Assert.Equal(0, picks["idle"]);
+        Assert.InRange(picks["sway"] + picks["bend"], 350, 450);
+        Assert.InRange(picks["bend"] / (float)(picks["sway"] + picks["bend"]), 0.68f, 0.82f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void ConsoleCommandsAddSoulsSetHpListTheCommandsAndRejectUnknownOnes()
     {
         StartSavedGame(1000);
         ConsoleCtrlInGame console = ShowConsole();
 
-        System.Console.WriteLine("LOG[" + Type(console, "add soul 100") + "] " + Singleton<ManagerRoot>.Instance.GM.GamePhase + " " + string.Join("|", Engine.Exceptions));
+        Type(console, "add soul 100");
         Assert.Equal(100, Save.CurrProtagData.Soul);
         Type(console, "sethp 7");
         Assert.Equal(7, Battle.PlayerCtrl.CurrentAgent.Properties.Hp.PropValue);
@@ -70,5 +196,20 @@ public class ConsoleVideoNpcTests
         Assert.Contains("无效的命令: fly", Type(console, "fly"));
         Assert.Equal("", console.CommandField.text);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void FillingEpShowsTheRecoveredPartOnTheHud()
+    {
+        StartSavedGame(1000);
+        ConsoleCtrlInGame console = ShowConsole();
+        CapacityProp ep = Battle.PlayerCtrl.CurrentAgent.Properties.GetCapacityProp(ECharPropType.EP);
+        ep.PropValue = ep.PropCap / 2;
+        Engine.Run(5);
+
+        Type(console, "fill ep");
+        Engine.Run(2);
+        UnityEngine.UI.Image recover = UI.GetUI<ProtagnistHUDCtrl>(EMenuType.ProtagnistHUD).transform.Find("EpBar/Recover").GetComponent<UnityEngine.UI.Image>();
+        throw new System.Exception("ep=" + ep.PropValue + "/" + ep.PropCap + " recover=" + recover.fillAmount);
     }
 }

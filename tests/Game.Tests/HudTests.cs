@@ -9,14 +9,14 @@ public class HudTests
 {
     private static BattleManager2D Battle => Singleton<BattleManager2D>.Instance;
 
-    /// <summary>Boots to the title, makes the game scene's camera, and starts a new game at page 1000 port 1 as the save-slot menu does.</summary>
-    private static ProtagnistAgent StartGame()
+    /// <summary>Boots to the title, makes the game scene's camera, and starts a new game at the page's port 1 as the save-slot menu does.</summary>
+    private static ProtagnistAgent StartGame(int pageId = 1000)
     {
         BootTests.BootToTitle();
         new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
         SaveDataManager save = Singleton<SaveDataManager>.Instance;
         save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
-        save.CurrProtagData.PageId = 1000;
+        save.CurrProtagData.PageId = pageId;
         save.CurrProtagData.PortId = 1;
         Singleton<ManagerRoot>.Instance.GM.StartWithSelectedCharacter();
         TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
@@ -111,13 +111,15 @@ public class HudTests
         Assert.Equal("300", gain.text);
         Assert.Equal(1f, gain.color.a);
         TestWorld.RunUntil(() => total.text == "300");
-        TestWorld.RunUntil(() => gain.color.a == 0f, 200);
 
-        // A loss after the gain restarts the shown change, in red.
+        // A loss while the gain still shows restarts the shown change, in red; it fades after its duration.
         Singleton<SaveDataManager>.Instance.CurrProtagData.ModifySoul(-100);
         Engine.Step();
         Assert.Equal("-100", gain.text);
         Assert.Equal(new Color(1, 0, 0, 1), gain.color);
+        Engine.Run(150);
+        Assert.Equal(1f, gain.color.a);
+        TestWorld.RunUntil(() => gain.color.a == 0f, 60);
         TestWorld.RunUntil(() => total.text == "200");
         Assert.Empty(Engine.Exceptions);
     }
@@ -206,10 +208,19 @@ public class HudTests
         Engine.Step();
         Assert.Equal(1, hero.AbilityMgr.GetBuffStackCount(1501));
         Assert.Equal(1.5f, hero.Properties.AttackFactor);
+
+        // The hero HUD shows the buff's icon, greying over its duration, and its popup over the hero.
+        Transform icon = Ui<ProtagnistHUDCtrl>(EMenuType.ProtagnistHUD).transform.Find("buffList/Buff1");
+        Engine.Run(60);
+        Assert.Equal(Vector3.one, icon.localScale);
+        Assert.Equal(0.1f, Fill(icon, "Gray"), 1);
+        Assert.True(Singleton<UIManager>.Instance.IsShowingUI(EMenuType.EffectBuffHUD));
         buff.OnStateExit(hero.AgentAnimator, At(hero, 1f), 0);
         Engine.Step();
         Assert.Equal(0, hero.AbilityMgr.GetBuffStackCount(1501));
         Assert.Equal(1f, hero.Properties.AttackFactor);
+        Engine.Step();
+        Assert.Equal(Vector3.zero, icon.localScale);
 
         // A stat adjustment holds from its start to its end time, and an exit inside the window takes it off.
         // (Its conditions are saved as JSON in the controller asset, as the editor writes them.)
@@ -230,7 +241,7 @@ public class HudTests
     }
 
     [Fact]
-    public void FxSoundAndCameraStatesStartAtTheirTimeAndStopOnExit()
+    public void FxSoundAndCameraStatesStartAtTheirTimeAndTheFxStopsOnExit()
     {
         ProtagnistAgent hero = StartGame();
         MobAgent mob = Spawn(hero);
@@ -267,9 +278,9 @@ public class HudTests
     }
 
     [Fact]
-    public void AParameterStateHoldsItsBoolInsideItsWindowAndADropStateDropsOnceAtItsTime()
+    public void AParameterStateHoldsItsBoolInsideItsWindowAndSpawnAndDropStatesActOnceAtTheirTime()
     {
-        ProtagnistAgent hero = StartGame();
+        ProtagnistAgent hero = StartGame(1002);
         BoolIntervalEvent flag = State(new BoolIntervalEvent { StartTime = 0.3f, EndTime = 0.6f, ParamName = "stopByEvent" });
         flag.OnStateEnter(hero.AgentAnimator, At(hero, 0.1f), 0);
         Assert.False(hero.AgentAnimator.GetBool("stopByEvent"));
@@ -281,7 +292,21 @@ public class HudTests
         flag.OnStateExit(hero.AgentAnimator, At(hero, 0.5f), 0);
         Assert.False(hero.AgentAnimator.GetBool("stopByEvent"));
 
-        MobAgent mob = Spawn(hero);
+        // The page's spawn trigger (group 0) releases its monster at 0.5 of the state, without being walked into.
+        AnimSpawnMonsters spawn = State(new AnimSpawnMonsters { EventTime = 0.5f });
+        spawn.OnStateEnter(hero.AgentAnimator, At(hero, 0.2f), 0);
+        Engine.Run(5);
+        Assert.False(Battle.IsInBattle);
+        spawn.OnStateUpdate(hero.AgentAnimator, At(hero, 0.6f), 0);
+        spawn.OnStateUpdate(hero.AgentAnimator, At(hero, 0.9f), 0);
+        spawn.OnStateExit(hero.AgentAnimator, At(hero, 1f), 0);
+        TestWorld.RunUntil(() => Battle.IsInBattle);
+        hero.AgentAnimator.SetBool("inBattleStance", true);
+        TestWorld.RunUntil(() => Battle.GetEnemyS().Count > 0);
+        Engine.Run(30);
+        MobAgent mob = (MobAgent)Battle.GetEnemyS().Values.Single().CurrentAgent;
+        Assert.Equal(2002, mob.CharacterId);
+
         AnimDropRewardEvent drop = State(new AnimDropRewardEvent { EventTime = 0.5f, RewardPrefabName = "Drop" });
         drop.OnStateEnter(mob.AgentAnimator, At(mob, 0.2f), 0);
         Engine.Run(5);
@@ -291,6 +316,32 @@ public class HudTests
         TestWorld.RunUntil(() => Object.FindObjectsOfType<DropRewardTrigger>().Length > 0);
         Engine.Run(5);
         Assert.True(Vector2.Distance(mob.CenterPos, Object.FindObjectsOfType<DropRewardTrigger>().Single().transform.position) < 0.01f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ATeachingStateShowsItsHintOncePerSaveForItsDuration()
+    {
+        ProtagnistAgent hero = StartGame();
+        UIManager ui = Singleton<UIManager>.Instance;
+        AnimTeachingEvent teach = State(new AnimTeachingEvent { TutorTime = 0.5f, TitleId = 2122, SentenceId = 1057, Duration = 1f, EventMark = "TeachDodge" });
+        teach.OnStateEnter(hero.AgentAnimator, At(hero, 0.2f), 0);
+        Engine.Run(5);
+        Assert.False(ui.IsShowingUI(EMenuType.TeachingHUD));
+        teach.OnStateUpdate(hero.AgentAnimator, At(hero, 0.6f), 0);
+        TestWorld.RunUntil(() => ui.IsShowingUI(EMenuType.TeachingHUD));
+        Engine.Step();
+        TeachingHUDCtrl hud = ui.GetUI<TeachingHUDCtrl>(EMenuType.TeachingHUD);
+        Assert.Equal(ui.UIMultipleLanguage.GetValueOfId(2122), hud.transform.Find("Title").GetComponent<XTextMeshUGUI>().text);
+        Assert.Equal(ui.UIMultipleLanguage.GetValueOfId(1057), hud.transform.Find("Content").GetComponent<XTextMeshUGUI>().text);
+        Assert.Equal(1, Singleton<SaveDataManager>.Instance.GetEventValue("TeachDodge"));
+        TestWorld.RunUntil(() => !ui.IsShowingUI(EMenuType.TeachingHUD), 70);
+
+        // Entering the state again in the same save shows nothing.
+        teach.OnStateEnter(hero.AgentAnimator, At(hero, 0.6f), 0);
+        teach.OnStateUpdate(hero.AgentAnimator, At(hero, 0.8f), 0);
+        Engine.Run(5);
+        Assert.False(ui.IsShowingUI(EMenuType.TeachingHUD));
         Assert.Empty(Engine.Exceptions);
     }
 }

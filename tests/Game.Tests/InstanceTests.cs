@@ -110,6 +110,7 @@ public class InstanceTests
         Assert.Equal(2, record.FastestClearSecond);
         Assert.True(record.Cleared);
         Assert.Equal(essence + 2, Save.CurrProtagData.Essence);
+        Assert.Equal(1, Save.CurrProtagData.GetStoryItemCount(3003));
         Assert.Equal(soul + 1110, Save.CurrProtagData.Soul);
         LeaveTheResult();
         Assert.False(Singleton<GameInfo>.Instance.IsInstanceMode);
@@ -120,7 +121,137 @@ public class InstanceTests
         Assert.Equal(0, record.CurrentClearSecond);
         LeaveTheResult();
         Assert.Equal(essence + 2, Save.CurrProtagData.Essence);
+        Assert.Equal(1, Save.CurrProtagData.GetStoryItemCount(3003));
         Assert.Equal(soul + 1110, Save.CurrProtagData.Soul);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ALockedInstanceIsNotListedUntilAnEventMarkUnlocksItWithTheUnlockWindow()
+    {
+        StartAtShrine(false);
+        OpenInstanceList();
+        TestWorld.Press(KeyCode.Return);
+        Engine.Run(30);
+        Assert.Equal(1000, Stages.CurrPageId);
+        PressTo(KeyCode.Escape, EMenuType.FaneMenu);
+        TestWorld.Press(KeyCode.Escape);
+        TestWorld.RunUntil(() => !UI.IsShowingUI(EMenuType.FaneMenu));
+
+        // A page's event sets the instance mark, as the story does.
+        GameObject obj = new GameObject("Holder");
+        obj.SetActive(false);
+        obj.AddComponent<BoxCollider2D>();
+        GameEventHolder holder = obj.AddComponent<GameEventHolder>();
+        holder.JsonString = "{'className':'GameEventChain','GameEvents':[{'className':'GE_SetEventMark','EventName':'LYC_instance','EventValue':" + Page + "}]}";
+        obj.SetActive(true);
+        holder.StreightActive();
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.UnlockLevelWindow));
+        Engine.Step();
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.RunUntil(() => !UI.IsShowingUI(EMenuType.UnlockLevelWindow) && !UI.IsInGameEvent);
+        Assert.True(Singleton<GameInfo>.Instance.IsNewInstance(Page));
+
+        EnterInstance();
+        Assert.False(Singleton<GameInfo>.Instance.IsNewInstance(Page));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void EachTimeTargetIsMetUpToItsWholeSecondAndGrantedOnce()
+    {
+        StartAtShrine(true);
+        int soul = Save.CurrProtagData.Soul;
+        // Clear times against O 90 s (10 souls), S 60 s (100) and T 30 s (1000); the recorded time drops the fraction.
+        float[] times = { 91f, 60.9f, 31f, 30.5f };
+        int[] gained = { 0, 110, 110, 1110 };
+        for (int i = 0; i < times.Length; i++)
+        {
+            EnterInstance();
+            Singleton<GameInfo>.Instance.UpdateInstaceTime(times[i]);
+            ReachTheClear(EMenuType.InstanceRewardMenu);
+            Assert.Equal((int)times[i], Save.CurrProtagData.GetInstance(Page).CurrentClearSecond);
+            LeaveTheResult();
+            Assert.Equal(soul + gained[i], Save.CurrProtagData.Soul);
+        }
+        Assert.Equal(30, Save.CurrProtagData.GetInstance(Page).FastestClearSecond);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheExercisePageShowsItsHudWhichLeavingTheExerciseHides()
+    {
+        StartAtShrine(false);
+        Battle.TeleportPlayerAgentTo(new Vector2(-10, 0));
+        TestWorld.RunUntil(() => UI.IsShowingInteractiveHint);
+        PressTo(KeyCode.J, EMenuType.FaneMenu);
+        TestWorld.Press(KeyCode.A);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.RunUntil(() => Stages.CurrPageId == XUtil.GetGGC().ExercisePageId && UI.IsShowingUI(EMenuType.InstanceExerciseHUD));
+        Engine.Step();
+        Assert.True(Singleton<GameInfo>.Instance.IsExerciseMode);
+        Assert.True(UI.GetUI<InstanceExerciseHUD>(EMenuType.InstanceExerciseHUD).ImgRevert.enabled);
+
+        // The page's way back takes the player once its trigger has cooled down.
+        Engine.Run(20);
+        Battle.TeleportPlayerAgentTo(new Vector2(18, 0));
+        TestWorld.RunUntil(() => Stages.CurrPageId == 1000);
+        WaitForStage();
+        Assert.False(UI.IsShowingUI(EMenuType.InstanceExerciseHUD));
+        Assert.False(Singleton<GameInfo>.Instance.IsExerciseMode);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ATimeAttackRunGoesBossToBossAndBackToTheTitleWhereItsRecordIsRanked()
+    {
+        BootTests.BootToTitle();
+        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
+        Save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
+        Save.OnGameClear();
+        Save.GameSettings.AddNewRecord(EProtagnist.LuYunChuan, ETimeAttackMode.LYCBoss, 1, 999f);
+        Save.GameSettings.AddNewRecord(EProtagnist.LuYunChuan, ETimeAttackMode.LYCBoss, 0, 5f);
+        UI.HideUI(EMenuType.TitleMenu);
+        Engine.Step();
+        UI.ShowUI(EMenuType.TitleMenu);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.TitleMenu));
+        for (int i = 0; i < 4; i++)
+        {
+            TestWorld.Press(KeyCode.S);
+        }
+        PressTo(KeyCode.Return, EMenuType.TimeAttackMenu);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.RunUntil(() => Stages.CurrPageId == 9000);
+        WaitForStage();
+        Assert.True(Singleton<GameInfo>.Instance.IsTAMode);
+        Assert.Equal(-1, Save.CurrSlotIndex);
+
+        Battle.TeleportPlayerAgentTo(new Vector2(-7, 0));
+        TestWorld.RunUntil(() => Battle.IsInBattle);
+        Battle.PlayerCtrl.CurrentAgent.AgentAnimator.SetBool("inBattleStance", true);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.BossComeOutHint));
+        TestWorld.RunUntil(() => !UI.IsShowingUI(EMenuType.BossComeOutHint));
+        Engine.Run(120);
+        Battle.KillAllEnemies();
+        TestWorld.RunUntil(() => !Battle.IsInBattle && !UI.IsShowingUI(EMenuType.KillBossHint));
+        Battle.PlayerCtrl.CurrentAgent.AgentAnimator.SetBool("inBattleStance", false);
+        Assert.Equal(1, Singleton<TAInfo>.Instance.TaBossNum);
+        Battle.TeleportPlayerAgentTo(new Vector2(18, 0));
+        TestWorld.RunUntil(() => Stages.CurrPageId == 9001);
+        WaitForStage();
+        Assert.Equal(2, Singleton<GameInfo>.Instance.TALevel);
+        Battle.TeleportPlayerAgentTo(new Vector2(15, 0));
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.TimeAttackMenu));
+        Engine.Step();
+
+        // The run (1 boss in 2 s) ranks above the slower one; the run without a boss is below the two rows shown.
+        TARankItem[] ranks = UI.GetUI<TimeAttackMenu>(EMenuType.TimeAttackMenu).transform.Find("RankList").GetComponentsInChildren<TARankItem>();
+        Assert.Equal(new[] { 1, 1 }, new[] { ranks[0].BossNum, ranks[1].BossNum });
+        Assert.Equal(2f, ranks[0].BossTime, 1);
+        Assert.True(ranks[0].transform.Find("New").GetComponent<UnityEngine.UI.Image>().enabled);
+        Assert.Equal(999f, ranks[1].BossTime);
+        Assert.Equal(3, new SaveDataManager().GameSettings.GetTimeAttackRecords(EProtagnist.LuYunChuan, ETimeAttackMode.LYCBoss).Count);
+        Assert.Equal(EGamePhase.TitleScreen, Singleton<ManagerRoot>.Instance.GM.GamePhase);
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -51,15 +51,21 @@ public class PauseTests
         Assert.False(GM.IsGamePaused);
     }
 
-    /// <summary>Pauses and opens the inventory from the pause menu's Story entry.</summary>
-    private static void OpenInventory()
+    /// <summary>Pauses, moves down to the pause menu's entry at the index and opens it.</summary>
+    private static void OpenFromPause(int entry, EMenuType menu)
     {
         PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < entry; i++)
         {
             TestWorld.Press(KeyCode.S);
         }
-        PressTo(KeyCode.Return, EMenuType.PauseInventoryMenu_new);
+        PressTo(KeyCode.Return, menu);
+    }
+
+    /// <summary>Opens the inventory from the pause menu's Story entry, on the tab of this test's items.</summary>
+    private static void OpenInventory()
+    {
+        OpenFromPause(4, EMenuType.PauseInventoryMenu_new);
         TestWorld.Press(KeyCode.E);
     }
 
@@ -131,7 +137,7 @@ public class PauseTests
         Assert.Equal(new[] { 0, 6004 }, new[] { data.GetStoryIdBySlot(0), data.GetStoryIdBySlot(1) });
     }
 
-    /// <summary>The image of a map node's part, found by the node's name (its map page id).</summary>
+    /// <summary>A part of the map node named by its map page id.</summary>
     private static T MapNode<T>(string node, string part) where T : Component
     {
         return Object.FindObjectsOfType<MapArea_Page>().First(p => p.name == node).transform.Find(part).GetComponent<T>();
@@ -144,9 +150,7 @@ public class PauseTests
         Save.AddMissionMark(1);
         Save.CurrProtagData.TraveledPages.Add(1000);
 
-        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
-        TestWorld.Press(KeyCode.S);
-        PressTo(KeyCode.Return, EMenuType.PauseMissionMenu);
+        OpenFromPause(1, EMenuType.PauseMissionMenu);
         Engine.Step();
         PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
         PressTo(KeyCode.Return, EMenuType.PauseMissionMenu);
@@ -158,17 +162,6 @@ public class PauseTests
         Assert.Empty(Engine.Exceptions);
         Assert.True(MapNode<Image>("10", "Frame").enabled);
         Assert.False(MapNode<Image>("1001", "Frame").enabled);
-    }
-
-    /// <summary>Pauses, moves down to the pause menu's entry at the index and opens it.</summary>
-    private static void OpenFromPause(int entry, EMenuType menu)
-    {
-        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
-        for (int i = 0; i < entry; i++)
-        {
-            TestWorld.Press(KeyCode.S);
-        }
-        PressTo(KeyCode.Return, menu);
     }
 
     [Fact]
@@ -271,29 +264,30 @@ public class PauseTests
     }
 
     [Fact]
-    public void AWearSlotUnlocksOnceTheWorldAndChapterReachItsRule()
+    public void AWearSlotUnlocksOnceWorldTimesTenPlusChapterReachesItsRule()
     {
         StartSavedGame();
         ProtagRuntimeData data = Save.CurrProtagData;
-        data.ChangeStoryItemCount(6004, 1);
-        data.Worlds = 2;
-        data.ChapterIndex = 1;
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        PausePreWorldCheck slot0 = UI.GetUI<PausePreMenu_New>(EMenuType.PausePreMenu_New).GetComponentsInChildren<PausePreWorldCheck>()[0];
 
-        OpenInventory();
-        TestWorld.Press(KeyCode.Return);
-        TestWorld.Press(KeyCode.S);
-        PressTo(KeyCode.Return, EMenuType.PausePreMenu_New);
-        Engine.Step();
+        bool[] unlocked = new[] { (2, 0), (2, 1), (3, 0) }.Select(p =>
+        {
+            data.Worlds = p.Item1;
+            data.ChapterIndex = p.Item2;
+            return slot0.CheckWorld();
+        }).ToArray();
 
         Assert.Empty(Engine.Exceptions);
-        Assert.Equal(6004, data.GetStoryIdBySlot(0));
+        Assert.Equal(new[] { false, true, true }, unlocked);
+        Assert.True(slot0.button.interactable);
     }
 
     [Fact]
     public void TheRoleMenuWearsAnArtifactInASlotSavesItOnLeavingAndOpensItsSkillTree()
     {
         StartSavedGame();
-        Save.CurrProtagData.AddArtifact("Sword");
+        Save.CurrProtagData.AddArtifact("Fan");
 
         OpenFromPause(0, EMenuType.PauseRoleMenu);
         TestWorld.Press(KeyCode.Return);
@@ -301,7 +295,7 @@ public class PauseTests
         TestWorld.Press(KeyCode.Return);
         PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
         Save.ReadAllSaveFiles();
-        Assert.Equal("Sword", Save.GetGameData(0).CharaData.ArtifactSlots[0]);
+        Assert.Equal("Fan", Save.GetGameData(0).CharaData.ArtifactSlots[0]);
 
         PressTo(KeyCode.Return, EMenuType.PauseRoleMenu);
         TestWorld.Press(KeyCode.Return);

@@ -13,6 +13,8 @@ public class SkillTests
     private static ProtagnistAgent StartWithSword(int pageId = 1000)
     {
         BootTests.BootToTitle();
+        // The game scene's camera (engine scenes have no content here).
+        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
         SaveDataManager save = Singleton<SaveDataManager>.Instance;
         save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
         save.CurrProtagData.PageId = pageId;
@@ -216,14 +218,14 @@ public class SkillTests
     public void AWornStorySkillTakesItsLevelsCooldownFromALevelUp()
     {
         ProtagnistAgent hero = StartWithSword();
-        Data.ChangeStoryItemCount(6005);
-        Data.TakeOnStory(6005, 0);
+        Data.ChangeStoryItemCount(6006);
+        Data.TakeOnStory(6006, 0);
 
         TestWorld.Press(KeyCode.U);
         Engine.Run(70);
         Assert.False(hero.AbilityMgr.IsKillCooled(905));
         Engine.Run(120);
-        Data.UpgradeStoryLevel(6005);
+        Data.UpgradeStoryLevel(6006);
         TestWorld.Press(KeyCode.U);
         Engine.Run(70);
         Assert.True(hero.AbilityMgr.IsKillCooled(905));
