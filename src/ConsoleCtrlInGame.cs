@@ -433,9 +433,8 @@ public class ConsoleCtrlInGame : WindowBase
                             CapacityProp epProp = Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.Properties.GetCapacityProp(ECharPropType.EP);
                             float oldEp = epProp.PropValue;
                             Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.ChangeEp(999);
-                            // The HUD flash is shown only when EP actually rose. It compares the
-                            // post-change percent with the old raw value and flashes the raw
-                            // difference.
+                            // The HUD flash is shown only when EP actually rose, and flashes the
+                            // raw difference.
                             if (epProp.PropValue > oldEp)
                             {
                                 ProtagnistHUDCtrl playerHUD = Singleton<UIManager>.Instance.GetUI<ProtagnistHUDCtrl>(EMenuType.ProtagnistHUD);

@@ -182,6 +182,59 @@ public class ConsoleVideoNpcTests
     }
 
     [Fact]
+    public void TheConsoleTeleportIsRefusedInBattleAndAfterKillAllTakesTheFollowerAlong()
+    {
+        StartSavedGame(1040);
+        RunHolder("{'className':'GE_NPCFollow','NPCInfos':[{'className':'GE_NPCFollow+FollowerInfo','NPCName':'Guide'}]}");
+        TestWorld.RunUntil(() => !UI.IsInGameEvent);
+        Battle.EncounterWithEnemy(new SpawnInfo(2001, false, new Vector2(15, 0)));
+        TestWorld.RunUntil(() => Battle.IsInBattle);
+        ConsoleCtrlInGame console = ShowConsole();
+
+        Assert.Contains("战斗中不能传送", Type(console, "teleport 1000"));
+        Type(console, "kill all");
+        TestWorld.Press(KeyCode.Escape);
+        TestWorld.RunUntil(() => !Battle.IsInBattle);
+        Type(ShowConsole(), "teleport 1000");
+        TestWorld.Press(KeyCode.Escape);
+        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.CurrPageId == 1000 && Singleton<StageManager>.Instance.IsReady);
+        Engine.Run(2);
+
+        FollowerNPC guide = Object.FindObjectOfType<FollowerNPC>();
+        Assert.True(guide.IsFollowing);
+        Assert.Equal(Singleton<StageManager>.Instance.GetValidEnterPosition().x, guide.transform.position.x);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    /// <summary>The lines of the small-talk bubbles showing.</summary>
+    private static string[] Talks()
+    {
+        return Object.FindObjectsOfType<SmallTalkHUDCtrl>().Where(t => t.IsShowing).Select(t => t.TalkContent.text).ToArray();
+    }
+
+    [Fact]
+    public void SmallTalkShowsItsTimedLinesOnEnteringAndWaitsItsCooldownAfterLeaving()
+    {
+        StartSavedGame(1040);
+        Battle.TeleportPlayerAgentTo(new Vector2(12, 0));
+        TestWorld.RunUntil(() => Talks().Length > 0);
+        Assert.Equal(new[] { "城门开了。" }, Talks());
+        TestWorld.RunUntil(() => Talks().Contains("江河记得。"), 40);
+        TestWorld.RunUntil(() => Talks().Length == 0, 120);
+
+        Battle.TeleportPlayerAgentTo(new Vector2(0, 0));
+        Engine.Run(2);
+        Battle.TeleportPlayerAgentTo(new Vector2(12, 0));
+        Engine.Run(30);
+        Assert.Empty(Talks());
+        Battle.TeleportPlayerAgentTo(new Vector2(0, 0));
+        Engine.Run(100);
+        Battle.TeleportPlayerAgentTo(new Vector2(12, 0));
+        TestWorld.RunUntil(() => Talks().Length > 0, 10);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void ConsoleCommandsAddSoulsSetHpListTheCommandsAndRejectUnknownOnes()
     {
         StartSavedGame(1000);
@@ -194,12 +247,15 @@ public class ConsoleVideoNpcTests
         string help = Type(console, "help");
         Assert.Contains("add soul [数量]", help);
         Assert.Contains("无效的命令: fly", Type(console, "fly"));
+        Assert.Contains("不存在道具 9999", Type(console, "add item 9999 1"));
+        Type(console, "add item 3003 2");
+        Assert.Equal(2, Save.CurrProtagData.GetStoryItemCount(3003));
         Assert.Equal("", console.CommandField.text);
         Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
-    public void FillingEpShowsTheRecoveredPartOnTheHud()
+    public void FillingEpFlashesTheRiseOnTheHudAndEscapeHidesTheConsoleDroppingItsEchoes()
     {
         StartSavedGame(1000);
         ConsoleCtrlInGame console = ShowConsole();
@@ -208,8 +264,14 @@ public class ConsoleVideoNpcTests
         Engine.Run(5);
 
         Type(console, "fill ep");
+        TestWorld.Press(KeyCode.Escape);
         Engine.Run(2);
-        UnityEngine.UI.Image recover = UI.GetUI<ProtagnistHUDCtrl>(EMenuType.ProtagnistHUD).transform.Find("EpBar/Recover").GetComponent<UnityEngine.UI.Image>();
-        throw new System.Exception("ep=" + ep.PropValue + "/" + ep.PropCap + " recover=" + recover.fillAmount);
+
+        Assert.False(UI.IsShowingUI(EMenuType.ConsoleCommand));
+        Assert.Equal(ep.PropCap, ep.PropValue);
+        Transform hud = UI.GetUI<ProtagnistHUDCtrl>(EMenuType.ProtagnistHUD).transform;
+        Assert.Equal(0.5f, hud.Find("EpBar/Recover").GetComponent<UnityEngine.UI.Image>().fillAmount);
+        Assert.DoesNotContain("fill ep", ShowConsole().LogText.text);
+        Assert.Empty(Engine.Exceptions);
     }
 }

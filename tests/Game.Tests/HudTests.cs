@@ -140,7 +140,7 @@ public class HudTests
         Assert.Equal(1f, Fill(bar, "Content/HpFollow"));
         TestWorld.RunUntil(() => Fill(bar, "Content/HpFollow") == hp);
 
-        // A boss gets the boss bar, not a head bar.
+        // A boss shows on the boss bar, which follows its HP the same way.
         Battle.KillAllEnemies();
         TestWorld.RunUntil(() => !Battle.IsInBattle);
         MobAgent boss = Spawn(hero, 3000, true);

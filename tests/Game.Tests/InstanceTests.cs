@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -202,6 +203,17 @@ public class InstanceTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    /// <summary>Walks into the time-attack page's boss battle and fights for the given frames once the boss's entrance is over.</summary>
+    private static void FightTheBoss(int frames)
+    {
+        Battle.TeleportPlayerAgentTo(new Vector2(-7, 0));
+        TestWorld.RunUntil(() => Battle.IsInBattle);
+        Battle.PlayerCtrl.CurrentAgent.AgentAnimator.SetBool("inBattleStance", true);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.BossComeOutHint));
+        TestWorld.RunUntil(() => !UI.IsShowingUI(EMenuType.BossComeOutHint));
+        Engine.Run(frames);
+    }
+
     [Fact]
     public void ATimeAttackRunGoesBossToBossAndBackToTheTitleWhereItsRecordIsRanked()
     {
@@ -226,12 +238,7 @@ public class InstanceTests
         Assert.True(Singleton<GameInfo>.Instance.IsTAMode);
         Assert.Equal(-1, Save.CurrSlotIndex);
 
-        Battle.TeleportPlayerAgentTo(new Vector2(-7, 0));
-        TestWorld.RunUntil(() => Battle.IsInBattle);
-        Battle.PlayerCtrl.CurrentAgent.AgentAnimator.SetBool("inBattleStance", true);
-        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.BossComeOutHint));
-        TestWorld.RunUntil(() => !UI.IsShowingUI(EMenuType.BossComeOutHint));
-        Engine.Run(120);
+        FightTheBoss(120);
         Battle.KillAllEnemies();
         TestWorld.RunUntil(() => !Battle.IsInBattle && !UI.IsShowingUI(EMenuType.KillBossHint));
         Battle.PlayerCtrl.CurrentAgent.AgentAnimator.SetBool("inBattleStance", false);
@@ -252,6 +259,27 @@ public class InstanceTests
         Assert.Equal(999f, ranks[1].BossTime);
         Assert.Equal(3, new SaveDataManager().GameSettings.GetTimeAttackRecords(EProtagnist.LuYunChuan, ETimeAttackMode.LYCBoss).Count);
         Assert.Equal(EGamePhase.TitleScreen, Singleton<ManagerRoot>.Instance.GM.GamePhase);
+
+        // A run that ends in death goes back to the title too, recorded without a boss.
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.RunUntil(() => Stages.CurrPageId == 9000);
+        WaitForStage();
+        FightTheBoss(60);
+        Battle.PlayerCtrl.CurrentAgent.SetHpPercent(0f, true);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.GameOverWindow));
+        Engine.Run(70);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.TimeAttackMenu));
+        List<TimeAttackRecord> records = new SaveDataManager().GameSettings.GetTimeAttackRecords(EProtagnist.LuYunChuan, ETimeAttackMode.LYCBoss);
+        Assert.Equal(4, records.Count);
+        Assert.Equal(0, records[2].KilledBossCount);
+        Assert.Equal(1f, records[2].UsedTime, 1);
+
+        // Leaving the menu goes back to the title and out of time-attack mode.
+        Engine.Step();
+        PressTo(KeyCode.Escape, EMenuType.TitleMenu);
+        Assert.False(UI.IsShowingUI(EMenuType.TimeAttackMenu));
+        Assert.False(Singleton<GameInfo>.Instance.IsTAMode);
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -331,4 +331,32 @@ public class PauseTests
         Assert.False(UI.IsShowingUI(EMenuType.PauseOptionMenu));
         Assert.True(GM.IsGamePaused);
     }
+
+    [Fact]
+    public void InBattleAmuletsCannotBeWornAndExitingToTheTitleDoesNotSave()
+    {
+        StartSavedGame();
+        ProtagRuntimeData data = Save.CurrProtagData;
+        data.ChangeStoryItemCount(6004, 1);
+        Singleton<BattleManager2D>.Instance.EncounterWithEnemy(new SpawnInfo(2001, false, new Vector2(15, 0)));
+        TestWorld.RunUntil(() => Singleton<BattleManager2D>.Instance.IsInBattle);
+        data.ModifySoul(7);
+
+        OpenInventory();
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.S);
+        PressTo(KeyCode.Return, EMenuType.CustomTipWindow);
+        Assert.False(data.IsTakeOnStory(6004));
+        PressTo(KeyCode.Return, EMenuType.PauseInventoryMenu_new);
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        for (int i = 0; i < 3; i++)
+        {
+            TestWorld.Press(KeyCode.S);
+        }
+        PressTo(KeyCode.Return, EMenuType.TitleMenu);
+
+        Assert.Empty(Engine.Exceptions);
+        Save.ReadAllSaveFiles();
+        Assert.Equal(0, Save.GetGameData(0).CharaData.Soul);
+    }
 }
