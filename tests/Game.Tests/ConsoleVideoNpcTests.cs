@@ -74,7 +74,17 @@ public class ConsoleVideoNpcTests
         return new[] { "Frist", "Second" }.Select(n => root.Find("CanvasRoot/Subtitle_" + n).GetComponent<XTextMeshUGUI>().text).ToArray();
     }
 
+    /// <summary>The lines of the small-talk bubbles showing.</summary>
+    private static string[] Talks()
+    {
+        return Object.FindObjectsOfType<SmallTalkHUDCtrl>().Where(t => t.IsShowing).Select(t => t.TalkContent.text).ToArray();
+    }
+
+    /// <summary>A video event, then an event mark the chain sets after it.</summary>
     private const string PlayVideoThenMark = "{'className':'GE_PlayVideo','SubtitleId':1},{'className':'GE_SetEventMark','EventName':'EV_Seen','EventValue':1}";
+
+    /// <summary>Sets page 1040's NPC Guide following.</summary>
+    private const string FollowGuide = "{'className':'GE_NPCFollow','NPCInfos':[{'className':'GE_NPCFollow+FollowerInfo','NPCName':'Guide'}]}";
 
     [Fact]
     public void AVideoEventShowsItsSubtitlesAndHandsBackToTheChainWhenTheVideoEnds()
@@ -138,7 +148,7 @@ public class ConsoleVideoNpcTests
     public void AFollowerSetFollowingWalksAfterThePlayerAndStopsInBattle()
     {
         StartSavedGame(1040);
-        RunHolder("{'className':'GE_NPCFollow','NPCInfos':[{'className':'GE_NPCFollow+FollowerInfo','NPCName':'Guide'}]}");
+        RunHolder(FollowGuide);
         TestWorld.RunUntil(() => !UI.IsInGameEvent);
         FollowerNPC guide = Object.FindObjectOfType<FollowerNPC>();
         Assert.True(guide.IsFollowing);
@@ -166,6 +176,43 @@ public class ConsoleVideoNpcTests
     }
 
     [Fact]
+    public void AFollowerWalkingIntoANavigationTriggerIsTeleportedToItsDestination()
+    {
+        StartSavedGame(1040);
+        RunHolder(FollowGuide);
+        TestWorld.RunUntil(() => !UI.IsInGameEvent);
+        FollowerNPC guide = Object.FindObjectOfType<FollowerNPC>();
+
+        Battle.TeleportPlayerAgentTo(new Vector2(-19, 0));
+        TestWorld.RunUntil(() => guide.transform.position.x < -16);
+        TestWorld.RunUntil(() => guide.transform.position.x > -12, 30);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFollowerIsSavedAndComesBackFollowingWhenTheSlotIsContinued()
+    {
+        StartSavedGame(1040);
+        RunHolder(FollowGuide);
+        TestWorld.RunUntil(() => !UI.IsInGameEvent);
+        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        for (int i = 0; i < 7; i++)
+        {
+            TestWorld.Press(KeyCode.S);
+        }
+        PressTo(KeyCode.Return, EMenuType.TitleMenu);
+        Assert.Empty(Object.FindObjectsOfType<FollowerNPC>());
+
+        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady && Object.FindObjectsOfType<FollowerNPC>().Any(f => f.IsFollowing));
+        FollowerNPC guide = Object.FindObjectsOfType<FollowerNPC>().Single(f => f.IsFollowing);
+        Assert.Equal("Guide", guide.name);
+        Assert.Equal(-10f, guide.transform.position.x);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void AnAmbientActorPicksEachNextAnimationByWeight()
     {
         StartSavedGame(1040);
@@ -185,7 +232,7 @@ public class ConsoleVideoNpcTests
     public void TheConsoleTeleportIsRefusedInBattleAndAfterKillAllTakesTheFollowerAlong()
     {
         StartSavedGame(1040);
-        RunHolder("{'className':'GE_NPCFollow','NPCInfos':[{'className':'GE_NPCFollow+FollowerInfo','NPCName':'Guide'}]}");
+        RunHolder(FollowGuide);
         TestWorld.RunUntil(() => !UI.IsInGameEvent);
         Battle.EncounterWithEnemy(new SpawnInfo(2001, false, new Vector2(15, 0)));
         TestWorld.RunUntil(() => Battle.IsInBattle);
@@ -204,12 +251,6 @@ public class ConsoleVideoNpcTests
         Assert.True(guide.IsFollowing);
         Assert.Equal(Singleton<StageManager>.Instance.GetValidEnterPosition().x, guide.transform.position.x);
         Assert.Empty(Engine.Exceptions);
-    }
-
-    /// <summary>The lines of the small-talk bubbles showing.</summary>
-    private static string[] Talks()
-    {
-        return Object.FindObjectsOfType<SmallTalkHUDCtrl>().Where(t => t.IsShowing).Select(t => t.TalkContent.text).ToArray();
     }
 
     [Fact]
@@ -251,6 +292,24 @@ public class ConsoleVideoNpcTests
         Type(console, "add item 3003 2");
         Assert.Equal(2, Save.CurrProtagData.GetStoryItemCount(3003));
         Assert.Equal("", console.CommandField.text);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void GmTurnsTheHerosInvincibilityOnAndOff()
+    {
+        StartSavedGame(1000);
+        ConsoleCtrlInGame console = ShowConsole();
+        BaseAgent hero = Battle.PlayerCtrl.CurrentAgent;
+
+        Assert.Contains("打开无敌模式", Type(console, "gm"));
+        TestWorld.Press(KeyCode.Escape);
+        Engine.Run(2);
+        Assert.True(hero.IsInvicible);
+        Assert.Contains("关闭无敌模式", Type(ShowConsole(), "gm"));
+        TestWorld.Press(KeyCode.Escape);
+        Engine.Run(2);
+        Assert.False(hero.IsInvicible);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -16,6 +16,8 @@ public class PauseTests
     private static void StartSavedGame()
     {
         BootTests.BootToTitle();
+        // The game scene's camera (engine scenes have no content here).
+        new GameObject("Main Camera", typeof(Camera), typeof(CameraController2D));
         Save.ReadAllSaveFiles();
         Save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
         Save.CurrProtagData.PageId = 1001;
@@ -338,8 +340,11 @@ public class PauseTests
         StartSavedGame();
         ProtagRuntimeData data = Save.CurrProtagData;
         data.ChangeStoryItemCount(6004, 1);
-        Singleton<BattleManager2D>.Instance.EncounterWithEnemy(new SpawnInfo(2001, false, new Vector2(15, 0)));
-        TestWorld.RunUntil(() => Singleton<BattleManager2D>.Instance.IsInBattle);
+        BattleManager2D battle = Singleton<BattleManager2D>.Instance;
+        battle.EncounterWithEnemy(new SpawnInfo(2001, false, new Vector2(15, 0)));
+        TestWorld.RunUntil(() => battle.IsInBattle);
+        // The hero's animator controller (no asset here) sets the stance that gives control back in battle.
+        battle.PlayerCtrl.CurrentAgent.AgentAnimator.SetBool("inBattleStance", true);
         data.ModifySoul(7);
 
         OpenInventory();
