@@ -89,7 +89,7 @@ namespace UnityEngine
             return frames;
         }
 
-        /// <summary>For tests: destroys every object at once and clears the quit flag, time, input, pending loads, asset caches and Exceptions.</summary>
+        /// <summary>For tests: destroys every object at once and clears the quit flag, time, input, pending loads, asset caches and Exceptions, and seeds Random again.</summary>
         public static void Reset()
         {
             foreach (GameObject go in s_objects.ToArray())
@@ -107,6 +107,7 @@ namespace UnityEngine
             AssetLoader.Clear();
             Time.Reset();
             Input.Reset();
+            Random.InitState(0);
             QuitRequested = false;
             Exceptions.Clear();
         }
