@@ -201,10 +201,7 @@ public class AudioFxCameraTests
     public void TheCameraFollowsThePlayerRightInsideTheStageShakesAndFocusesOnDemand()
     {
         BootTests.BootToTitle();
-        // The game scene's camera (engine scenes have no content here).
-        GameObject sceneCamera = new GameObject("Main Camera");
-        sceneCamera.AddComponent<Camera>();
-        sceneCamera.AddComponent<CameraController2D>();
+        TestWorld.AddSceneCamera();
         StartGame();
         TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
         BaseCameraController cam = Singleton<ManagerRoot>.Instance.CameraCtrl.Target;

@@ -11,7 +11,7 @@ public class CombatTests
     private static ProtagnistAgent StartGame()
     {
         BootTests.BootToTitle();
-        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
+        TestWorld.AddSceneCamera();
         SaveDataManager save = Singleton<SaveDataManager>.Instance;
         save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
         save.CurrProtagData.PageId = 1000;

@@ -14,27 +14,8 @@ public class ConsoleVideoNpcTests
     /// <summary>Boots to the title with slot 0 saved at the page's port 1 and continues it from the title menu.</summary>
     private static void StartSavedGame(int pageId)
     {
-        BootTests.BootToTitle();
-        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
-        Save.ReadAllSaveFiles();
-        Save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
-        Save.CurrProtagData.PageId = pageId;
-        Save.CurrProtagData.PortId = 1;
-        Save.SaveCurrentData();
-        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
-        PressTo(KeyCode.Escape, EMenuType.TitleMenu);
-        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
-        TestWorld.Press(KeyCode.Return);
-        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
+        TestWorld.ContinueSavedGame(pageId, 1);
         Engine.Run(20);
-    }
-
-    /// <summary>Presses a key and waits a frame after the UI shows.</summary>
-    private static void PressTo(KeyCode key, EMenuType menu)
-    {
-        TestWorld.Press(key);
-        TestWorld.RunUntil(() => UI.IsShowingUI(menu));
-        Engine.Step();
     }
 
     /// <summary>Shows the console as its code expects and returns it once shown.</summary>
@@ -195,15 +176,15 @@ public class ConsoleVideoNpcTests
         StartSavedGame(1040);
         RunHolder(FollowGuide);
         TestWorld.RunUntil(() => !UI.IsInGameEvent);
-        PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
+        TestWorld.PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
         for (int i = 0; i < 7; i++)
         {
             TestWorld.Press(KeyCode.S);
         }
-        PressTo(KeyCode.Return, EMenuType.TitleMenu);
+        TestWorld.PressTo(KeyCode.Return, EMenuType.TitleMenu);
         Assert.Empty(Object.FindObjectsOfType<FollowerNPC>());
 
-        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
+        TestWorld.PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
         TestWorld.Press(KeyCode.Return);
         TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady && Object.FindObjectsOfType<FollowerNPC>().Any(f => f.IsFollowing));
         FollowerNPC guide = Object.FindObjectsOfType<FollowerNPC>().Single(f => f.IsFollowing);

@@ -13,27 +13,8 @@ public class GameEventTests
     /// <summary>Boots to the title with slot 0 saved at page 1020, continues it from the title menu and waits for the hero.</summary>
     private static void StartEventPage()
     {
-        BootTests.BootToTitle();
-        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
-        Save.ReadAllSaveFiles();
-        Save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
-        Save.CurrProtagData.PageId = 1020;
-        Save.CurrProtagData.PortId = 1;
-        Save.SaveCurrentData();
-        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
-        PressTo(KeyCode.Escape, EMenuType.TitleMenu);
-        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
-        TestWorld.Press(KeyCode.Return);
-        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
+        TestWorld.ContinueSavedGame(1020, 1);
         Engine.Run(20);
-    }
-
-    /// <summary>Presses a key and waits a frame after the UI shows.</summary>
-    private static void PressTo(KeyCode key, EMenuType menu)
-    {
-        TestWorld.Press(key);
-        TestWorld.RunUntil(() => UI.IsShowingUI(menu));
-        Engine.Step();
     }
 
     /// <summary>Walks the hero into the page's holder and answers its dialog line and item message; the modal question then shows.</summary>
@@ -42,8 +23,8 @@ public class GameEventTests
         Battle.TeleportPlayerAgentTo(Vector2.zero);
         TestWorld.RunUntil(() => UI.IsShowingDialog);
         Engine.Step();
-        PressTo(KeyCode.Return, EMenuType.ShowMessageWindow);
-        PressTo(KeyCode.Return, EMenuType.ModalWindow);
+        TestWorld.PressTo(KeyCode.Return, EMenuType.ShowMessageWindow);
+        TestWorld.PressTo(KeyCode.Return, EMenuType.ModalWindow);
     }
 
     /// <summary>Puts a holder with the given events (single-quoted JSON) in the page, as a page would, and lets it fire.</summary>

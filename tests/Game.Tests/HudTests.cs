@@ -13,7 +13,7 @@ public class HudTests
     private static ProtagnistAgent StartGame(int pageId = 1000)
     {
         BootTests.BootToTitle();
-        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
+        TestWorld.AddSceneCamera();
         SaveDataManager save = Singleton<SaveDataManager>.Instance;
         save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
         save.CurrProtagData.PageId = pageId;

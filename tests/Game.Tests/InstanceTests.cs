@@ -18,30 +18,14 @@ public class InstanceTests
     /// <summary>Boots to the title with slot 0 saved at the shrine of page 1000 (instance 1030 unlocked or not) and continues it.</summary>
     private static void StartAtShrine(bool unlocked)
     {
-        BootTests.BootToTitle();
-        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
-        Save.ReadAllSaveFiles();
-        Save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
-        if (unlocked)
+        TestWorld.ContinueSavedGame(1000, 0, save =>
         {
-            Save.SetEventValue(XUtil.EVENT_LYC_InstancePrefix, Page);
-        }
-        Save.CurrProtagData.PageId = 1000;
-        Save.CurrProtagData.PortId = 0;
-        Save.SaveCurrentData();
-        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
-        PressTo(KeyCode.Escape, EMenuType.TitleMenu);
-        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
-        TestWorld.Press(KeyCode.Return);
+            if (unlocked)
+            {
+                save.SetEventValue(XUtil.EVENT_LYC_InstancePrefix, Page);
+            }
+        });
         WaitForStage();
-    }
-
-    /// <summary>Presses a key and waits a frame after the UI shows.</summary>
-    private static void PressTo(KeyCode key, EMenuType menu)
-    {
-        TestWorld.Press(key);
-        TestWorld.RunUntil(() => UI.IsShowingUI(menu));
-        Engine.Step();
     }
 
     /// <summary>Waits until the stage is ready and the player placed.</summary>
@@ -56,9 +40,9 @@ public class InstanceTests
     {
         Battle.TeleportPlayerAgentTo(new Vector2(-10, 0));
         TestWorld.RunUntil(() => UI.IsShowingInteractiveHint);
-        PressTo(KeyCode.J, EMenuType.FaneMenu);
+        TestWorld.PressTo(KeyCode.J, EMenuType.FaneMenu);
         TestWorld.Press(KeyCode.D);
-        PressTo(KeyCode.Return, EMenuType.RoleInstanceMenu);
+        TestWorld.PressTo(KeyCode.Return, EMenuType.RoleInstanceMenu);
     }
 
     /// <summary>Enters the first listed instance and waits for its page.</summary>
@@ -135,7 +119,7 @@ public class InstanceTests
         TestWorld.Press(KeyCode.Return);
         Engine.Run(30);
         Assert.Equal(1000, Stages.CurrPageId);
-        PressTo(KeyCode.Escape, EMenuType.FaneMenu);
+        TestWorld.PressTo(KeyCode.Escape, EMenuType.FaneMenu);
         TestWorld.Press(KeyCode.Escape);
         TestWorld.RunUntil(() => !UI.IsShowingUI(EMenuType.FaneMenu));
 
@@ -185,7 +169,7 @@ public class InstanceTests
         StartAtShrine(false);
         Battle.TeleportPlayerAgentTo(new Vector2(-10, 0));
         TestWorld.RunUntil(() => UI.IsShowingInteractiveHint);
-        PressTo(KeyCode.J, EMenuType.FaneMenu);
+        TestWorld.PressTo(KeyCode.J, EMenuType.FaneMenu);
         TestWorld.Press(KeyCode.A);
         TestWorld.Press(KeyCode.Return);
         TestWorld.RunUntil(() => Stages.CurrPageId == XUtil.GetGGC().ExercisePageId && UI.IsShowingUI(EMenuType.InstanceExerciseHUD));
@@ -218,7 +202,7 @@ public class InstanceTests
     public void ATimeAttackRunGoesBossToBossAndBackToTheTitleWhereItsRecordIsRanked()
     {
         BootTests.BootToTitle();
-        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
+        TestWorld.AddSceneCamera();
         Save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
         Save.OnGameClear();
         Save.GameSettings.AddNewRecord(EProtagnist.LuYunChuan, ETimeAttackMode.LYCBoss, 1, 999f);
@@ -231,7 +215,7 @@ public class InstanceTests
         {
             TestWorld.Press(KeyCode.S);
         }
-        PressTo(KeyCode.Return, EMenuType.TimeAttackMenu);
+        TestWorld.PressTo(KeyCode.Return, EMenuType.TimeAttackMenu);
         TestWorld.Press(KeyCode.Return);
         TestWorld.RunUntil(() => Stages.CurrPageId == 9000);
         WaitForStage();
@@ -277,7 +261,7 @@ public class InstanceTests
 
         // Leaving the menu goes back to the title and out of time-attack mode.
         Engine.Step();
-        PressTo(KeyCode.Escape, EMenuType.TitleMenu);
+        TestWorld.PressTo(KeyCode.Escape, EMenuType.TitleMenu);
         Assert.False(UI.IsShowingUI(EMenuType.TimeAttackMenu));
         Assert.False(Singleton<GameInfo>.Instance.IsTAMode);
         Assert.Empty(Engine.Exceptions);

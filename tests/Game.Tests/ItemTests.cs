@@ -62,9 +62,7 @@ public class ItemTests
         ProtagnistAgent hero = StartGame();
         ProtagRuntimeData data = Singleton<SaveDataManager>.Instance.CurrProtagData;
         BattleManager2D battle = Singleton<BattleManager2D>.Instance;
-        GameObject sceneCamera = new GameObject("Main Camera");
-        sceneCamera.AddComponent<Camera>();
-        sceneCamera.AddComponent<CameraController2D>();
+        TestWorld.AddSceneCamera();
         hero.AgentAnimator.SetBool("inBattleStance", true);
         battle.EncounterWithEnemy(new SpawnInfo(2004, false, hero.FeetPos + new Vector2(1, 0)));
         TestWorld.RunUntil(() => battle.GetEnemyS().Count > 0);

@@ -17,9 +17,7 @@ public class MonsterAITests
     private static void StartInSpawnPage(int difficulty = 1)
     {
         BootTests.BootToTitle();
-        GameObject sceneCamera = new GameObject("Main Camera");
-        sceneCamera.AddComponent<Camera>();
-        sceneCamera.AddComponent<CameraController2D>();
+        TestWorld.AddSceneCamera();
         SaveDataManager save = Singleton<SaveDataManager>.Instance;
         save.ReadAllSaveFiles();
         save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);

@@ -16,8 +16,7 @@ public class PauseTests
     private static void StartSavedGame()
     {
         BootTests.BootToTitle();
-        // The game scene's camera (engine scenes have no content here).
-        new GameObject("Main Camera", typeof(Camera), typeof(CameraController2D));
+        TestWorld.AddSceneCamera();
         Save.ReadAllSaveFiles();
         Save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
         Save.CurrProtagData.PageId = 1001;

@@ -13,8 +13,7 @@ public class SkillTests
     private static ProtagnistAgent StartWithSword(int pageId = 1000)
     {
         BootTests.BootToTitle();
-        // The game scene's camera (engine scenes have no content here).
-        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
+        TestWorld.AddSceneCamera();
         SaveDataManager save = Singleton<SaveDataManager>.Instance;
         save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
         save.CurrProtagData.PageId = pageId;

@@ -13,28 +13,8 @@ public class StageTests
     /// <summary>Boots to the title with slot 0 saved at the given page and port, and continues it from the title menu.</summary>
     private static void StartSavedGame(int pageId, int portId)
     {
-        BootTests.BootToTitle();
-        // The game scene's camera (engine scenes have no content here).
-        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController2D>();
-        Save.ReadAllSaveFiles();
-        Save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
-        Save.CurrProtagData.PageId = pageId;
-        Save.CurrProtagData.PortId = portId;
-        Save.SaveCurrentData();
-        // The title offers Continue once it has seen the save: into the slot list and back, then Continue on slot 0.
-        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
-        PressTo(KeyCode.Escape, EMenuType.TitleMenu);
-        PressTo(KeyCode.Return, EMenuType.SelectSaveFileMenu);
-        TestWorld.Press(KeyCode.Return);
+        TestWorld.ContinueSavedGame(pageId, portId);
         WaitForStage();
-    }
-
-    /// <summary>Presses a key and waits a frame after the menu shows.</summary>
-    private static void PressTo(KeyCode key, EMenuType menu)
-    {
-        TestWorld.Press(key);
-        TestWorld.RunUntil(() => Singleton<UIManager>.Instance.IsShowingUI(menu));
-        Engine.Step();
     }
 
     /// <summary>Waits until the stage is ready and the game has placed the player (one frame later).</summary>
@@ -200,7 +180,7 @@ public class StageTests
         Engine.Step();
 
         TestWorld.Press(KeyCode.S);
-        PressTo(KeyCode.Return, EMenuType.RoleMapMenu);
+        TestWorld.PressTo(KeyCode.Return, EMenuType.RoleMapMenu);
         TestWorld.Press(KeyCode.W);
         TestWorld.Press(KeyCode.Return);
         TestWorld.RunUntil(() => Stages.CurrPageId == 1001);
