@@ -1003,6 +1003,33 @@ public class ConsoleCtrlInGame : WindowBase
                         break;
                 }
                 break;
+            case "del":
+                switch (word2)
+                {
+                    case "item":
+                        if (isNum1 && isNum2)
+                        {
+                            string itemName = GetItemName(value1);
+                            if (itemName != null)
+                            {
+                                var item = Singleton<SaveDataManager>.Instance.CurrProtagData.ChangeStoryItemCount(value1, -value2);
+                                AppendLog($"道具 {itemName} -{word4}\t\t当前持有数 {item.Count}");
+                            }
+                            else
+                            {
+                                AppendLog($"不存在道具 {value1}");
+                            }
+                        }
+                        else
+                        {
+                            LogUnvalidCommand();
+                        }
+                        break;
+                    default:
+                        LogUnvalidCommand();
+                        break;
+                }
+                break;
             default:
                 LogUnvalidCommand();
                 break;

@@ -368,6 +368,10 @@ public class GameManager : MonoBehaviour
         {
             // Play time counts scaled time, so it stops while the game is paused with timeScale 0.
             Singleton<SaveDataManager>.Instance.CurrProtagData.PlayedTime += Time.deltaTime;
+            if (Input.GetKeyDown(KeyCode.BackQuote))
+            {
+                Singleton<UIManager>.Instance.ShowUI(EMenuType.ConsoleCommand);
+            }
         }
         if (_onGameUpdate != null)
         {

@@ -277,6 +277,24 @@ public class ConsoleVideoNpcTests
     }
 
     [Fact]
+    public void BackQuoteOpensTheConsoleWhereDelItemTakesOffAHeldItemAndEscapeClosesIt()
+    {
+        TestWorld.ContinueSavedGame(1000, 1, save => save.CurrProtagData.ChangeStoryItemCount(3003, 2));
+        TestWorld.Press(KeyCode.BackQuote);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.ConsoleCommand));
+        Engine.Step();
+        ConsoleCtrlInGame console = UI.GetUI<ConsoleCtrlInGame>(EMenuType.ConsoleCommand);
+
+        Assert.Contains("当前持有数 1", Type(console, "del item 3003 1"));
+        Assert.Equal(1, Save.CurrProtagData.GetStoryItemCount(3003));
+        Assert.Contains("不存在道具 9999", Type(console, "del item 9999 1"));
+        TestWorld.Press(KeyCode.Escape);
+        Engine.Run(2);
+        Assert.False(UI.IsShowingUI(EMenuType.ConsoleCommand));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void GmTurnsTheHerosInvincibilityOnAndOff()
     {
         StartSavedGame(1000);
