@@ -28,7 +28,7 @@ public class GameEventTests
     }
 
     /// <summary>Puts a holder with the given events (single-quoted JSON) in the page, as a page would, and lets it fire.</summary>
-    private static void RunHolder(string events)
+    public static void RunHolder(string events)
     {
         GameObject obj = new GameObject("Holder");
         obj.SetActive(false);
