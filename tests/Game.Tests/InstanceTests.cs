@@ -16,7 +16,7 @@ public class InstanceTests
     private static BattleManager2D Battle => Singleton<BattleManager2D>.Instance;
 
     /// <summary>Boots to the title with slot 0 saved at the shrine of page 1000 (instance 1030 unlocked or not) and continues it.</summary>
-    private static void StartAtShrine(bool unlocked)
+    internal static void StartAtShrine(bool unlocked)
     {
         TestWorld.ContinueSavedGame(1000, 0, save =>
         {
@@ -46,7 +46,7 @@ public class InstanceTests
     }
 
     /// <summary>Enters the first listed instance and waits for its page.</summary>
-    private static void EnterInstance()
+    internal static void EnterInstance()
     {
         OpenInstanceList();
         TestWorld.Press(KeyCode.Return);
@@ -55,7 +55,7 @@ public class InstanceTests
     }
 
     /// <summary>Walks into the page's clear mark; the result menu shows.</summary>
-    private static void ReachTheClear(EMenuType result)
+    internal static void ReachTheClear(EMenuType result)
     {
         Battle.TeleportPlayerAgentTo(new Vector2(15, 0));
         TestWorld.RunUntil(() => UI.IsShowingUI(result));
@@ -198,8 +198,8 @@ public class InstanceTests
         Engine.Run(frames);
     }
 
-    [Fact]
-    public void ATimeAttackRunGoesBossToBossAndBackToTheTitleWhereItsRecordIsRanked()
+    /// <summary>Boots to the title with the first hero's game cleared and two boss-run records kept, and opens the time-attack menu from it.</summary>
+    internal static void OpenTimeAttackMenu()
     {
         BootTests.BootToTitle();
         TestWorld.AddSceneCamera();
@@ -216,6 +216,12 @@ public class InstanceTests
             TestWorld.Press(KeyCode.S);
         }
         TestWorld.PressTo(KeyCode.Return, EMenuType.TimeAttackMenu);
+    }
+
+    [Fact]
+    public void ATimeAttackRunGoesBossToBossAndBackToTheTitleWhereItsRecordIsRanked()
+    {
+        OpenTimeAttackMenu();
         TestWorld.Press(KeyCode.Return);
         TestWorld.RunUntil(() => Stages.CurrPageId == 9000);
         WaitForStage();

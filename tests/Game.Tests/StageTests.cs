@@ -87,8 +87,9 @@ public class StageTests
         ProtagRuntimeData saved = SavedSlot();
         Assert.Equal(new[] { 1000, 1000, 0 }, new[] { saved.RevivePageId, saved.PageId, saved.PortId });
 
-        // Buying potions: the first time asks first; closing the question buys up to the capacity.
+        // Buying potions (the entry above level up): the first time asks first; closing the question buys up to the capacity.
         Engine.Step();
+        TestWorld.Press(KeyCode.W);
         TestWorld.Press(KeyCode.Return);
         TestWorld.RunUntil(() => Singleton<UIManager>.Instance.IsShowingUI(EMenuType.IntercationTipWindow));
         Engine.Step();
