@@ -321,8 +321,8 @@ public class AIController : BaseController
 					CurrentAgent.FlyToTaget(duration);
 					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
 					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Release);
-					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Up : EInGameCommand.Agent_Down, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Down : EInGameCommand.Agent_Up, EInputState.Release);
+					SetInputBuffer(targetFeetPos.y > selfFeetPos.y ? EInGameCommand.Agent_Up : EInGameCommand.Agent_Down, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.y > selfFeetPos.y ? EInGameCommand.Agent_Down : EInGameCommand.Agent_Up, EInputState.Release);
 				}
 				else
 				{
@@ -338,8 +338,8 @@ public class AIController : BaseController
 					CurrentAgent.FlyToTaget(duration, true);
 					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Left : EInGameCommand.Agent_Right, EInputState.Press, duration);
 					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Release);
-					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Down : EInGameCommand.Agent_Up, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Up : EInGameCommand.Agent_Down, EInputState.Release);
+					SetInputBuffer(targetFeetPos.y > selfFeetPos.y ? EInGameCommand.Agent_Down : EInGameCommand.Agent_Up, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.y > selfFeetPos.y ? EInGameCommand.Agent_Up : EInGameCommand.Agent_Down, EInputState.Release);
 				}
 				else
 				{
@@ -355,7 +355,7 @@ public class AIController : BaseController
 				if (newOne)
 				{
 					SetInputBuffer(targetFeetPos.x > selfFeetPos.x ? EInGameCommand.Agent_Right : EInGameCommand.Agent_Left, EInputState.Press, duration);
-					SetInputBuffer(targetFeetPos.y < selfFeetPos.y ? EInGameCommand.Agent_Up : EInGameCommand.Agent_Down, EInputState.Press, duration);
+					SetInputBuffer(targetFeetPos.y > selfFeetPos.y ? EInGameCommand.Agent_Up : EInGameCommand.Agent_Down, EInputState.Press, duration);
 					SetInputBuffer(EInGameCommand.Agent_Jump, EInputState.Press);
 				}
 				break;

@@ -25,9 +25,8 @@ public class AbilitySpecialCostData: JsonDataItem
         {
             case EAbilityCostType.Mana:
                 // Mana is read from the equipped artifact of the current save, not from the owner,
-                // so the owner is ignored here. This check compares the raw Amount even when
-                // CostManaByPercent is set.
-                return Singleton<SaveDataManager>.Instance.CurrProtagData.GetEquipedArtifactMana() >= Amount;
+                // so the owner is ignored here. In percent mode the remaining fraction is compared.
+                return (CostManaByPercent ? Singleton<SaveDataManager>.Instance.CurrProtagData.GetEquipedArtifactManaPercent() : Singleton<SaveDataManager>.Instance.CurrProtagData.GetEquipedArtifactMana()) >= Amount;
             case EAbilityCostType.Buff:
                 // A missing owner fails a buff cost. An owner without an AbilityMgr passes it,
                 // since there are no stacks to count.
@@ -59,8 +58,8 @@ public class AbilitySpecialCostData: JsonDataItem
             case EAbilityCostType.Mana:
                  if (CostManaByPercent)
                  {
-                     // In percent mode Amount is passed as a percent of the artifact mana, for
-                     // example 25 takes off a quarter.
+                     // In percent mode Amount is a fraction of the artifact's mana capacity, for
+                     // example 0.25 takes off a quarter.
                      Singleton<SaveDataManager>.Instance.CurrProtagData.ChangeEquipedArtifactManaByPercent(-Amount);
                  }
                  else

@@ -812,6 +812,7 @@ public abstract class BaseAgent : MonoBehaviour
 			_flyToTarget.AutoResetTime = commandDuration.Value;
 		}
 		_flyToTarget.ParamValue = true;
+		_flyInverse = inverse;
 	}
 
 	public virtual void OnAnimState(string eventName, EAnimState animState)

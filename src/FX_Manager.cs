@@ -79,7 +79,7 @@ public class FXManager : ManagerSingleton<FXManager>
 	        
             if (playingFx.Value.IsReadyForRecycle)
             {
-                Singleton<ManagerRoot>.Instance.ObjPool.RecycleObject(playingFx.Value.gameObject);
+                RecycleFx(playingFx.Value.gameObject);
                 _finishedFxId.Add(playingFx.Key);
             }
         }
@@ -380,7 +380,7 @@ public class FXManager : ManagerSingleton<FXManager>
         if (_playingFx.TryGetValue(fxPlayId, out var fxCtrl))
         {
             fxCtrl.Stop();
-            Singleton<ManagerRoot>.Instance.ObjPool.RecycleObject(fxCtrl.gameObject);
+            RecycleFx(fxCtrl.gameObject);
             _playingFx.Remove(fxPlayId);
         }
     }
@@ -402,7 +402,7 @@ public class FXManager : ManagerSingleton<FXManager>
         while (en.MoveNext())
         {
             en.Current.Value.Stop();
-            Singleton<ManagerRoot>.Instance.ObjPool.RecycleObject(en.Current.Value.gameObject);
+            RecycleFx(en.Current.Value.gameObject);
         }
 
         _playingFx.Clear();
@@ -428,6 +428,20 @@ public class FXManager : ManagerSingleton<FXManager>
 		return _fxLight;
 	}
 
+	/// <summary>
+	/// Sends a played effect back to the pool; a UI effect also leaves the fx HUD's list, so hiding
+	/// the HUD does not destroy a pooled object.
+	/// </summary>
+	private void RecycleFx(GameObject obj)
+	{
+		PlayFxHUDCtrl playFxHud = Singleton<UIManager>.Instance.GetUI<PlayFxHUDCtrl>(EMenuType.PlayFxHUD);
+		if (playFxHud)
+		{
+			playFxHud.PlayFxObjs.Remove(obj);
+		}
+		Singleton<ManagerRoot>.Instance.ObjPool.RecycleObject(obj);
+	}
+
     #endregion
 
     #region CALLBACK
@@ -444,6 +458,8 @@ public class FXManager : ManagerSingleton<FXManager>
 		{
 			offsex = fxInfo.UIOffsex.Value;
 			_fxOrder.Remove(fxInfo.Id);
+			// Registered as the world effects are, so StopFx and its unique code find it.
+			_playingFx.Add(fxInfo.Id, obj.GetComponent<FXController>());
 		}
 
 		Singleton<UIManager>.Instance.ShowUI<PlayFxHUDCtrl>(EMenuType.PlayFxHUD,

@@ -20,6 +20,7 @@ public class MapArea : MonoBehaviour {
     private Vector2 m_SlideTargetPoint;
     private float   m_SlideSpeed = 10f;
     private bool    m_InitView ;
+    private HashSet<int> m_MissionIdS;
 
     private MapMoveUpdate m_MapMove;
 
@@ -83,7 +84,7 @@ public class MapArea : MonoBehaviour {
 
             if (m_CurrentMap == null) {
                 // The map may arrive later through CompleteMap, so m_PageAreaS can stay null until
-                // then and the page methods do nothing.
+                // then and the page methods do nothing; the last mission set is applied on arrival.
                 MonoBehaviourSingleton<PreloadAssetMono>.Instance.GetMapObj(mapABName, CompleteMap);
             }
         }
@@ -119,6 +120,9 @@ public class MapArea : MonoBehaviour {
         m_MapMove.SetRect(-movableAreaVector, movableAreaVector);
 
         m_PageAreaS  = mapObj.GetComponentsInChildren<MapArea_Page>();
+        if (m_MissionIdS != null) {
+            RefreshMission(m_MissionIdS);
+        }
 
         ClearMoveTarget();
     }
@@ -182,6 +186,7 @@ public class MapArea : MonoBehaviour {
     }
 
     public void RefreshMission(HashSet<int> missionIdS) {
+        m_MissionIdS = missionIdS;
         HideMissionS();
         var iter = missionIdS.GetEnumerator();
         while ( iter.MoveNext()) {

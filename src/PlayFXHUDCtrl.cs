@@ -17,8 +17,8 @@ public class PlayFxHUDCtrl : UIBase
         obj.SetActive(true);
     }
     /// <summary>
-    /// Every effect added while the HUD is shown is destroyed when it is hidden; entries that are
-    /// already destroyed are skipped.
+    /// Every effect still in the list (the FX manager takes out those it stops or recycles) is
+    /// destroyed when the HUD is hidden; entries that are already destroyed are skipped.
     /// </summary>
     void OnDisable()
     {

@@ -263,4 +263,21 @@ public class AudioFxCameraTests
         Assert.Equal(~(cfg.UILayerMask | cfg.DistortionLayerMask), camera.cullingMask);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void AUiFxPlayedWithACodeByAGameEventIsGoneOnceStoppedByThatCode()
+    {
+        BootTests.BootToTitle();
+        new GE_PlayUIFx { FxId = 1, UniqueCode = 31 }.Active();
+        PlayFxHUDCtrl hud = null;
+        TestWorld.RunUntil(() => (hud = Singleton<UIManager>.Instance.GetUI<PlayFxHUDCtrl>(EMenuType.PlayFxHUD)) && hud.PlayFxObjs.Count == 1);
+        GameObject shown = hud.PlayFxObjs[0];
+        Assert.True(shown.activeSelf);
+
+        new GE_StopFx { UniqueCode = 31 }.Active();
+
+        Assert.False(shown.activeSelf);
+        Assert.Empty(hud.PlayFxObjs);
+        Assert.Empty(Engine.Exceptions);
+    }
 }

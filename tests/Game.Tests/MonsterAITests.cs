@@ -199,4 +199,40 @@ public class MonsterAITests
         Assert.Same(Hero, Battle.GetClosestEnemy(by, false, 20f, 5f, ESideCode.Monster, true, true, false));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void AChaserAboveTheHeroPressesDownTowardsIt()
+    {
+        StartInSpawnPage();
+        Battle.EncounterWithEnemy(new SpawnInfo(2002, false, new Vector3(-5, 2, 0)));
+        WaitForMonsters(1);
+        MobAgent chaser = Mobs.Single();
+        EnterWalkState(chaser);
+
+        TestWorld.RunUntil(() => chaser.AgentAnimator.GetInteger("upDown") != 0);
+
+        Assert.True(chaser.FeetPos.y > Hero.FeetPos.y);
+        Assert.Equal(-1, chaser.AgentAnimator.GetInteger("upDown"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFleeingFlyerFliesAwayFromTheHero()
+    {
+        StartInSpawnPage();
+        // A flying monster as a prefab would hold it, handed to a fleeing monster's controller as the pool does.
+        GameObject obj = new GameObject("FlyMob");
+        obj.AddComponent<BoxCollider2D>();
+        FlyMob3dAgent flyer = obj.AddComponent<FlyMob3dAgent>();
+        obj.SetActive(false);
+        new AIController(-1, ConfigManager.MonsterConfigs.ConfigDict[2003], ESideCode.Monster, new Vector3(-7, 1, 0), false).OnObjectOrderReturn(obj);
+        WaitForMonsters(1);
+        EnterWalkState(flyer);
+
+        float gap = flyer.CenterPos.x - Hero.CenterPos.x;
+        Engine.Run(60);
+
+        Assert.True(flyer.CenterPos.x - Hero.CenterPos.x > gap + 0.5f);
+        Assert.Empty(Engine.Exceptions);
+    }
 }

@@ -363,4 +363,17 @@ public class PauseTests
         Save.ReadAllSaveFiles();
         Assert.Equal(0, Save.GetGameData(0).CharaData.Soul);
     }
+
+    [Fact]
+    public void AnAcceptedMissionsPageIsFlaggedOnTheFirstOpenOfTheMissionMenu()
+    {
+        StartSavedGame();
+        Save.AddMissionMark(1);
+
+        OpenFromPause(1, EMenuType.PauseMissionMenu);
+        TestWorld.RunUntil(() => Object.FindObjectsOfType<MapArea_Page>().Any(p => p.name == "10"));
+
+        Assert.True(MapNode<Image>("10", "MissionFrag").enabled);
+        Assert.Empty(Engine.Exceptions);
+    }
 }

@@ -185,7 +185,7 @@ public class SkillTests
         TestWorld.Press(KeyCode.U);
         Assert.Equal(80, Sword.RemainMana);
 
-        // A cost in percent mode takes that share of the mana capacity, while it lasts.
+        // A cost in percent mode takes that share of the mana capacity, and is refused once less than that share remains.
         Skill skill = new Skill(JsonDataItem.FromJsonString<SkillData>(
             "{\"className\": \"SkillData\", \"AbilityDatas\": [{\"className\": \"AData_AttachBuff\", \"ResponseType\": \"CarrierTrigger\", \"BuffId\": 1, \"Duration\": 9.0, " +
             "\"SpecialCostDatas\": [{\"className\": \"AbilitySpecialCostData\", \"CostManaByPercent\": true, \"Amount\": 0.5}]}]}"));
@@ -195,8 +195,8 @@ public class SkillTests
             skill.Cast();
             Engine.Step();
         }
-        Assert.Equal(0, Sword.RemainMana);
-        Assert.Equal(2, hero.AbilityMgr.GetBuffStackCount(1));
+        Assert.Equal(30, Sword.RemainMana);
+        Assert.Equal(1, hero.AbilityMgr.GetBuffStackCount(1));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -228,6 +228,19 @@ public class SkillTests
         TestWorld.Press(KeyCode.U);
         Engine.Run(70);
         Assert.True(hero.AbilityMgr.IsKillCooled(905));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheFanWornCastsItsBaseSkill()
+    {
+        ProtagnistAgent hero = StartWithSword();
+        Data.AddArtifact("Fan");
+        Data.SetArtifactSlot("Fan", Data.ArtifactCurrentSlot);
+
+        TestWorld.Press(KeyCode.U);
+
+        Assert.False(hero.AbilityMgr.IsKillCooled(906));
         Assert.Empty(Engine.Exceptions);
     }
 }
