@@ -973,36 +973,6 @@ public class ConsoleCtrlInGame : WindowBase
                 }
                 break;
             case "add":
-                switch (word2)
-                {
-                    case "item":
-                        if (isNum1 && isNum2)
-                        {
-                            string itemName = GetItemName(value1);
-                            // The item must exist in the config before the count is changed. A
-                            // negative amount lowers the count, and the log adds "+" only for
-                            // positive amounts.
-                            if (itemName != null)
-                            {
-                                var item = Singleton<SaveDataManager>.Instance.CurrProtagData.ChangeStoryItemCount(value1, value2);
-                                AppendLog($"道具 {itemName}{(value2 > 0 ? " +" : " ")}{word4}\t\t当前持有数 {item.Count}");
-                            }
-                            else
-                            {
-                                AppendLog($"不存在道具 {value1}");
-                            }
-
-                        }
-                        else
-                        {
-                            LogUnvalidCommand();
-                        }
-                        break;
-                    default:
-                        LogUnvalidCommand();
-                        break;
-                }
-                break;
             case "del":
                 switch (word2)
                 {
@@ -1010,15 +980,19 @@ public class ConsoleCtrlInGame : WindowBase
                         if (isNum1 && isNum2)
                         {
                             string itemName = GetItemName(value1);
+                            // The item must exist in the config before the count is changed. A
+                            // negative amount lowers the count (del takes the amount off), and the
+                            // log adds "+" only for positive amounts.
                             if (itemName != null)
                             {
-                                var item = Singleton<SaveDataManager>.Instance.CurrProtagData.ChangeStoryItemCount(value1, -value2);
-                                AppendLog($"道具 {itemName} -{word4}\t\t当前持有数 {item.Count}");
+                                var item = Singleton<SaveDataManager>.Instance.CurrProtagData.ChangeStoryItemCount(value1, word1 == "del" ? -value2 : value2);
+                                AppendLog($"道具 {itemName}{(word1 == "del" ? " -" : value2 > 0 ? " +" : " ")}{word4}\t\t当前持有数 {item.Count}");
                             }
                             else
                             {
                                 AppendLog($"不存在道具 {value1}");
                             }
+
                         }
                         else
                         {
