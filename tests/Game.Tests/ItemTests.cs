@@ -7,20 +7,20 @@ public class ItemTests
 {
     private static UIManager UI => Singleton<UIManager>.Instance;
 
-    /// <summary>Boots to the title and starts a new game in slot 0 as the character select does.</summary>
-    private static ProtagRuntimeData NewGame()
+    /// <summary>Boots to the title and starts a new game of the hero in slot 0 as the character select does.</summary>
+    private static ProtagRuntimeData NewGame(EProtagnist hero = EProtagnist.LuYunChuan)
     {
         BootTests.BootToTitle();
         SaveDataManager save = Singleton<SaveDataManager>.Instance;
         save.ReadAllSaveFiles();
-        save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
+        save.PlayWithSaveSlot_New(0, hero);
         return save.CurrProtagData;
     }
 
     /// <summary>Starts the new game's save at page 1001 as the title menu does and waits for the hero.</summary>
-    private static ProtagnistAgent StartGame()
+    private static ProtagnistAgent StartGame(EProtagnist hero = EProtagnist.LuYunChuan)
     {
-        ProtagRuntimeData data = NewGame();
+        ProtagRuntimeData data = NewGame(hero);
         SaveDataManager save = Singleton<SaveDataManager>.Instance;
         data.PageId = 1001;
         data.PortId = 1;
@@ -112,11 +112,11 @@ public class ItemTests
         ProtagRuntimeData data = Singleton<SaveDataManager>.Instance.CurrProtagData;
         var gain = (GE_AddRemoveItem)GameEvent.Factory(EGameEventType.AddRemoveItem);
         gain.ItemType = EGameItemType.Equip;
-        gain.Name = "Sword";
+        gain.Name = "Fan";
 
         gain.Active();
         TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.GetActifactWindow));
-        Assert.Equal("Sword", data.EquipedArtifact.UniqueName);
+        Assert.Equal("Fan", data.EquipedArtifact.UniqueName);
         Engine.Run((int)((XUtil.GetGGC().HideTutorialWindow + 1) * 60) + 5);
         TestWorld.Press(KeyCode.Return);
         Assert.True(gain.IsFinished);
@@ -124,7 +124,7 @@ public class ItemTests
 
         var again = (GE_AddRemoveItem)GameEvent.Factory(EGameEventType.AddRemoveItem);
         again.ItemType = EGameItemType.Equip;
-        again.Name = "Sword";
+        again.Name = "Fan";
         again.Active();
         Assert.True(again.IsFinished);
         Engine.Step();
@@ -176,6 +176,58 @@ public class ItemTests
         TestWorld.Press(KeyCode.Return);
         Assert.Equal(2, data.Level);
         Assert.Equal(50, data.Soul);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    /// <summary>Levels bought in the level-up menu raise each hero's HP cap and attack, the menu shows each value and the next
+    /// level's, and right of the upgrade button is the first node of the hero's main weapon with its soul cost.</summary>
+    [Fact]
+    public void LevelsBoughtRaiseEachHerosHpCapAndAttackAndTheMenuShowsTheValuesAndTheWeaponNode()
+    {
+        foreach (EProtagnist id in new[] { EProtagnist.LuYunChuan, EProtagnist.XiaHouXue })
+        {
+            ProtagnistAgent hero = StartGame(id);
+            Singleton<SaveDataManager>.Instance.CurrProtagData.ModifySoul(2000);
+            UI.ShowUI(EMenuType.RoleLevelUpMenu);
+            TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.RoleLevelUpMenu));
+            Transform rows = UI.GetUI<RoleLevelUpMenu>(EMenuType.RoleLevelUpMenu).transform.Find("DownCanvas/ProtagRoot");
+
+            for (int i = 0; i < 4; i++)
+                TestWorld.Press(KeyCode.Return);
+            Assert.Equal(5, hero.PlayerProp.CharLevel);
+            Assert.Equal(140, hero.Properties.Hp.PropCap);
+            Assert.Equal(14, hero.PlayerProp.Attack);
+            Assert.Equal(new[] { "140", "150", "14", "15" }, new[] { "Health/Value", "Health/addValue", "Attack/Value", "Attack/addValue" }.Select(p => rows.FindComponentAtPath<XTextMeshUGUI>(p).text));
+            TestWorld.Press(KeyCode.D);
+            Assert.Equal("900/100", rows.parent.FindComponentAtPath<XTextMeshUGUI>("ArTxtRoot/CostSoulNumber").text);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    /// <summary>A new game owns its hero's main weapon: Return on its first node in the level-up menu buys it for souls, the keys lead
+    /// back to the upgrade button, and the node's skill is worn again after a reload.</summary>
+    [Fact]
+    public void TheMainWeaponsNodeIsBoughtByKeysInTheLevelUpMenuAndItsSkillIsWornAfterAReload()
+    {
+        StartGame();
+        ProtagRuntimeData data = Singleton<SaveDataManager>.Instance.CurrProtagData;
+        Artifact.Artifact sword = data.GetOwnedArtifact("Sword");
+        data.ModifySoul(150);
+        UI.ShowUI(EMenuType.RoleLevelUpMenu);
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.RoleLevelUpMenu));
+
+        TestWorld.Press(KeyCode.D);
+        TestWorld.Press(KeyCode.Return);
+        Assert.True(sword.GetSkillNode("A").IsActivated);
+        Assert.Equal(50, data.Soul);
+        TestWorld.Press(KeyCode.A);
+        Assert.Equal("BtnUpgrade", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
+        Singleton<SaveDataManager>.Instance.SaveCurrentData();
+
+        ContinueSavedGame();
+        TestWorld.AddSceneCamera();
+        TestWorld.Press(KeyCode.U);
+        Assert.Equal(2, Object.FindObjectsOfType<SummonUnit>().Length);
         Assert.Empty(Engine.Exceptions);
     }
 
