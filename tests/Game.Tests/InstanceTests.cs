@@ -198,11 +198,16 @@ public class InstanceTests
         Engine.Run(frames);
     }
 
-    /// <summary>Boots to the title with the first hero's game cleared and two boss-run records kept, and opens the time-attack menu from it.</summary>
-    internal static void OpenTimeAttackMenu()
+    /// <summary>Boots to the title with the first hero's game cleared (and the second's, if asked) and two boss-run records kept, and opens the time-attack menu from it.</summary>
+    internal static void OpenTimeAttackMenu(bool bothCleared = false)
     {
         BootTests.BootToTitle();
         TestWorld.AddSceneCamera();
+        if (bothCleared)
+        {
+            Save.PlayWithSaveSlot_New(1, EProtagnist.XiaHouXue);
+            Save.OnGameClear();
+        }
         Save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
         Save.OnGameClear();
         Save.GameSettings.AddNewRecord(EProtagnist.LuYunChuan, ETimeAttackMode.LYCBoss, 1, 999f);
@@ -270,6 +275,40 @@ public class InstanceTests
         TestWorld.PressTo(KeyCode.Escape, EMenuType.TitleMenu);
         Assert.False(UI.IsShowingUI(EMenuType.TimeAttackMenu));
         Assert.False(Singleton<GameInfo>.Instance.IsTAMode);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void EachBossSetStartsOnAShippedBossPageWithTheListedArtifactsInItsSlots()
+    {
+        OpenTimeAttackMenu(true);
+        // The first hero's boss set, then the second's as the second hero, then all bosses; each run is walked to its end.
+        for (int i = 0; i < 3; i++)
+        {
+            if (i > 0)
+            {
+                TestWorld.Press(KeyCode.S);
+            }
+            if (i == 1)
+            {
+                TestWorld.Press(KeyCode.D);
+            }
+            TestWorld.Press(KeyCode.Return);
+            TestWorld.RunUntil(() => Stages.CurrPageId == 9000);
+            WaitForStage();
+            Assert.Equal((ETimeAttackMode)(i + 1), Singleton<TAInfo>.Instance.TAMode);
+            Assert.Equal(i == 0 ? EProtagnist.LuYunChuan : EProtagnist.XiaHouXue, Save.CurrProtagData.CharacterEnum);
+            Assert.Equal(new[] { "Sword", "Fan", "", "" }, Save.CurrProtagData.ArtifactSlots);
+            Assert.Equal("Sword", Save.CurrProtagData.EquipedArtifact.UniqueName);
+
+            Engine.Run(20);
+            Battle.TeleportPlayerAgentTo(new Vector2(18, 0));
+            TestWorld.RunUntil(() => Stages.CurrPageId == 9001);
+            WaitForStage();
+            Battle.TeleportPlayerAgentTo(new Vector2(15, 0));
+            TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.TimeAttackMenu));
+            Engine.Step();
+        }
         Assert.Empty(Engine.Exceptions);
     }
 }

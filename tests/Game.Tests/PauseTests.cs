@@ -138,6 +138,30 @@ public class PauseTests
         Assert.Equal(new[] { 0, 6004 }, new[] { data.GetStoryIdBySlot(0), data.GetStoryIdBySlot(1) });
     }
 
+    [Fact]
+    public void AnAmuletIsRefusedAnUpgradeWithTooFewSoulsThenUpgradesOnceForItsCost()
+    {
+        StartSavedGame();
+        ProtagRuntimeData data = Save.CurrProtagData;
+        data.ChangeStoryItemCount(6004, 1);
+        OpenInventory();
+        XTextMeshUGUI cost = UI.GetUI<PauseInventoryMenu_New>(EMenuType.PauseInventoryMenu_new).transform.Find("SkillDesc/CostSoul").GetComponent<XTextMeshUGUI>();
+        Assert.Equal("100", cost.text);
+
+        TestWorld.Press(KeyCode.Return);
+        PressTo(KeyCode.Return, EMenuType.CustomTipWindow);
+        PressTo(KeyCode.Return, EMenuType.PauseInventoryMenu_new);
+        Assert.Equal(1, data.GetStoryLevel(6004));
+
+        data.ModifySoul(150);
+        TestWorld.Press(KeyCode.Return);
+        TestWorld.Press(KeyCode.Return);
+        Assert.Equal(2, data.GetStoryLevel(6004));
+        Assert.Equal(50, data.Soul);
+        Assert.Equal("Max", cost.text);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     /// <summary>A part of the map node named by its map page id.</summary>
     private static T MapNode<T>(string node, string part) where T : Component
     {

@@ -115,6 +115,30 @@ public class SaveTests
     }
 
     [Fact]
+    public void TheAllHardChallengesAchievementComesOnlyWithAHardClearOfTheListedInstance()
+    {
+        TestWorld.ContinueSavedGame(1000, 0, save =>
+        {
+            save.SetEventValue(XUtil.EVENT_LYC_InstancePrefix, 1030);
+            save.CurrProtagData.SetDifficulty(2);
+        });
+        PlatformManager platform = Singleton<PlatformManager>.Instance;
+        platform.Init();
+        platform.ResetAllStatsAndAchievements();
+        // The boot's read of the slots, as the game does it once Steam is up.
+        Singleton<SaveDataManager>.Instance.ReadAllSaveFiles();
+        Assert.True(platform.GetAchievement(EAchievement.LYC_All_Hard_Challenges, out bool granted) && !granted);
+        Assert.True(platform.GetAchievement(EAchievement.XHX_All_Hard_Challenges, out granted) && !granted);
+
+        Engine.Run(2);
+        InstanceTests.EnterInstance();
+        InstanceTests.ReachTheClear(EMenuType.InstanceRewardMenu);
+        Assert.True(platform.GetAchievement(EAchievement.LYC_All_Hard_Challenges, out granted) && granted);
+        Assert.True(platform.GetAchievement(EAchievement.XHX_All_Hard_Challenges, out granted) && !granted);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TimeAttackRecordsAreSortedCappedAndKept()
     {
         BootTests.BootToTitle();
