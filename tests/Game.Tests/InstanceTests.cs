@@ -36,7 +36,7 @@ public class InstanceTests
     }
 
     /// <summary>Rests at the shrine of page 1000 and opens the instance list from the rest menu.</summary>
-    private static void OpenInstanceList()
+    internal static void OpenInstanceList()
     {
         Battle.TeleportPlayerAgentTo(new Vector2(-10, 0));
         TestWorld.RunUntil(() => UI.IsShowingInteractiveHint);

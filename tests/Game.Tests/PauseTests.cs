@@ -53,7 +53,7 @@ public class PauseTests
     }
 
     /// <summary>Pauses, moves down to the pause menu's entry at the index and opens it.</summary>
-    private static void OpenFromPause(int entry, EMenuType menu)
+    internal static void OpenFromPause(int entry, EMenuType menu)
     {
         PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
         for (int i = 0; i < entry; i++)
@@ -163,7 +163,7 @@ public class PauseTests
     }
 
     /// <summary>A part of the map node named by its map page id.</summary>
-    private static T MapNode<T>(string node, string part) where T : Component
+    internal static T MapNode<T>(string node, string part) where T : Component
     {
         return Object.FindObjectsOfType<MapArea_Page>().First(p => p.name == node).transform.Find(part).GetComponent<T>();
     }

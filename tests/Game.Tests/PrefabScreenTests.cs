@@ -41,11 +41,7 @@ public class PrefabScreenTests
     public void TheShrinesInstanceListShowsASlotWithItsNumberInEachRewardRowAndTheTimes()
     {
         InstanceTests.StartAtShrine(true);
-        Singleton<BattleManager2D>.Instance.TeleportPlayerAgentTo(new Vector2(-10, 0));
-        TestWorld.RunUntil(() => UI.IsShowingInteractiveHint);
-        TestWorld.PressTo(KeyCode.J, EMenuType.FaneMenu);
-        TestWorld.Press(KeyCode.D);
-        TestWorld.PressTo(KeyCode.Return, EMenuType.RoleInstanceMenu);
+        InstanceTests.OpenInstanceList();
         Transform menu = UI.GetUI<RoleInstanceMenu>(EMenuType.RoleInstanceMenu).transform;
 
         // Instance 1030: first clear 2 essence and story item 3003, then 10, 100 and 1000 souls for 90, 60 and 30 s; none claimed yet.
@@ -78,16 +74,14 @@ public class PrefabScreenTests
     /// <summary>Opens the pause menu's Mission entry and waits for the chapter map's page nodes.</summary>
     private static void OpenChapterMap()
     {
-        TestWorld.PressTo(KeyCode.Escape, EMenuType.PausePreMenu_New);
-        TestWorld.Press(KeyCode.S);
-        TestWorld.PressTo(KeyCode.Return, EMenuType.PauseMissionMenu);
+        PauseTests.OpenFromPause(1, EMenuType.PauseMissionMenu);
         TestWorld.RunUntil(() => Object.FindObjectsOfType<MapArea_Page>().Any());
     }
 
     /// <summary>Whether the image on a part of the map node named by its map page id is lit.</summary>
     private static bool Lit(string node, string part)
     {
-        return Object.FindObjectsOfType<MapArea_Page>().Single(p => p.name == node).transform.Find(part).GetComponent<Image>().enabled;
+        return PauseTests.MapNode<Image>(node, part).enabled;
     }
 
     [Fact]
