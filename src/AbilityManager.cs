@@ -284,6 +284,11 @@ public class AbilityManager
                 return;
             }
             
+            if (_obsBuffIds.Remove(buffId))
+            {
+                Buffs.Remove(buffId);
+            }
+
             Buff buff = null;
             if (Buffs.TryGetValue(buffId, out buff))
             {
@@ -330,9 +335,9 @@ public class AbilityManager
                 {
                     var buff = itr.Current.Value;
                     buff.Update(deltaTime);
-                    // A stack count of exactly zero retires the buff. Counts pushed below zero are
-                    // not caught here.
-                    if (buff.IsOutOfTime || buff.StackCount == 0)
+                    // A stack count of zero retires the buff, unless it was already taken off and
+                    // waits for removal.
+                    if ((buff.IsOutOfTime || buff.StackCount == 0) && !_obsBuffIds.Contains(itr.Current.Key))
                     {
                         // out of time
                         buff.OnTakeOff(true);
@@ -385,10 +390,9 @@ public class AbilityManager
         while (itr.MoveNext())
         {
             var buff = itr.Current.Value;
-            if (buff.StateType == state)
+            if (buff.StateType == state && _obsBuffIds.Add(itr.Current.Key))
             {
                 buff.OnTakeOff(true);
-                _obsBuffIds.Add(itr.Current.Key);
             }
         }
     }
@@ -398,13 +402,12 @@ public class AbilityManager
         Buff buff = null;
         if (Buffs.TryGetValue(buffId, out buff))
         {
-            // With the default int.MaxValue, a buff of 1 stack lands on -2147483646, not zero, so
-            // it is not taken off here.
+            // The StackCount setter clamps at zero, so the default int.MaxValue takes off every
+            // stack.
             buff.StackCount -= Count;
-            if (buff.StackCount == 0)
+            if (buff.StackCount == 0 && _obsBuffIds.Add(buffId))
             {
                 buff.OnTakeOff(triggerDisapearEvent);
-                _obsBuffIds.Add(buffId);
             }
         }
     }
@@ -428,10 +431,9 @@ public class AbilityManager
         foreach (var buffPair in Buffs)
         {
             var buff = buffPair.Value;
-            if (buff.StateType != EBuffState.None && buff.StateType != EBuffState.Story)
+            if (buff.StateType != EBuffState.None && buff.StateType != EBuffState.Story && _obsBuffIds.Add(buffPair.Key))
             {
                 buff.OnTakeOff(true);
-                _obsBuffIds.Add(buffPair.Key);
             }
         }
     }
@@ -441,10 +443,9 @@ public class AbilityManager
         foreach (var buffPair in Buffs)
         {
             var buff = buffPair.Value;
-            if (buff.StateType == EBuffState.None)
+            if (buff.StateType == EBuffState.None && _obsBuffIds.Add(buffPair.Key))
             {
                 buff.OnTakeOff(true);
-                _obsBuffIds.Add(buffPair.Key);
             }
         }
     }
@@ -458,9 +459,13 @@ public class AbilityManager
         var itr = Buffs.GetEnumerator();
         while(itr.MoveNext())
         {
-            itr.Current.Value.OnTakeOff(true);
+            if (!_obsBuffIds.Contains(itr.Current.Key))
+            {
+                itr.Current.Value.OnTakeOff(true);
+            }
         }
         Buffs.Clear();
+        _obsBuffIds.Clear();
     }
 
     private bool CheckBuffResist(EBuffState buffState)

@@ -72,6 +72,22 @@ public class SkillTests
     }
 
     [Fact]
+    public void ABuffTakenOffAndAddedAgainBeforeTheNextUpdateStaysOn()
+    {
+        ProtagnistAgent hero = StartWithSword();
+        hero.AbilityMgr.AddPreBuff(1501);
+        Engine.Step();
+
+        hero.AbilityMgr.RemoveBuff(1501);
+        hero.AbilityMgr.AddPreBuff(1501);
+        Engine.Step();
+
+        Assert.Equal(1, hero.AbilityMgr.GetBuffStackCount(1501));
+        Assert.Equal(1.5f, hero.Properties.AttackFactor);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TheSwordBulletFliesThroughAMonsterHittingItOncePerIntervalAndIsRecycled()
     {
         ProtagnistAgent hero = StartWithSword();
