@@ -545,7 +545,7 @@ public class ShakeInfo2D {
         _timer += elapsedTime;
         _perlinTraval += elapsedTime * ValidFrequnce;
         Vector2 curOffset = new Vector2((Mathf.PerlinNoise(_perlinPos.x + _perlinTraval, 0f) - 0.5f) * ValidAmout,
-            HoriMoveOnly ? 0f : (Mathf.PerlinNoise(0f, _perlinPos.y + _perlinTraval) - 0.5f));
+            HoriMoveOnly ? 0f : (Mathf.PerlinNoise(0f, _perlinPos.y + _perlinTraval) - 0.5f) * ValidAmout);
         // This returns the change since the last frame, not the absolute offset, so callers can
         // add it onto a position that is moving.
         Vector2 offset = curOffset - _prevOffset;
