@@ -244,7 +244,7 @@ namespace Alrolio
                     left = resultIndex;
                 }
                 // 往左边执行二份
-                else if (value < resultValueMid)
+                else
                 {
                     right = resultIndex;
                 }
@@ -326,7 +326,7 @@ namespace Alrolio
                     left = resultIndex;
                 }
                 // 往左边执行二份
-                else if (value < resultValueMid)
+                else
                 {
                     right = resultIndex;
                 }
