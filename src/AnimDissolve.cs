@@ -30,8 +30,8 @@ public class AnimDissolve : StateMachineBehaviour
         }
         if (_agent)
         {
-            // Only the enter path checks EnableDissolve; the update path below starts the dissolve
-            // whenever the trigger fires.
+            // Both the enter path and the update path below start the dissolve only when
+            // EnableDissolve is set.
             if (oneShotTrigger.Update(animatorStateInfo.normalizedTime)!=null && EnableDissolve)
             {
                 _agent.StartDissolve();
@@ -47,7 +47,7 @@ public class AnimDissolve : StateMachineBehaviour
     {
         if (_agent)
         {
-            if (oneShotTrigger.Update(animatorStateInfo.normalizedTime)!=null)
+            if (oneShotTrigger.Update(animatorStateInfo.normalizedTime)!=null && EnableDissolve)
             {
 
                 _agent.StartDissolve();
