@@ -89,11 +89,10 @@ public class AnimForceDashToTarget : StateMachineBehaviour
     void ForceDashToTarget()
     {
 
-        // SetTargetAsPlayer with no valid player falls back to the AI target when one exists, yet
-        // the next line still takes the player agent.
+        // SetTargetAsPlayer with no valid player falls back to the AI target when one exists.
         if ((SetTargetAsPlayer && Singleton<BattleManager2D>.Instance.IsPlayerAgentValid) || _ai.DT.TargetAgent)
         {
-            BaseAgent targetAgent = SetTargetAsPlayer
+            BaseAgent targetAgent = (SetTargetAsPlayer && Singleton<BattleManager2D>.Instance.IsPlayerAgentValid)
                 ? Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent : _ai.DT.TargetAgent.Target;
             Vector2 distVec = targetAgent.CenterPos - _agent.CenterPos;
             // With a named body part, the dash is measured from whichever matching part is nearest
