@@ -15,6 +15,7 @@ public class AnimGravityFactor : StateMachineBehaviour
 
     private AnimIntervalTrigger _trigger;
     private BaseAgent _agent;
+    private bool _inWindow;
 
     void Awake()
     {
@@ -30,6 +31,7 @@ public class AnimGravityFactor : StateMachineBehaviour
     public override void OnStateEnter(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
     {
         _trigger.Reset();
+        _inWindow = false;
 
         if (!_agent)
         {
@@ -38,8 +40,7 @@ public class AnimGravityFactor : StateMachineBehaviour
         if (_agent)
         {
             var Trigger = _trigger.Update(animatorStateInfo.normalizedTime);
-            // Any edge of the interval, entering or leaving, applies the factor again; the value
-            // is only restored on exit.
+            // Entering the interval applies the factor; leaving it restores the value, as does exit.
             if (Trigger != null)
             {
                 HandleGravityFactor();
@@ -71,6 +72,14 @@ public class AnimGravityFactor : StateMachineBehaviour
 
     private void HandleGravityFactor()
     {
-        _agent.GravityFactor = GravityFactor;
+        _inWindow = !_inWindow;
+        if (_inWindow)
+        {
+            _agent.GravityFactor = GravityFactor;
+        }
+        else
+        {
+            _agent.ResetGravityFactor();
+        }
     }
 }
