@@ -79,9 +79,9 @@ public class AnimShootBullet : StateMachineBehaviour
         // With one shot the delta stays 0 and GetAngleForBullet uses ShootAngle directly.
         if (_validShootCount > 1)
         {
-            // Divides by the count, not count minus one, so e.g. a spread of 90 with 3 shots
-            // around angle 0 gives -45, -15 and 15.
-            _evenSpreadDeltaAngle = AngleSpread / _validShootCount;
+            // Divides by the count minus one, so e.g. a spread of 90 with 3 shots
+            // around angle 0 gives -45, 0 and 45.
+            _evenSpreadDeltaAngle = AngleSpread / (_validShootCount - 1);
         }
     }
 
@@ -191,7 +191,7 @@ public class AnimShootBullet : StateMachineBehaviour
                 _validShootCount == 1 ?
                     this.ShootAngle :
                     this._evenSpreadStartAngle +
-                    this._evenSpreadDeltaAngle * index;
+                    this._evenSpreadDeltaAngle * (index % this._validShootCount);
         }
     }
 
