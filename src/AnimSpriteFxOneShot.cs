@@ -125,14 +125,14 @@ public class AnimSpriteFxOneShot : StateMachineBehaviour
         }
         else
         {
-            // Unused; the scale applied below is the agent's ValidScale.
+            // Used only when there is no agent; otherwise the agent's ValidScale applies.
             Vector3 scale = animator.transform.localScale;
 
             // Multiplying by the X scale mirrors the angle for a flipped character, e.g. base 30
             // at scale -1 gives -30.
-            float angle = this._agent.ValidScale.x * (config.BaseAngle + Random.Range(-config.AngleRandom * 0.5f, config.AngleRandom * 0.5f));
+            float angle = (this._agent ? this._agent.ValidScale.x : scale.x) * (config.BaseAngle + Random.Range(-config.AngleRandom * 0.5f, config.AngleRandom * 0.5f));
 
-            Vector3 fixedOffsetVec = XMath.MultiplyVec3((Vector3)this.Offset, this._agent.ValidScale);
+            Vector3 fixedOffsetVec = XMath.MultiplyVec3((Vector3)this.Offset, this._agent ? this._agent.ValidScale : scale);
             Vector3 position = animator.rootPosition;
             if (this._agent)
             {
@@ -146,10 +146,10 @@ public class AnimSpriteFxOneShot : StateMachineBehaviour
                             config.SpriteFxName,
                             position + fixedOffsetVec,
                             angle,
-                            this._agent.IsFacingRight,
+                            this._agent ? this._agent.IsFacingRight : scale.x >= 0,
                             null);
 
-            if (this.AnimStopable)
+            if (this.AnimStopable && this._agent)
             {
                 this._agent.AddAnimStopableSpriteFx(playId);
             }
