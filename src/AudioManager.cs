@@ -954,7 +954,11 @@ public class AudioManager : ManagerSingleton<AudioManager>
         foreach (var kvp in _sound2Del)
         {
             AudioSource aus = kvp.Value.AudioSrc;
-            _playingSounds.Remove(kvp.Key);
+            AudioPlayingInfo current;
+            if (_playingSounds.TryGetValue(kvp.Key, out current) && current == kvp.Value)
+            {
+                _playingSounds.Remove(kvp.Key);
+            }
             GameObject go = aus.gameObject;
             Singleton<AudioClipPool>.Instance.RecycleClip(aus.clip, false);
             Object.Destroy(go);
@@ -1137,7 +1141,7 @@ public class AudioManager : ManagerSingleton<AudioManager>
             {
                 CurrVolume = FadeFinished ? 1f : Mathf.Min(FadePercent, 1f);
             }
-            else
+            else if (!IsPaused)
             {
                 IsStoped = true;
             }

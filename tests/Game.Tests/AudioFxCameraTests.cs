@@ -54,6 +54,27 @@ public class AudioFxCameraTests
     }
 
     [Fact]
+    public void ALoopStoppedAndPlayedAgainUnderItsIdInOneFrameStaysTrackedSoItsNextStopEndsIt()
+    {
+        BootTests.BootToTitle();
+        TestWorld.RunUntil(() => Playing("BGM_Title").Length == 1);
+        AudioClip clip = Playing("BGM_Title")[0].clip;
+        AudioManager audio = Singleton<AudioManager>.Instance;
+        audio.PlayAudioClip(clip, true, 5);
+        Engine.Step();
+
+        audio.StopAudioClip(5);
+        audio.PlayAudioClip(clip, true, 5);
+        Engine.Run(2);
+        Assert.True(audio.IsAudioPlaying(5));
+        audio.StopAudioClip(5);
+        Engine.Run(2);
+
+        Assert.Single(Playing("BGM_Title"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void VolumesMapToMixerDecibelsInTwoSegmentsAThirdCopyOfASoundIsCutShortAndANewStageUnloadsFadedMusic()
     {
         BootTests.BootToTitle();
