@@ -100,8 +100,8 @@ public class BaseCameraController : MonoBehaviour
 				return forceFocusDuration.HasValue && forceFocusDuration.GetValueOrDefault() <= 0f;
 			}
 			// Without a duration, a focus counts as reached once the unclamped follow point is
-			// within FocusTolerance of the interest.
-			return XMath.GapInRange((Vector2)_sollenPosWithoutShake, (Vector2)_interestPos, FocusTolerance);
+			// within FocusTolerance of the interest plus the camera offset.
+			return XMath.GapInRange((Vector2)_sollenPosWithoutShake, (Vector2)(_interestPos + _offSetFromInterest), FocusTolerance);
 		}
 	}
 
@@ -413,11 +413,10 @@ public class BaseCameraController : MonoBehaviour
 		// BattleCameraExtendMin, so the camera moves only once the boss is farther than the
 		// minimum. Example: dx 10, max 8, min 3 moves the interest 5 toward the boss.
 		Vector2 a = Vector2.Min(new Vector2(Mathf.Abs(vector.x), Mathf.Abs(vector.y)), XUtil.GetRealseCfg().BattleCameraExtendMax) - XUtil.GetRealseCfg().BattleCameraExtendMin;
-		// A non-positive axis still feeds its signed value into the sum, which pulls the interest
-		// away from the boss on that axis.
+		// A non-positive axis contributes nothing, so the interest only moves toward the boss.
 		if (a.x > 0f || a.y > 0f)
 		{
-			_interestPos = _playerAgent.FocusPos + a.x * ((!(vector.x > 0f)) ? Vector2.left : Vector2.right) + a.y * ((!(vector.y > 0f)) ? Vector2.down : Vector2.up);
+			_interestPos = _playerAgent.FocusPos + Mathf.Max(a.x, 0f) * ((!(vector.x > 0f)) ? Vector2.left : Vector2.right) + Mathf.Max(a.y, 0f) * ((!(vector.y > 0f)) ? Vector2.down : Vector2.up);
 		}
 	}
 
