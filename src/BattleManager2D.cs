@@ -490,7 +490,7 @@ public sealed class BattleManager2D : ManagerSingleton<BattleManager2D>
 				if (_enemies.Count > 0)
 				{
 					float closestDest = float.PositiveInfinity;
-					Vector2 closestPos = Vector2.zero;
+					Vector2? closestPos = null;
 					foreach (var item in _enemies)
 					{
 						BaseAgent ag = item.Value.CurrentAgent;
@@ -513,10 +513,10 @@ public sealed class BattleManager2D : ManagerSingleton<BattleManager2D>
 						if (closestDest > destSQ)
 						{
 							closestDest = destSQ;
-							closestPos = part.CeterPosition;
+							closestPos = (Vector2)part.CeterPosition;
 						}
 					}
-					// If every enemy is filtered out this returns Vector2.zero rather than null.
+					// If every enemy is filtered out this returns null.
 					return closestPos;
 				}
 				break;
@@ -1554,7 +1554,7 @@ public sealed class BattleManager2D : ManagerSingleton<BattleManager2D>
 			AIController ai;
 			if (_playerSummonAgents.TryGetValue(obj, out ai))
 			{
-				ForceClearEnemy(ai.CurrentAgent);
+				_recycleQueue.Add(ai);
 			}
 			else if (_enemies.TryGetValue(obj, out ai))
 			{
