@@ -324,7 +324,7 @@ public class Bullet : MonoBehaviour
         CreateSpawnFx(SpawnPos, orignDircetion);
         if (FlyAudioName.Length > 0)
         {
-            Singleton<AudioManager>.Instance.PlaySoundClip(FlyAudioName, XUtil.GetAudioABNameByCharacter());
+            Singleton<AudioManager>.Instance.PlaySoundClip(FlyAudioName, XUtil.GetAudioABNameByCharacter(), false, null, false, id => _flyAudioPlayingId = id);
         }
     }
     #endregion
