@@ -78,6 +78,7 @@ public class CameraEffect
     public void StartInvertColorEffect(float faceTime, float duration)
     {
         _currentEffect = EPostEffect.InvertColor;
+        m_InverFact = m_DeltaTime = 0;
         m_FaceTime = faceTime;
         m_Duration = duration;
     }
