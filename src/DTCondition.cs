@@ -514,7 +514,8 @@ public class DTC_CheckAbilityMark : DTCondition
             }
             else
             {
-                mgr = _tree.Target.TargetAgent.Target.AbilityMgr;
+                var target = _tree.Target.TargetAgent.Target;
+                mgr = target ? target.AbilityMgr : null;
             }
 
             // With no ability manager the check fails and nothing is logged, even in debug.
