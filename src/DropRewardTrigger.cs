@@ -133,7 +133,7 @@ public class DropRewardTrigger : MonoBehaviour
 
         // The cast hits only the player layer, so any hit means the player overlaps or is just
         // above the drop.
-        if (IsReadyToBeObtained && Singleton<BattleManager2D>.Instance.IsPlayerAgentValid && _collider.Cast(Vector2.up, _contactFilter, _raycastHits) > 0)
+        if (IsReadyToBeObtained && Singleton<BattleManager2D>.Instance.IsPlayerAgentValid && _collider.Cast(Vector2.up, _contactFilter, _raycastHits, Physics2D.defaultContactOffset) > 0)
         {
             var point = _raycastHits[0].point;
 

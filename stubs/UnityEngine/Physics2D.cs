@@ -15,6 +15,7 @@ namespace UnityEngine
         }
 
         internal static Vector2 gravity = new Vector2(0f, -9.81f);
+        public static float defaultContactOffset { get; set; } = 0.01f;
         private static readonly HashSet<long> s_Ignored = new HashSet<long>();
         private static Dictionary<long, (Collider2D, Collider2D)> s_Pairs = new Dictionary<long, (Collider2D, Collider2D)>();
 
