@@ -23,6 +23,10 @@ public class FilmCoverWindowCtrl : UIBase {
 
     private float _fadeTimer = 1f;
 
+    private Coroutine _fadeIn;
+
+    private Coroutine _fadeOut;
+
     private void SetAlpha(float a) {
         CGroup.alpha = Mathf.Clamp01(a);
     }
@@ -31,16 +35,22 @@ public class FilmCoverWindowCtrl : UIBase {
         base.OnShow();
         this.gameObject.SetActive(true);
         this.SetAlpha(0.0f);
-        this.StartCoroutine(this.Fade());
+        this._fadeOut = null;
+        this._fadeIn = this.StartCoroutine(this.Fade());
     }
 
     /// <summary>
     /// A fade needs an active object to run the coroutine on, so an inactive cover is left as it
-    /// is.
+    /// is. The UI channel calls Hide every frame while hidden, so a running fade-out is not
+    /// restarted, and a running fade-in is stopped so the two do not share the timer.
     /// </summary>
     public override void Hide() {
-        if (this.gameObject.activeSelf) {
-            this.StartCoroutine(this.Fade(false));
+        if (this.gameObject.activeSelf && this._fadeOut == null) {
+            if (this._fadeIn != null) {
+                this.StopCoroutine(this._fadeIn);
+            }
+
+            this._fadeOut = this.StartCoroutine(this.Fade(false));
         }
     }
 
