@@ -57,6 +57,7 @@ public class FinPage : MonoBehaviour {
 
         LifeTimer = 0;
         CanvasAlpha = 0;
+        _isVideoPlayed = false;
 
         // Trimmed before the empty check, so a name of only spaces loads nothing.
         VideoName = VideoName.Trim();
@@ -89,7 +90,7 @@ public class FinPage : MonoBehaviour {
             LifeTimer += deltaTime;
             // Fade-out starts FadeDuration before Duration ends, so a page with Duration 5 and
             // FadeDuration 0.75 begins fading at 4.25 seconds and is gone at about 5.
-            if (Progress != EProgress.FadeOut && LifeTimer > (Duration - FadeDuration)) {
+            if (Progress != EProgress.FadeOut && Progress != EProgress.Finished && LifeTimer > (Duration - FadeDuration)) {
                 Progress = EProgress.FadeOut;
                 _fadeTimer = 0;
             }
