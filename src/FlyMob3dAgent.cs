@@ -49,7 +49,7 @@ public class FlyMob3dAgent : Mob3DAgent {
       _vertSpeed = Mathf.Clamp(_vertSpeed, -maxSpeed, maxSpeed);
     }
     // 缓降
-    else if (_horiSpeed != 0f) {
+    else if (_horiSpeed != 0f || _vertSpeed != 0f) {
       _horiSpeed = Mathf.Abs(_horiSpeed) < Singleton<ManagerRoot>.Instance.GlobalCfg.SpeedThreshold ? 0f : _horiSpeed * Mathf.Clamp01(1f - Time.deltaTime * _validDamp);
       _vertSpeed = Mathf.Abs(_vertSpeed) < Singleton<ManagerRoot>.Instance.GlobalCfg.SpeedThreshold ? 0f : _vertSpeed * Mathf.Clamp01(1f - Time.deltaTime * _validDamp);
     }
