@@ -43,7 +43,7 @@ public class FlyMobSpineAgent : MobSpineAgent {
       _vertSpeed = Mathf.Clamp(_vertSpeed, -maxSpeed, maxSpeed);
     }
     // 缓降
-    else if (_horiSpeed != 0f) {
+    else if (_horiSpeed != 0f || _vertSpeed != 0f) {
       // Below the threshold a speed snaps to zero; otherwise it shrinks by deltaTime times damp
       // per frame, never flipping sign because of Clamp01.
       _horiSpeed = Mathf.Abs(_horiSpeed) < Singleton<ManagerRoot>.Instance.GlobalCfg.SpeedThreshold ? 0f : _horiSpeed * Mathf.Clamp01(1f - Time.deltaTime * _validDamp);
