@@ -174,6 +174,9 @@ public class GE_DriveCharacter : GameEvent
                                 stepVec.Normalize();
                                 stepVec *= MoveSpeed * deltaTime;
 
+                                if (stepVec.sqrMagnitude > (Destination - position).sqrMagnitude)
+                                    stepVec = Destination - position;
+
                                 _targetObj.transform.position = position + stepVec;
 
                                 if (XMath.GapInRange(_targetObj.transform.position, Destination, Epsilon))
