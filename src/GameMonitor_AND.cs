@@ -24,7 +24,7 @@ public class GameMonitor_AND:UIBase
 		});
 		btn_720.onClick.AddListener(delegate ()
 		{
-			Screen.SetResolution(1080, 720, false);
+			Screen.SetResolution(1280, 720, false);
 			UpdateResolution();
 		});
 		btn_640.onClick.AddListener(delegate ()
