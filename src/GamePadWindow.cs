@@ -95,7 +95,7 @@ public class GamePadWindow : WindowBase {
     {
         // The _showTime check stops the timeout and the held confirm from both starting the game;
         // it also stays quiet after the window is hidden.
-        if (IsShowing && _showTime > 0 && !Singleton<SaveDataManager>.Instance.CurrProtagData.Cleared)
+        if (IsShowing && _showTime > 0)
         {
             _showTime = 0;
             Singleton<GameInfo>.Instance.SetLevelMode(ELevelMode.Normal);
