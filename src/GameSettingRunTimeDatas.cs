@@ -37,8 +37,8 @@ public class GameSettingRuntimeData
     public bool          EnableGamepadShake;     // 持久化存储的设置： 是否启动手柄震动
     public HashSet<int> LYC_FinishedHardChallenges = new HashSet<int>();            // 已完成的困难挑战Id
     public HashSet<int> XHX_FinishedHardChallenges = new HashSet<int>();            // 已完成的困难挑战Id
-    public string[] ArtifactTA_LYC;
-    public string[] ArtifactTA_XHX;
+    public string[] ArtifactTA_LYC = new string[] { string.Empty, string.Empty, string.Empty, string.Empty };
+    public string[] ArtifactTA_XHX = new string[] { string.Empty, string.Empty, string.Empty, string.Empty };
     public bool ValidVSync;
 
     public Dictionary< int , List< TimeAttackRecord > > TimeAttackRecords = new Dictionary<int, List<TimeAttackRecord>>();
@@ -112,8 +112,7 @@ public class GameSettingRuntimeData
         // built and the field defaults.
         RebuildStatList();
 
-        // With null data, ArtifactTA_LYC and ArtifactTA_XHX stay null, and BuildSaveData then
-        // fails on their Length.
+        // With null data, ArtifactTA_LYC and ArtifactTA_XHX keep their four empty default slots.
         if (data == null)
             return;
         ValidMLName = data.ValidMLName;
