@@ -33,9 +33,9 @@ public class GameTextMenu:MenuBase
 						// Unscaled time keeps the hold working while the game is paused.
 						_holdTime += Time.unscaledDeltaTime;
 						UpdateKeylayoutProcessBar(_holdTime);
-						// Reads the bar back rather than _holdTime, so with no KeyLayout this line
-						// throws.
-						if (KeyLayout.GetPercentInProcessBar() >= 1)
+						// Reads the bar back when there is a KeyLayout; otherwise compares
+						// _holdTime directly.
+						if (KeyLayout ? KeyLayout.GetPercentInProcessBar() >= 1 : _holdTime >= InvalidCommandTime)
 						{
 							GotoNext();
 						}
