@@ -140,7 +140,7 @@ public class IntercationSynthesisTipWindow : CustomTipWindow
         switch (inCmdState.InputCommand)
         {
             case EInGameCommand.Game_LeftArrow:
-            case EInGameCommand.Agent_Left:
+            case EInGameCommand.UI_Left:
                 {
                     if (inCmdState.InputState == EInputState.Press)
                     {

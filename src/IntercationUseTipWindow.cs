@@ -113,7 +113,7 @@ public class IntercationUseTipWindow :CustomTipWindow
         switch (inCmdState.InputCommand)
         {
             case EInGameCommand.Game_LeftArrow:
-            case EInGameCommand.Agent_Left:
+            case EInGameCommand.UI_Left:
                 {
                     if (inCmdState.InputState == EInputState.Press)
                     {
