@@ -22,6 +22,23 @@ public class EventManager : Singleton<EventManager>
 		}
 	}
 	
+	public static void RemoveListener(EEventComamnd command, Action<object> onCall)
+	{
+		int eventIntComamnd = (int)command;
+		if( true == mActionMapping.ContainsKey( eventIntComamnd ) )
+		{
+			Action<object> rest = mActionMapping[eventIntComamnd] - onCall;
+			if( rest == null )
+			{
+				mActionMapping.Remove(eventIntComamnd);
+			}
+			else
+			{
+				mActionMapping[eventIntComamnd] = rest;
+			}
+		}
+	}
+
 	/// <summary>
 	/// Handlers run in the order they were added; commands with no handler are ignored.
 	/// </summary>

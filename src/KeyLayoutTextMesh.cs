@@ -100,11 +100,14 @@ public class KeyLayoutTextMesh : MonoBehaviour , IMultipleLanguage {
     }
 
     /// <summary>
-    /// Only the language callback is removed here; the ChangeInput listener stays registered.
+    /// Removes the language callback and, once registered, the ChangeInput listener.
     /// </summary>
     public void RemoveMultipleLanguage() {
         if ( Singleton<UIManager>.Instance.UIMultipleLanguage ) {
             Singleton<UIManager>.Instance.UIMultipleLanguage.RemoveChangeLanguageAct(OnChangeLanguage);
+        }
+        if ( m_RegisterML ) {
+            EventManager.RemoveListener( EEventComamnd.ChangeInput, ChangeInput );
         }
     }
 
