@@ -75,6 +75,10 @@ public class MultipleHUDBar
         _barLock = barInfo.BarLock;
         _barFollow = barInfo.BarFollow;
         _barLine = barInfo.BarLine;
+        if (_barLine)
+        {
+            _lineOriginColor = _barLine.color;
+        }
         _barRecover = barInfo.BarRecover;
         _barFlick = barInfo.BarFlick;
         _rtransformBarRecover = barInfo.BarRecover.rectTransform;
@@ -199,6 +203,8 @@ public class MultipleHUDBar
             {
                 _capBase = Mathf.Max(0f, value);
                 UpdateCapacity();
+                UpdateCurrentValue();
+                UpdateFollowValue();
             }
             
         }
