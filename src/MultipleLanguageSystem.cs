@@ -99,7 +99,7 @@ public class MultipleLanguageSystem : MonoBehaviour
     public string GetValueOfId(float languageId)
     {
         // Before setup every lookup returns an empty string.
-        if (!m_bInitData)
+        if (!m_bInitData || LanguageData == null)
         {
             return string.Empty;
         }
