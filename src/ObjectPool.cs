@@ -324,7 +324,12 @@ public class ObjectPool : MonoBehaviour
             // pool size, so objects are live without limit.
             if (IsValid && _objOrders.Count > 0)
             {
-                var order = _objOrders.GetEnumerator();
+                // The pending orders are copied and cleared before serving, because a HashSet
+                // cannot change during enumeration; orders added in a callback wait for the next
+                // frame.
+                var orders = new List<ObjectOrder>(_objOrders);
+                _objOrders.Clear();
+                var order = orders.GetEnumerator();
                 while (order.MoveNext())
                 {
                     var tempOrder = order.Current;
@@ -343,9 +348,6 @@ public class ObjectPool : MonoBehaviour
                         tempOrder.OrderReturn(obj, tempOrder.OrderInfomation);
                     }                        
                 }
-                // Clearing after the loop is needed because a HashSet cannot change during
-                // enumeration; orders added in a callback are cleared unserved.
-                _objOrders.Clear();
             }
             // Trimming runs even before the load and while no orders are pending.
             redundantTimer.Update(Time.deltaTime);
