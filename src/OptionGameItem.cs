@@ -75,7 +75,12 @@ public class OptionGameItem : MonoBehaviour
                 if (Singleton<SaveDataManager>.Instance.CurrGameData != null)
                 {
                     int dif = Singleton<SaveDataManager>.Instance.CurrGameData.CharaData.Difficulty;
-                    if (chValue == 0)
+                    if (Singleton<BattleManager2D>.Instance.IsInBattle && chValue != dif)
+                    {
+                        // Difficulty cannot be changed in battle, and tip 1437 is shown instead.
+                        Singleton<UIManager>.Instance.ShowInteractionTip(1437, _button, null, null, null);
+                    }
+                    else if (chValue == 0)
                     {
                         // The first move down to easy, for a save that has never been on easy,
                         // needs confirmation through tip 1433. SelectEasyDifficulty applies it
