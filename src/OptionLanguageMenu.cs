@@ -153,7 +153,7 @@ public class OptionLanguageMenu : MenuBase
                 case EInGameCommand.UI_Cancel:
                 case EInGameCommand.UI_Escape:
                 // Cancel or escape undoes any previewed language before leaving.
-                if (!string.IsNullOrEmpty(_lastLanguage))
+                if (!string.IsNullOrEmpty(_lastLanguage) && !Singleton<SaveDataManager>.Instance.GameSettings.IsFirstPlay)
                 {
                     Singleton<UIManager>.Instance.UIMultipleLanguage.SetNewLanguage(_lastLanguage);
                     _lastLanguage = string.Empty;
