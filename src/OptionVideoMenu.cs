@@ -343,7 +343,7 @@ public class OptionVideoMenu : MenuBase
 
 	private void ResolutionRight()
 	{
-		m_CurrentRsolutionIndex = Mathf.Clamp(m_CurrentRsolutionIndex += 1, 0, m_ResolutionArray.Length - 1);
+		m_CurrentRsolutionIndex = Mathf.Clamp(m_CurrentRsolutionIndex += 1, 0, Mathf.Max(0, m_ResolutionArray.Length - 1));
 		RefreshRsolution();
 	}
 
@@ -376,7 +376,7 @@ public class OptionVideoMenu : MenuBase
 
 	private void RefreshRsolution()
 	{
-		if (m_bInitView)
+		if (m_bInitView && m_CurrentRsolutionIndex >= 0 && m_CurrentRsolutionIndex < m_ResolutionArray.Length)
 		{
 			_resolutionItem.TxtMesh.SetMultipleLText(1221,
 					   MultipleLanguageParam.GetNumber(m_ResolutionArray[m_CurrentRsolutionIndex].x,
