@@ -58,6 +58,7 @@ public class PauseAchievementMenu : MenuBase
     protected override void OnHide()
     {
         base.OnHide();
+        _currentRecordTab = ECurrentRecordTab.None;
     }
 
     public override void HandleInputCommand(InputCommandState inCmdState)
