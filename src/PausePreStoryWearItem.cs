@@ -60,6 +60,11 @@ public class PausePreStoryWearItem : MonoBehaviour
 		if (_worldCheck != null)
 		{
 			_worldCheck.CheckWorld();
+			if (!valid)
+			{
+				ItemButton.enabled = false;
+				ItemButton.interactable = false;
+			}
 		}
 	}
 
