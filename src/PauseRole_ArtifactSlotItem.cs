@@ -69,7 +69,7 @@ public class PauseRole_ArtifactSlotItem : MonoBehaviour
         if (Singleton<SaveDataManager>.Instance.CurrProtagData != null)
         {
             int currentSelectedSlot = Singleton<SaveDataManager>.Instance.CurrProtagData.ArtifactCurrentSlot;
-            _imgActive.enabled = false;
+            _imgActive.enabled = currentSelectedSlot == Index;
         }
     }
 
