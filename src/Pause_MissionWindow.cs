@@ -228,7 +228,7 @@ public class Pause_MissionWindow : UIMenuChild
         {
             MapArea.ClearDirection();
         }
-        switch (inCmdState.InputCommand)
+        else switch (inCmdState.InputCommand)
         {
             case EInGameCommand.Game_RightArrow:
                 if (MapArea != null)
