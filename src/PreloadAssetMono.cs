@@ -140,9 +140,18 @@ public class PreloadAssetMono : MonoBehaviourSingleton<PreloadAssetMono>
                 {
                     var order = _objOrders.First.Value;
                     _objOrders.RemoveFirst();
-                    // Instances are always created fresh here; nothing in this method takes
-                    // objects back out of _recycleList.
-                    var instanObj = GameObject.Instantiate(PrefabObj) as GameObject;
+                    // Parked instances from _recycleList are reused first; otherwise a fresh
+                    // instance is created.
+                    GameObject instanObj = null;
+                    while (instanObj == null && _recycleList.Count > 0)
+                    {
+                        instanObj = _recycleList.First.Value;
+                        _recycleList.RemoveFirst();
+                    }
+                    if (instanObj == null)
+                    {
+                        instanObj = GameObject.Instantiate(PrefabObj) as GameObject;
+                    }
                     instanObj.name = PrefabName.ToString();
                     instanObj.SetActive(false);
                     _spawnedList.AddLast(instanObj);
@@ -558,8 +567,7 @@ public class PreloadAssetMono : MonoBehaviourSingleton<PreloadAssetMono>
                 orderTmp = _orderTMPSps[i];
                 if (orderTmp != null)
                 {
-                    // Unlike OrderTMPSA, this switch has no PlayerCtrl cases, so queued PlayerCtrl
-                    // requests fall to the default Xbox normal asset.
+                    // Like OrderTMPSA, unlisted types fall to the default Xbox normal asset.
                     switch (orderTmp.Type)
                     {
                         case ETMPSAType.PS4Command:
@@ -577,6 +585,14 @@ public class PreloadAssetMono : MonoBehaviourSingleton<PreloadAssetMono>
                         case ETMPSAType.XBOXNormal:
                             if (orderTmp.TmpSAAct != null)
                                 orderTmp.TmpSAAct(_tmpSAXboxNormal);
+                            break;
+                        case ETMPSAType.PS4PlayerCtrl:
+                            if (orderTmp.TmpSAAct != null)
+                                orderTmp.TmpSAAct(_tmpSAPs4Ctrl);
+                            break;
+                        case ETMPSAType.XBOXPlayerCtrl:
+                            if (orderTmp.TmpSAAct != null)
+                                orderTmp.TmpSAAct(_tmpSAXboxCtrl);
                             break;
                         default:
                             if (orderTmp.TmpSAAct != null)
