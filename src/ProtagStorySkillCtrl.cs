@@ -47,8 +47,7 @@ public class ProtagStorySkillCtrl : MonoBehaviour
     }
 
     /// <summary>
-    /// With no match, this returns the last icon, so remove and fill calls for an unknown id act on
-    /// that icon.
+    /// With no match, this returns null, so remove and fill calls for an unknown id change no icon.
     /// </summary>
     private SkillIconStoryCtrl GetSkillCtrl(int skillId)
     {
@@ -58,10 +57,10 @@ public class ProtagStorySkillCtrl : MonoBehaviour
             result = _arraySkillCtrls[i];
             if (result.SkillId == skillId)
             {
-                break;
+                return result;
             }
         }
-        return result;
+        return null;
     }
 
     public void AddSkillIconCtrl(int skillId, string IconName)
