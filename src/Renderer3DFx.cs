@@ -281,7 +281,7 @@ public class Renderer3DFx : MonoBehaviour
         // Each cycle shows the default colour for FlashInterval, then the flash colour for
         // FlashDuration. With 2 flashes, 0.5 s and 1 s, that is about 3 s in total. The count goes
         // down when a flash begins, not when it ends.
-        if (_flashNumber > 0)
+        if (_flashNumber > 0 || _isFlashing)
         {
             _flashDeltaTime += Time.deltaTime;
             
@@ -303,12 +303,16 @@ public class Renderer3DFx : MonoBehaviour
         {
             CoverColor(FlashColor);
             // The flash ends on the first frame past FlashDuration. The flash colour has already
-            // been applied this frame.
+            // been applied this frame; after the last flash the default colour replaces it.
             bool reachFlashDuration = _flashDeltaTime > FlashDuration;
             if (reachFlashDuration)
             {
                 _isFlashing = false;
                 _flashDeltaTime = 0f;
+                if (_flashNumber <= 0)
+                {
+                    CoverColor(defaultColor);
+                }
             }
             return true;
         }
