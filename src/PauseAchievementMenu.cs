@@ -266,10 +266,10 @@ public class PauseAchievementMenu : MenuBase
         var data = Singleton<SaveDataManager>.Instance.CurrProtagData;
         if (data != null)
         {
-            // Seconds are truncated to whole seconds. Hours wrap past 24, so 90000 s shows
-            // 01:00:00, because Days is not printed.
+            // Seconds are truncated to whole seconds. Hours run past 24, so 90000 s shows
+            // 25:00:00.
             TimeSpan PlayTime = new TimeSpan(0, 0, (int)data.PlayedTime);
-            _txtPlayTime.text = string.Format("{0:D2}:{1:D2}:{2:D2}", PlayTime.Hours, PlayTime.Minutes, PlayTime.Seconds);
+            _txtPlayTime.text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)PlayTime.TotalHours, PlayTime.Minutes, PlayTime.Seconds);
             _txtPotion.SetNumber(data.ExSupplies);
             _txtHealth.SetNumber(data.HealedTimes);
 

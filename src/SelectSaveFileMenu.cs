@@ -599,10 +599,10 @@ public class SelectSaveFileMenu : MenuBase
                 }
             }
 
-            // Play time is in seconds and cut to int; hours beyond a day are lost, e.g. 90061 s
-            // shows 01:01:01.
+            // Play time is in seconds and cut to int; hours run past a day, e.g. 90061 s
+            // shows 25:01:01.
             var ts = new TimeSpan(0, 0, (int)(data.PlayedTime));
-            _playTime.text = string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds);
+            _playTime.text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
             _saveTime.text = data.SaveTime;
             _worlds.SetMultipleLText(1042, MultipleLanguageParam.GetParame(data.CharaData.Worlds, ELanguageParamType.Number));
         }
@@ -747,6 +747,7 @@ public class SelectSaveFileMenu : MenuBase
             // rotation and scale are reset.
             _transform.localScale = Vector3.one * 1.2f;
             _transform.position = fileItem.Transform.position;
+            _selectDifficultyObj.SetActive(true);
             _btnEasy.Select();
         }
 
