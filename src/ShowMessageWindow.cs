@@ -37,13 +37,23 @@ public class ShowMessageWindow : WindowBase
     public void AddNewItem(ItemMessage message)
     {
         m_StoryItemS.Add(message);
-        ShowStoryMessage();
+        if (m_CurrItem == null)
+        {
+            ShowStoryMessage();
+        }
     }
 
     protected override void OnShow()
     {
         base.OnShow();
         StartCoroutine(DelayPlayAudio());
+    }
+
+    protected override void OnHide()
+    {
+        base.OnHide();
+        m_CurrItem = null;
+        m_StoryItemS.Clear();
     }
 
     private IEnumerator DelayPlayAudio()
@@ -129,7 +139,11 @@ public class ShowMessageWindow : WindowBase
             case EInGameCommand.UI_Confirm:
                 if (inCmdState.InputState == EInputState.Press)
                 {
-                    Singleton<UIManager>.Instance.BackToPrevUI(UIType);
+                    m_CurrItem = null;
+                    if (!ShowStoryMessage())
+                    {
+                        Singleton<UIManager>.Instance.BackToPrevUI(UIType);
+                    }
                     PlayBackAudio();
                     inCmdState.Do();
                 }

@@ -106,6 +106,28 @@ public class ItemTests
     }
 
     [Fact]
+    public void TwoItemMessagesInARowAreConfirmedOneAfterTheOther()
+    {
+        StartGame();
+        UI.ShowMessageOfItem(new ShowMessageWindow.ItemMessage("Icon", 1, 230000, 1057));
+        UI.ShowMessageOfItem(new ShowMessageWindow.ItemMessage("Icon", 1, 240000, 1057));
+        TestWorld.RunUntil(() => UI.IsShowingUI(EMenuType.ShowMessageWindow));
+        Engine.Step();
+        XTextMeshUGUI name = UI.GetUI<ShowMessageWindow>(EMenuType.ShowMessageWindow).transform.Find("ItemName").GetComponent<XTextMeshUGUI>();
+        string first = name.text;
+
+        TestWorld.Press(KeyCode.Return);
+        Assert.True(UI.IsShowingUI(EMenuType.ShowMessageWindow));
+        string[] shown = { first, name.text };
+        Assert.Contains(shown, t => t.Contains(UI.UIMultipleLanguage.GetValueOfId(230000)));
+        Assert.Contains(shown, t => t.Contains(UI.UIMultipleLanguage.GetValueOfId(240000)));
+        TestWorld.Press(KeyCode.Return);
+        Engine.Step();
+        Assert.False(UI.IsShowingUI(EMenuType.ShowMessageWindow));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void ANewArtifactFromAnEventIsAnnouncedAndWornButAnOwnedOneIsNot()
     {
         StartGame();
