@@ -353,8 +353,7 @@ public class SimpleABManager : MonoBehaviour
     private IEnumerator ProcessAssetOrder<T>(string abName, string assetName, System.Action<string, T> assetOrder) where T : Object
     {
         yield return this.LoadAssetBundleAsync(abName, null);
-        // The async load can return early when another coroutine is already loading the bundle, so
-        // this waits each frame until it actually appears in the cache.
+        // Waits each frame until the bundle appears in the cache.
         while (!GetLoadedAssetBundle(abName))
         {
             yield return null;
@@ -422,10 +421,14 @@ public class SimpleABManager : MonoBehaviour
             yield break;
         }
 
-        // A load already in flight reports finish at once, before the bundle is ready; the waiting
-        // loops in the Process methods make up for that.
+        // A load already in flight is waited for, so finish is reported only once the bundle is
+        // ready.
         if (this._inLoadingAssetBundles.Contains(abName))
         {
+            while (this._inLoadingAssetBundles.Contains(abName))
+            {
+                yield return null;
+            }
             if (onFinish != null)
             {
                 onFinish(abName);
