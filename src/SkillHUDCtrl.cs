@@ -34,7 +34,7 @@ public class SkillHUDCtrl : UIBase
     }
 
     /// <summary>
-    /// An unknown id falls through to the last icon instead of returning null.
+    /// An unknown id returns null.
     /// </summary>
     private SkillIconCtrl2 GetSkillCtrl(int skillId)
     {
@@ -44,10 +44,10 @@ public class SkillHUDCtrl : UIBase
             result = _arraySkillCtrls[i];
             if (result.SkillId == skillId)
             {
-                break;
+                return result;
             }
         }
-        return result;
+        return null;
     }
 
     public void AddSkillIconCtrl(int skillId, string IconName)
