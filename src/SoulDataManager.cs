@@ -128,6 +128,7 @@ public class CombatCapabilityManager : Singleton<CombatCapabilityManager>
                 if (CanTakeReward)
                 {
                     GenerateReward(_sumRewardSoul);
+                    _sumRewardSoul = 0;
                 }
                 break;
             }
@@ -289,8 +290,7 @@ public class CombatCapabilityManager : Singleton<CombatCapabilityManager>
                     ListOrder.Add(new IntPairOrder(config.Order, config.Id));
                 }
             }
-            // IntPairOrder never returns 0, so configs with equal Order keep no defined order
-            // relative to each other.
+            // IntPairOrder breaks Order ties by Id, so configs with equal Order sort by Id.
             ListOrder.Sort();
             config = null;
             foreach (var pair in ListOrder)
@@ -396,7 +396,7 @@ class IntPairOrder : IComparable<IntPairOrder>
     }
 
     /// <summary>
-    /// Equal keys return -1 in both directions, so the comparison is not consistent for ties.
+    /// Equal keys are compared by value, so ties sort consistently.
     /// Distinct keys compare by subtraction, which can overflow for very distant ints.
     /// </summary>
     public int CompareTo(IntPairOrder other)
@@ -408,7 +408,7 @@ class IntPairOrder : IComparable<IntPairOrder>
 
         if (key == other.key)
         {
-            return -1;
+            return value.CompareTo(other.value);
         }
 
         return key - other.key;
