@@ -144,8 +144,11 @@ public class SoulPointUnit : MonoBehaviour
     /// </summary>
     public void ForceFinish()
     {
-        Singleton<SaveDataManager>.Instance.CurrProtagData.ModifySoul(_soulAmount);
-        Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.AbilityMgr.FillAllSkills(SkillCoolDown);
+        if (!_recycleCountDown.HasValue && !IsWaitingForRecycle)
+        {
+            Singleton<SaveDataManager>.Instance.CurrProtagData.ModifySoul(_soulAmount);
+            Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.AbilityMgr.FillAllSkills(SkillCoolDown);
+        }
         IsWaitingForRecycle = true;
         _recycleCountDown = null;
     }

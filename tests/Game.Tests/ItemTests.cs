@@ -77,6 +77,8 @@ public class ItemTests
         Assert.Equal(0, data.Soul);
         TestWorld.RunUntil(() => data.Soul == souls);
         TestWorld.RunUntil(() => data.Essence == 1);
+        battle.ClearAll();
+        Assert.Equal(souls, data.Soul);
         Assert.Empty(Engine.Exceptions);
     }
 
