@@ -153,6 +153,8 @@ public class TeachingComboHUD : HUDBase
     protected override void OnHide()
     {
         // Hiding drops any partial chain so the overlay starts fresh the next time it appears.
+        if (Singleton<BattleManager2D>.Instance.IsPlayerAgentValid)
+            Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.OnAnimFrameEvent -= OnProtagAgentAnimEvent;
         Clear();
     }
     private void Clear()
@@ -352,6 +354,8 @@ public class TeachingComboHUD_XHX : HUDBase
 
     protected override void OnHide()
     {
+        if (Singleton<BattleManager2D>.Instance.IsPlayerAgentValid)
+            Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.OnAnimFrameEvent -= OnProtagAgentAnimEvent;
         Clear();
     }
     private void Clear()
