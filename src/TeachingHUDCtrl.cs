@@ -44,6 +44,7 @@ public class TeachingHUDCtrl : UIBase
     }
 
     private int m_CurrentTitleId = 0;
+    private int m_CurrentContentId = 0;
     private Action m_HideAct = null;
     #endregion
 
@@ -59,6 +60,11 @@ public class TeachingHUDCtrl : UIBase
         base.OnHide();
         // Hiding discards every pending hint, not just the current one.
         m_TeachingLink.Clear();
+        if (m_HideAct != null)
+        {
+            m_HideAct();
+            m_HideAct = null;
+        }
     }
 
     private void InitializeView()
@@ -137,11 +143,11 @@ public class TeachingHUDCtrl : UIBase
 
     void ShowTeaching(TeachingItem info)
     {
-        // Text is only reset when the title id changes, so two consecutive hints sharing a title
-        // keep the first one's content.
-        if (m_CurrentTitleId != info.TitleId)
+        // Text is only reset when the title id or content id changes.
+        if (m_CurrentTitleId != info.TitleId || m_CurrentContentId != info.ContentId)
         {
             m_CurrentTitleId = info.TitleId;
+            m_CurrentContentId = info.ContentId;
             m_Title.SetMultipleLText(info.TitleId);
             m_Content.SetMultipleLText(info.ContentId);
         }

@@ -342,6 +342,12 @@ public class HudTests
         teach.OnStateUpdate(hero.AgentAnimator, At(hero, 0.8f), 0);
         Engine.Run(5);
         Assert.False(ui.IsShowingUI(EMenuType.TeachingHUD));
+
+        // A later hint under the same title shows its own content.
+        ui.PresentTeaching(2122, 1000001, 1f, teach.Type);
+        TestWorld.RunUntil(() => ui.IsShowingUI(EMenuType.TeachingHUD));
+        Engine.Step();
+        Assert.Equal(ui.UIMultipleLanguage.GetValueOfId(1000001), hud.transform.Find("Content").GetComponent<XTextMeshUGUI>().text);
         Assert.Empty(Engine.Exceptions);
     }
 }
