@@ -49,10 +49,10 @@ public class TrapShootBullet : StateMachineBehaviour
 		_shootInterval = (ShootEnd - ShootStart) / _validShootCount;
 
 		_evenSpreadStartAngle = ShootAngle - AngleSpread * 0.5f;
-		// Even spread divides by the count, not count minus one, so the last bullet stops one step
-		// short of the far edge; e.g. spread 60 with 3 shots gives -30, -10, 10 around ShootAngle.
+		// Even spread divides by the count minus one, so the last bullet reaches the far edge; e.g.
+		// spread 60 with 3 shots gives -30, 0, 30 around ShootAngle.
 		if (_validShootCount > 1)
-			_evenSpreadDeltaAngle = AngleSpread / _validShootCount;
+			_evenSpreadDeltaAngle = AngleSpread / (_validShootCount - 1);
 
 		// 预先加载
 		Singleton<ManagerRoot>.Instance.ObjPool.ClaimObjectChannel("Prefabs/Bullets/" + BulletPrefab);
@@ -116,9 +116,9 @@ public class TrapShootBullet : StateMachineBehaviour
 		}
 		else
 		{
-			// Index grows across loops, so on looping states the even spread keeps adding angle
-			// past the configured spread.
-			return _validShootCount == 1 ? ShootAngle : _evenSpreadStartAngle + _evenSpreadDeltaAngle * index;
+			// Index grows across loops, so it is wrapped by the shot count to repeat the same spread
+			// on looping states.
+			return _validShootCount == 1 ? ShootAngle : _evenSpreadStartAngle + _evenSpreadDeltaAngle * (index % _validShootCount);
 		}
 	}
 
