@@ -78,15 +78,16 @@ public class UIGridContainer<T> : UIContainer<T> where T : UIContainer<T>.UIGrid
     if (!this.m_bInitialize)
       return;
     UIContainerInitializeVo.GridContainerVo initializeVo = (UIContainerInitializeVo.GridContainerVo) this.initializeVo;
+    int columnCount = initializeVo.DirectionExtend == GridLayoutGroup.Axis.Horizontal ? Mathf.CeilToInt((float) createItemS.Count / (float) initializeVo.VisibleRow) : initializeVo.VisibleColumn;
     for (int index1 = 0; index1 < createItemS.Count; ++index1)
     {
-      int index2 = index1 - initializeVo.VisibleColumn;
+      int index2 = index1 - columnCount;
       // The same column in the last row, used to wrap upward from the first row. Example: 7 items,
       // 3 columns, index 1 gives 9-2 = 7, which is past the end, so the last item is used.
-      int index3 = Mathf.CeilToInt((float) createItemS.Count / (float) initializeVo.VisibleColumn) * initializeVo.VisibleColumn - (initializeVo.VisibleColumn - index1);
+      int index3 = Mathf.CeilToInt((float) createItemS.Count / (float) columnCount) * columnCount - (columnCount - index1);
       T top = index2 >= 0 ? createItemS[index2] : (index3 >= createItemS.Count || index3 < 0 ? createItemS[createItemS.Count - 1] : createItemS[index3]);
-      int index4 = index1 + initializeVo.VisibleColumn;
-      int index5 = index1 % initializeVo.VisibleColumn;
+      int index4 = index1 + columnCount;
+      int index5 = index1 % columnCount;
       // Moving down from the last row wraps to the same column in the first row.
       T bottom = index4 < createItemS.Count ? createItemS[index4] : (index5 >= createItemS.Count || index5 < 0 ? default (T) : createItemS[index5]);
       // Left and right step through the flat list, wrapping around at both ends.
