@@ -46,9 +46,8 @@ public class UIHorizontalContainer<T> : UIContainer<T> where T : UIContainer<T>.
 		{
 			UIContainerInitializeVo.HorizontalContainerVo para = (UIContainerInitializeVo.HorizontalContainerVo)initializeVo;
 			var maskSize_Origin = new Vector2(para.CellSize.x * para.VisibleColumn, para.CellSize.y);
-			// The spacing offset is applied along Vector2.up, so it is added to the height rather
-			// than the width.
-			var offset = (para.VisibleColumn - 1) * para.Space * Vector2.up;
+			// The spacing offset is applied along Vector2.right, so it is added to the width.
+			var offset = (para.VisibleColumn - 1) * para.Space * Vector2.right;
 			m_rTransMask.sizeDelta = maskSize_Origin + offset;
 			m_rTransRoot.sizeDelta = maskSize_Origin + offset;
 			m_rTransMask.anchoredPosition3D = m_rTransRoot.anchoredPosition3D = Vector3.zero;
@@ -144,8 +143,8 @@ public class UIHorizontalContainer<T> : UIContainer<T> where T : UIContainer<T>.
 		}
 		else if (cellIndex > m_LeftColumn + para.VisibleColumn - 2)
 		{//右移;
-			// The left column is clamped to at most VisibleColumn + 1.
-			m_LeftColumn = Mathf.Min(para.VisibleColumn + 1, cellIndex - (para.VisibleColumn - 2));
+			// The left column follows the focused cell; the scroll distance is clamped when sliding.
+			m_LeftColumn = cellIndex - (para.VisibleColumn - 2);
 			direction = SlideHorizontalDirection.Right;
 		}
 		//跟随模式;
