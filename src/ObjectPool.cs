@@ -374,6 +374,9 @@ public class ObjectPool : MonoBehaviour
         /// <param name="resObj"></param>
         public void Recycle(GameObject resObj)
         {
+            // An object already idle stays idle as it is.
+            if (_recycleList.Contains(resObj))
+                return;
             // Moving far away and deactivating keeps pooled objects out of sight; Spawn subtracts
             // the same offset to undo this.
             resObj.transform.position += RecycleOffset;

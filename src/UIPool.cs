@@ -93,8 +93,8 @@ public class UIPool : Singleton<UIPool>
         }
 
         /// <summary>
-        /// An instance this channel does not track is destroyed instead of pooled, so foreign or
-        /// duplicate recycles do not grow the pool.
+        /// An instance this channel does not track is destroyed instead of pooled, and one already
+        /// idle stays idle, so foreign or duplicate recycles do not grow the pool.
         /// </summary>
         public void Recycle(UIBase baseUI)
         {
@@ -103,9 +103,9 @@ public class UIPool : Singleton<UIPool>
             {
                 _recycleList.AddLast(baseUI);
             }
-            else
+            else if (!_recycleList.Contains(baseUI))
             {
-                GameObject.Destroy(baseUI);
+                GameObject.Destroy(baseUI.gameObject);
             }
         }
 
@@ -114,12 +114,12 @@ public class UIPool : Singleton<UIPool>
             _objOrders.Clear();
             foreach (var ui in _recycleList)
             {
-                GameObject.Destroy(ui);
+                GameObject.Destroy(ui.gameObject);
             }
             _recycleList.Clear();
             foreach (var ui in _spawnedList)
             {
-                GameObject.Destroy(ui);
+                GameObject.Destroy(ui.gameObject);
             }
             _spawnedList.Clear();
         }
@@ -221,7 +221,7 @@ public class UIPool : Singleton<UIPool>
         }
         else
         {
-            GameObject.Destroy(baseUI);
+            GameObject.Destroy(baseUI.gameObject);
         }
     }
 
