@@ -199,7 +199,7 @@ public class VerticalSubtitle : MonoBehaviour
     {
         if (_textMeshItemList != null)
         {
-            _textMeshItemList.ForEach(item => item.Update());
+            new List<TextMeshItem>(_textMeshItemList).ForEach(item => item.Update());
         }
     }
 
