@@ -64,7 +64,7 @@ public class XButton : Button
                         SelectionShow.SetActive(true);
                     ForceHighlight();
                 }
-                else if (_keepHighLight == false && this.currentSelectionState == SelectionState.Highlighted)
+                else if (_keepHighLight == false && this.currentSelectionState != SelectionState.Highlighted)
                 {
                     if (SelectionShow)
                         SelectionShow.SetActive(false);
