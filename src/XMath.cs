@@ -313,8 +313,8 @@ public static class XMath
     {
         // The angle is measured from whichever horizontal axis the direction points along. For
         // example, (-1,1) gives -45 with flipX true. A direction with x of exactly 0 is measured
-        // from left, yet flipX stays false.
-        rotZ = Vector2.SignedAngle(direction.x > 0 ? Vector2.right : Vector2.left, direction);
+        // from right, and flipX stays false.
+        rotZ = Vector2.SignedAngle(direction.x >= 0 ? Vector2.right : Vector2.left, direction);
         flipX = direction.x < 0;
     }
 
