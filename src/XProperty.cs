@@ -24,8 +24,8 @@ public class XProperty<T> {
             return _value;
         }
         set {
-            // For a reference T, a null current value makes this throw NullReferenceException.
-            var changed = !_value.Equals(value);
+            // A null current or new value is compared without calling a member on it.
+            var changed = !object.Equals(_value, value);
             // When OnlyAssignWhenDifferent is false, an equal value is still stored (a different
             // instance may replace the held one), but the listener is not called.
             if (OnlyAssignWhenDifferent && !changed) {
@@ -66,8 +66,8 @@ public class XProperty<T> {
             return false;
         }
 
-        // Compares held values, not identity. For a reference T, a null held value throws.
-        return this._value.Equals(xProItem._value);
+        // Compares held values, not identity. Null held values are handled.
+        return object.Equals(this._value, xProItem._value);
     }
 
     public override int GetHashCode() {
@@ -85,7 +85,7 @@ public class XProperty<T> {
             return false;
         }
         // Two different wrappers holding equal values compare equal.
-        return a._value.Equals(b._value);
+        return object.Equals(a._value, b._value);
     }
 
     public static bool operator !=(XProperty<T> a, XProperty<T> b) {
