@@ -399,6 +399,7 @@ namespace XSpine
                     if (_isShaking)
                     {
                         _isShaking = false;
+                        SpineAnim.AnimationState.TimeScale = 1f;
                         // When the shake finishes the current act restarts with a freshly chosen
                         // setup and loop count.
                         FadeInAction(CurrActIndex);
