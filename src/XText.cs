@@ -19,11 +19,12 @@ public class XText : Text, IMultipleLanguage
 		RegisterMultipleLanguage();
 	}
 	/// <summary>
-	/// base.OnDestroy is not called here.
+	/// base.OnDestroy is called after the language callback is removed.
 	/// </summary>
 	protected override void OnDestroy()
 	{
 		RemoveMultipleLanguage();
+		base.OnDestroy();
 	}
 	#region Behaviour
 	/// <summary>
@@ -136,8 +137,8 @@ public class XText : Text, IMultipleLanguage
 		{
 			return;
 		}
-		// The arguments are used only up to the first null or empty entry, and that entry is
-		// included, e.g. {"a","","b"} gives {"a",""}.
+		// The arguments are used only up to the first null entry, and that entry is included,
+		// e.g. {"a",null,"b"} gives {"a",null}.
 		bool active = args != null && args.Length > 0;
 		if (active)
 		{
@@ -145,7 +146,7 @@ public class XText : Text, IMultipleLanguage
 			for (int i = 0; i < args.Length; i++)
 			{
 				length++;
-				if (string.IsNullOrEmpty(args[i]))
+				if (args[i] == null)
 				{
 					break;
 				}
