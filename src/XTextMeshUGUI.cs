@@ -26,8 +26,7 @@ public class XTextMeshUGUI : TextMeshProUGUI
     public ETxtSpriteAsset Editor_TxtSpriteAssetType = ETxtSpriteAsset.Normal;
 
     /// <summary>
-    /// Per-language font sizes. A value of 0 in both leaves fontSize untouched; if only one is set,
-    /// the other language gets size 0.
+    /// Per-language font sizes. A value of 0 leaves fontSize untouched for that language.
     /// </summary>
     public float FontSizeCN;
     public float FontSizeEN;
@@ -273,14 +272,14 @@ public class XTextMeshUGUI : TextMeshProUGUI
     {
         if (args != null)
         {
-            // Copies arguments up to and including the first null or empty one; the rest are
-            // dropped. For {"a","","c"} the result is {"a",""}.
+            // Copies arguments up to and including the first null one; the rest are
+            // dropped. For {"a",null,"c"} the result is {"a",null}.
             int validCount = 0;
 
             for (int i = 0; i < args.Length; i++)
             {
                 validCount++;
-                if (string.IsNullOrEmpty(args[i]))
+                if (args[i] == null)
                 {
                     break;
                 }
@@ -325,11 +324,11 @@ public class XTextMeshUGUI : TextMeshProUGUI
             // 多语言 如果不是Auto 就会在语言切换的时候 重新改变字号大小
             if (StaticPlatform.IsCN)
             {
-                fontSize = FontSizeCN;
+                fontSize = FontSizeCN > 0 ? FontSizeCN : fontSize;
             }
             else
             {
-                fontSize = FontSizeEN;
+                fontSize = FontSizeEN > 0 ? FontSizeEN : fontSize;
             }
         }
     }
@@ -432,10 +431,10 @@ public class XTextMeshUGUI : TextMeshProUGUI
                                     break;
                             }
 
-                            // Skips a key name that is already contained in the previous piece, so
-                            // "<Action>/<Action>" bound to one key shows it once, with its slash
-                            // kept. An empty keyDescription is always contained, so nothing is
-                            // appended.
+                            // Skips a key name already contained in the key name placed just before
+                            // it, so "<Action><Action>" bound to one key shows it once; plain text in
+                            // between resets this. An empty keyDescription is always contained, so
+                            // nothing is appended.
                             if ( !lastWord.Contains(keyDescription) )   // 当明文里有 “ <Action>/<Action>” 类似的多个相同键位时会被识别为不同的键
                             {
                                 lastWord = keyDescription;
@@ -446,7 +445,7 @@ public class XTextMeshUGUI : TextMeshProUGUI
                         }
                     }
 
-                    lastWord = word;
+                    lastWord = string.Empty;
                     _descriptionText.Append(word);
                 }
             }

@@ -115,6 +115,12 @@ public class ConfigTests
 
         txt.SetMultipleLText(1221, MultipleLanguageParam.GetNumber(1920, 1080));
         Assert.Equal("1920 x 1080", txt.text);
+        // An empty parameter still leaves the ones after it in place.
+        txt.SetMultipleLText(1221, new[] { "", "1080" });
+        Assert.Equal(" x 1080", txt.text);
+        XTextMeshUGUI mesh = new GameObject("Mesh").AddComponent<XTextMeshUGUI>();
+        mesh.SetMultipleLText(1221, new[] { "", "1080" });
+        Assert.Equal(" x 1080", mesh.text);
         Assert.Empty(Engine.Exceptions);
     }
 }
