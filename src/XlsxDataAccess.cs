@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 
 public class XlsxDataAccess
 {
@@ -83,12 +85,13 @@ public class XlsxDataAccess
 			// StringSplitOptions.None keeps empty entries. For example, "1||2" splits into "1", ""
 			// and "2".
 			string[] datas = str.Split(new string[] { ListSplitor }, StringSplitOptions.None);
+			IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(MainType));
 
 			foreach (var item in datas)
 			{
 				try
 				{
-					return Convert.ChangeType(item, MainType);
+					list.Add(Convert.ChangeType(item, MainType));
 				}
 				catch (InvalidCastException)
 				{
@@ -104,7 +107,7 @@ public class XlsxDataAccess
 				}
 			}
 
-			return null;
+			return list;
 		}
 	}
 
