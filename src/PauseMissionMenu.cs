@@ -61,13 +61,13 @@ public class PauseMissionMenu : MenuBase
     
     public override void HandleInputCommand(InputCommandState inCmdState)
     {
-        // Any release clears the map's slide direction before the command is handled, so sliding
+        // Any release clears the map's slide direction instead of handling the command, so sliding
         // stops when the arrow is let go.
         if (inCmdState.InputState == EInputState.Release)
         {
             MapArea.ClearDirection();
         }
-        switch (inCmdState.InputCommand)
+        else switch (inCmdState.InputCommand)
         {
             // Arrow commands scroll the map opposite to the arrow and drop the tip and move
             // target; the command is consumed even when MapArea is missing.

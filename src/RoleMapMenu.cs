@@ -83,12 +83,13 @@ public class RoleMapMenu : MenuBase
         {
             return;
         }
-        // Any release stops the map sliding, and this runs before the MapArea null checks below.
+        // Any release stops the map sliding instead of handling the command, and this runs before
+        // the MapArea null checks below.
         if (inCmdState.InputState == EInputState.Release)
         {
             this.MapArea.ClearDirection();
         }
-        switch (inCmdState.InputCommand)
+        else switch (inCmdState.InputCommand)
         {
 
             // Each arrow moves the map the opposite way, and the command is consumed even when

@@ -400,4 +400,25 @@ public class PauseTests
         Assert.True(MapNode<Image>("10", "MissionFrag").enabled);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void LettingGoOfAnArrowStopsTheMissionMapSliding()
+    {
+        StartSavedGame();
+        OpenFromPause(1, EMenuType.PauseMissionMenu);
+        TestWorld.RunUntil(() => Object.FindObjectsOfType<MapArea_Page>().Any());
+        Transform map = Object.FindObjectOfType<MapMoveUpdate>().TargetTform;
+        Vector3 start = map.localPosition;
+
+        Input.SetKeyInternal(KeyCode.RightArrow, true);
+        Engine.Run(5);
+        Input.SetKeyInternal(KeyCode.RightArrow, false);
+        Engine.Step();
+        Vector3 released = map.localPosition;
+        Engine.Run(10);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.NotEqual(start, released);
+        Assert.Equal(released, map.localPosition);
+    }
 }
