@@ -524,7 +524,7 @@ public class Bullet : MonoBehaviour
 
     /// <summary>
     /// This marks the bullet as finished and drops its agent references, so a dead owner or follow
-    /// target is not kept alive. It also stops the looping fly sound.
+    /// target is not kept alive. It also stops the fly sound.
     /// </summary>
     public void OnRecycle()
     {
