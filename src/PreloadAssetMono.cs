@@ -567,38 +567,8 @@ public class PreloadAssetMono : MonoBehaviourSingleton<PreloadAssetMono>
                 orderTmp = _orderTMPSps[i];
                 if (orderTmp != null)
                 {
-                    // Like OrderTMPSA, unlisted types fall to the default Xbox normal asset.
-                    switch (orderTmp.Type)
-                    {
-                        case ETMPSAType.PS4Command:
-                            if (orderTmp.TmpSAAct != null)
-                                orderTmp.TmpSAAct(_tmpSAPs4Command);
-                            break;
-                        case ETMPSAType.PS4Nomal:
-                            if (orderTmp.TmpSAAct != null)
-                                orderTmp.TmpSAAct(_tmpSAPs4Normal);
-                            break;
-                        case ETMPSAType.XBOXCommand:
-                            if (orderTmp.TmpSAAct != null)
-                                orderTmp.TmpSAAct(_tmpSAXboxCommand);
-                            break;
-                        case ETMPSAType.XBOXNormal:
-                            if (orderTmp.TmpSAAct != null)
-                                orderTmp.TmpSAAct(_tmpSAXboxNormal);
-                            break;
-                        case ETMPSAType.PS4PlayerCtrl:
-                            if (orderTmp.TmpSAAct != null)
-                                orderTmp.TmpSAAct(_tmpSAPs4Ctrl);
-                            break;
-                        case ETMPSAType.XBOXPlayerCtrl:
-                            if (orderTmp.TmpSAAct != null)
-                                orderTmp.TmpSAAct(_tmpSAXboxCtrl);
-                            break;
-                        default:
-                            if (orderTmp.TmpSAAct != null)
-                                orderTmp.TmpSAAct(_tmpSAXboxNormal);
-                            break;
-                    }
+                    // Served as OrderTMPSA serves a request once the assets are loaded.
+                    OrderTMPSA(orderTmp.Type, orderTmp.TmpSAAct);
                 }
             }
             _orderTMPSps.Clear();
