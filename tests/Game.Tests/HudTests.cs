@@ -10,7 +10,7 @@ public class HudTests
     private static BattleManager2D Battle => Singleton<BattleManager2D>.Instance;
 
     /// <summary>Boots to the title, makes the game scene's camera, and starts a new game at the page's port 1 as the save-slot menu does.</summary>
-    private static ProtagnistAgent StartGame(int pageId = 1000)
+    internal static ProtagnistAgent StartGame(int pageId = 1000)
     {
         BootTests.BootToTitle();
         TestWorld.AddSceneCamera();

@@ -9,21 +9,13 @@ public class SkillTests
 
     private static Artifact.Artifact Sword => Data.GetOwnedArtifact("Sword");
 
-    /// <summary>Boots to the title, starts a new game at the page's port 1 as the save-slot menu does, and puts the Sword with full mana in the current slot.</summary>
+    /// <summary>Starts a new game at the page's port 1 as HudTests does, and puts the Sword with full mana in the current slot.</summary>
     private static ProtagnistAgent StartWithSword(int pageId = 1000)
     {
-        BootTests.BootToTitle();
-        TestWorld.AddSceneCamera();
-        SaveDataManager save = Singleton<SaveDataManager>.Instance;
-        save.PlayWithSaveSlot_New(0, EProtagnist.LuYunChuan);
-        save.CurrProtagData.PageId = pageId;
-        save.CurrProtagData.PortId = 1;
-        Singleton<ManagerRoot>.Instance.GM.StartWithSelectedCharacter();
-        TestWorld.RunUntil(() => Singleton<StageManager>.Instance.IsReady);
-        Engine.Run(2);
+        ProtagnistAgent hero = HudTests.StartGame(pageId);
         Data.AddArtifact("Sword").RemainMana = 100;
         Data.SetArtifactSlot("Sword", Data.ArtifactCurrentSlot);
-        return (ProtagnistAgent)Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent;
+        return hero;
     }
 
     [Fact]
