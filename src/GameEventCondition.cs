@@ -61,9 +61,8 @@ public class GameEventCondition : JsonDataItem
 				}
 			case ECheckType.HasArtifact:
 				{
-					// True only with more than one artifact, so a single owned artifact does not
-					// count.
-					return Singleton<SaveDataManager>.Instance.CurrProtagData.Artifacts.Count > 1;
+					// True once the protagonist owns at least one artifact.
+					return Singleton<SaveDataManager>.Instance.CurrProtagData.Artifacts.Count > 0;
 				}
 			case ECheckType.HasClearedLYC:
 				{

@@ -108,6 +108,14 @@ public class GameEventTests
         Assert.False(chain.CheckCondition());
         Save.AddMissionMark(1);
         Assert.True(chain.CheckCondition());
+
+        // One owned artifact is enough for the has-artifact check.
+        GameEventChain gated = JsonDataItem.FromJsonString<GameEventChain>("{'className':'GameEventChain','ConditionGroups':["
+            + "{'className':'GameEventConditionGroup','Conditions':[{'className':'GameEventCondition','CheckType':'HasArtifact'}]}]}");
+        Save.CurrProtagData.Artifacts.Clear();
+        Assert.False(gated.CheckCondition());
+        Save.CurrProtagData.AddArtifact("Sword");
+        Assert.True(gated.CheckCondition());
     }
 
     [Fact]
