@@ -176,11 +176,12 @@ namespace Artifact
             }   
 
             //動態更新法陣集合
-            RemainMana = savedData.RemainMana;
             IsSealed = savedData.IsSealed;
 
-            // Recomputes active skill ids and capacity from the restored node flags.
+            // Recomputes active skill ids and capacity from the restored node flags, so the saved
+            // mana is clamped to the full capacity and not to the base one.
             RefreshByActivedSkillNodes();
+            RemainMana = savedData.RemainMana;
         }
         
         public ArtifactSaveData GenerateSaveData()
@@ -207,18 +208,18 @@ namespace Artifact
         public void RefreshByActivedSkillNodes()
         {
             _activedSkillIdsInRuntimeData.Clear();
-            // Resetting to zero may lower mana to BaseManaCapacity through the ManaCapacityAdjust
-            // setter before the active nodes are summed back up.
-            ManaCapacityAdjust = 0;
+            // Summed first and set once, so mana is clamped only to the new capacity.
+            int manaCapAdjust = 0;
             foreach (var n in _skillNodes)
             {
                 var node = n.Value;
                 if (node.IsActivated)
                 {
                     _activedSkillIdsInRuntimeData.Add(node.SkillId);
-                    ManaCapacityAdjust += node.ChangeArtifactManaCap;
+                    manaCapAdjust += node.ChangeArtifactManaCap;
                 }
             }
+            ManaCapacityAdjust = manaCapAdjust;
             OnManaChanged();
         }
 

@@ -305,7 +305,7 @@ public class ItemTests
     }
 
     [Fact]
-    public void NodesNeedEveryUnlockItemAndSoulsAndManaStaysWithinCapacityThroughALoad()
+    public void NodesNeedEveryUnlockItemAndSoulsAndManaStaysWithinCapacityThroughNodeChangesAndALoad()
     {
         ProtagRuntimeData data = NewGame();
         Artifact.Artifact sword = data.AddArtifact("Sword");
@@ -313,7 +313,10 @@ public class ItemTests
         Assert.False(sword.ActiveSkillNode("A"));
         data.ModifySoul(150);
         Assert.True(sword.ActiveSkillNode("A"));
+        sword.RemainMana = 500;
+        Assert.Equal(120, sword.RemainMana);
         Assert.True(sword.ActiveSkillNode("B"));
+        Assert.Equal(120, sword.RemainMana);
 
         data.ModifyEssence(2);
         Assert.False(sword.UnlockSkillNode("C"));
@@ -323,8 +326,6 @@ public class ItemTests
         Assert.Equal(0, data.Essence);
         Assert.Equal(0, data.GetStoryItemCount(XUtil.GetGGC().CanPianItemId));
 
-        sword.RemainMana = 500;
-        Assert.Equal(120, sword.RemainMana);
         SaveDataManager save = Singleton<SaveDataManager>.Instance;
         save.SaveCurrentData();
         save.ReadAllSaveFiles();
@@ -333,7 +334,7 @@ public class ItemTests
         Assert.True(loaded.GetSkillNode("B").IsActivated);
         Assert.True(loaded.GetSkillNode("C").IsUnlocked);
         Assert.Equal(120, loaded.ManaCapacity);
-        Assert.InRange(loaded.RemainMana, sword.BaseManaCapacity, loaded.ManaCapacity);
+        Assert.Equal(120, loaded.RemainMana);
         Assert.Empty(Engine.Exceptions);
     }
 }
