@@ -334,10 +334,10 @@ public class AudioManager : ManagerSingleton<AudioManager>
     private Dictionary<int, AudioPlayingInfo> _playingSounds = new Dictionary<int, AudioPlayingInfo>();
     private Dictionary<int, AudioPlayingInfo> _sound2Del = new Dictionary<int, AudioPlayingInfo>();
     /// <summary>
-    /// Automatic play ids count down from -1, so they are always negative. Caller-supplied ids
-    /// share the same table.
+    /// Automatic play ids count down from -2, so they are always negative and never -1, which
+    /// callers read as no sound. Caller-supplied ids share the same table.
     /// </summary>
-    private int _currPlayingId = -1;
+    private int _currPlayingId = -2;
 
 #region Override Implement
     /// <summary>

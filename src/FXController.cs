@@ -200,6 +200,12 @@ public class FXController : MonoBehaviour
 		this.m_bStartDelay = false;
 		this.m_DelayChildrenS.Clear();
 		this.m_DeltaTime = 0f;
+		// As in Stop, a looping clip is cut off before its id is dropped; Update starts it again
+		// once the effect is enabled.
+		if (this._audioPlayingId != -1 && this.AudioLoop)
+		{
+			Singleton<AudioManager>.Instance.StopAudioClip(this._audioPlayingId);
+		}
 		this._audioPlayingId = -1;
 	}
 

@@ -126,12 +126,21 @@ public class AudioFxCameraTests
         fx.StopFxByUniqueCode(55);
         Assert.False(hit.gameObject.activeSelf);
 
-        // On the UI it shows under the fx HUD at its offset, and its rolling id (the third, -5) leaves the order.
+        // A looping sound of the effect ends with its life, when the pool takes the effect back.
+        TestWorld.RunUntil(() => Playing("BGM_Title").Length == 1);
+        hit.AudiosOnPlay.Add(Playing("BGM_Title")[0].clip);
+        hit.AudioLoop = true;
+        id = fx.PlayFx(1);
+        TestWorld.RunUntil(() => Playing("BGM_Title").Length == 2);
+        TestWorld.RunUntil(() => !fx.IsFxPlayIdPlaying(id), 90);
+        TestWorld.RunUntil(() => Playing("BGM_Title").Length == 1, 90);
+
+        // On the UI it shows under the fx HUD at its offset, and its rolling id (the fourth, -6) leaves the order.
         fx.PlayFxWithUniqueCode_UI(1, 77, new Vector2(10, 20));
         TestWorld.RunUntil(() => hit.gameObject.activeSelf);
         Assert.NotNull(hit.transform.parent.GetComponent<PlayFxHUDCtrl>());
         Assert.Equal(new Vector3(10, 20, 0), hit.transform.localPosition);
-        Assert.False(fx.IsFxPlayIdInOrder(-5));
+        Assert.False(fx.IsFxPlayIdInOrder(-6));
         Assert.Empty(Engine.Exceptions);
     }
 
