@@ -1285,8 +1285,8 @@ public class UIManager : ManagerSingleton<UIManager>
  }
  public void InteracteWithClosestInteraction()
  {
-  // The hint being shown implies a closest target existed when it was last computed.
-  if (this.IsShowingUI(EMenuType.InteractionHUD) && !Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.IsDead)
+  // The hint's hide is queued, so it may still show for a frame after the closest target is gone.
+  if (this.IsShowingUI(EMenuType.InteractionHUD) && this._closestInteration != null && !Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.IsDead)
   {
    Singleton<BattleManager2D>.Instance.PlayerCtrl.CurrentAgent.FaceToPosition(this._closestInteration.CenterPosition.x);
    // Setting the current interaction fires the game event state listeners through the property

@@ -75,6 +75,13 @@ public class StageTests
         Hero.SetHpPercent(0.5f, true, false);
         Singleton<BattleManager2D>.Instance.TeleportPlayerAgentTo(new Vector2(-10, 0));
         TestWorld.RunUntil(() => Singleton<UIManager>.Instance.IsShowingInteractiveHint);
+        // Interacting in the frame after walking off, while the hint is still being hidden, does nothing.
+        Singleton<BattleManager2D>.Instance.TeleportPlayerAgentTo(new Vector2(10, 0));
+        Engine.Step();
+        TestWorld.Press(KeyCode.J);
+        Assert.Empty(Engine.Exceptions);
+        Singleton<BattleManager2D>.Instance.TeleportPlayerAgentTo(new Vector2(-10, 0));
+        TestWorld.RunUntil(() => Singleton<UIManager>.Instance.IsShowingInteractiveHint);
 
         TestWorld.Press(KeyCode.J);
         TestWorld.RunUntil(() => Singleton<UIManager>.Instance.IsShowingUI(EMenuType.FaneMenu));
