@@ -76,6 +76,13 @@ public class CommandLayout : MonoBehaviour, IMultipleLanguage
     {
         RemoveMultipleLanguage();
     }
+    private void OnDestroy()
+    {
+        if (_bRegisterML)
+        {
+            EventManager.RemoveListener(EEventComamnd.ChangeInput, ChangeInput);
+        }
+    }
 
     public void RefreshLayout()
     {
@@ -85,7 +92,7 @@ public class CommandLayout : MonoBehaviour, IMultipleLanguage
     public void RegisterMultipleLanguage()
     {
         // Registers once per object; the flag stays set, so disabling and enabling again never
-        // adds a second ChangeInput listener.
+        // adds a second ChangeInput listener. OnDestroy removes it.
         if (!_bRegisterML && UIManager.Instance.UIMultipleLanguage)
         {
             _bRegisterML = true;

@@ -178,11 +178,12 @@ public class KeyLayoutTextMesh : MonoBehaviour , IMultipleLanguage {
             });
 
             if ( string.IsNullOrEmpty(commandStr) == false) {
-                // Measures the segment text by itself, so the position comes from its first
-                // character within that text, not from where the segment sits in the full line.
-                var target = m_TeshMeshUGUI.GetTextInfo(commandStr);
-                if (target.characterCount > 0) {
-                    var firstCharacter = target.characterInfo[0];
+                // The segment starts after as many characters as the text before it holds, so the
+                // bar sits under the segment where it stands in the full line.
+                int start = m_TeshMeshUGUI.GetTextInfo(m_TeshMeshUGUI.text.Substring(0, m_TeshMeshUGUI.text.IndexOf(commandStr))).characterCount;
+                var target = m_TeshMeshUGUI.GetTextInfo(m_TeshMeshUGUI.text);
+                if (target.characterCount > start) {
+                    var firstCharacter = target.characterInfo[start];
                     var firstCharacterBottomLeft = transform.TransformPoint(firstCharacter.bottomLeft);
                     var itemSize = m_TeshMeshUGUI.GetPreferredValues(commandStr);
                     ShowProcessBar(firstCharacterBottomLeft,itemSize );

@@ -102,10 +102,33 @@ public class InputTests
         var go = new GameObject("Prompt");
         go.SetActive(false);
         var text = go.AddComponent<XTextMeshUGUI>();
-        go.AddComponent<KeyLayoutTextMesh>().ShowCommand.Add(new KeyLayoutTextMesh.KeyCommandVo { Command = EInGameCommand.Agent_Jump });
+        var prompt = go.AddComponent<KeyLayoutTextMesh>();
+        prompt.ShowCommand.Add(new KeyLayoutTextMesh.KeyCommandVo { Command = EInGameCommand.Agent_Jump });
+        // A hold bar stands under its own command's part of the line, here the second.
+        prompt.ShowCommand.Add(new KeyLayoutTextMesh.KeyCommandVo { Command = EInGameCommand.Agent_Attack_Interact });
+        prompt.VisibleProcessBar = true;
+        prompt.BarInputCommand = EInGameCommand.Agent_Attack_Interact;
+        prompt.ProcessDuration = 1f;
+        prompt.ProcessBar = new GameObject("Bar");
+        prompt.ProcessBar.AddComponent<RectTransform>();
+        new GameObject("Value").AddComponent<UnityEngine.UI.Image>().transform.SetParent(prompt.ProcessBar.transform);
         go.SetActive(true);
 
         Assert.StartsWith("<sprite name=Space>", text.text);
+        Assert.True(prompt.ProcessBar.transform.position.x > 0f);
+
+        // A prompt that is gone no longer follows the input device.
+        var layout = new GameObject("Layout");
+        layout.SetActive(false);
+        var label = new GameObject("Text").AddComponent<XTextMeshUGUI>();
+        label.transform.SetParent(layout.transform);
+        layout.AddComponent<CommandLayout>().InputCommand.Add(new CommandLayout.KeyCommandVo { Command = EInGameCommand.UI_Confirm });
+        layout.SetActive(true);
+        string shown = label.text;
+        Object.Destroy(layout);
+        Engine.Step();
+        EventManager.Dispatch(EEventComamnd.ChangeInput, EInputDevice.XBOX);
+        Assert.Equal(shown, label.text);
         Assert.Empty(Engine.Exceptions);
     }
 
