@@ -6,13 +6,12 @@ public class Anim_Normal : StateMachineBehaviour
 
 	public override void OnStateEnter(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
 	{
-		// Only the first entry fetches the controller and clears "play"; later entries leave the
-		// flag alone.
+		// Only the first entry fetches the controller; every entry clears "play".
 		if (!m_AnimatorCtrl)
 		{
 			m_AnimatorCtrl = animator.GetComponent<AnimatorCtrl>();
-			m_AnimatorCtrl.SetBoolean("play", false);
 		}
+		m_AnimatorCtrl.SetBoolean("play", false);
 	}
 
 	public override void OnStateUpdate(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)

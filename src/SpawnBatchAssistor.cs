@@ -172,12 +172,8 @@ public class SpawnBatchAssistor
                 List<SpawnInfo> firstBatch = infos.First.Value;
                 if (firstBatch != null)
                 {
-                    // Without a spawn action the batch is still removed below, so it is dropped
-                    // instead of queued.
-                    if (_spawnBatchAct != null)
-                    {
-                        _waitingForSpawning.AddRange(firstBatch);
-                    }
+                    // Queued even without a spawn action; Update spawns it once one is set.
+                    _waitingForSpawning.AddRange(firstBatch);
                 }
                 infos.RemoveFirst();
             }

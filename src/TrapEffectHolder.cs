@@ -351,8 +351,8 @@ public class TrapEffectHolder : MonoBehaviour
             {
                 _agents.Remove(ie3.Current);
             }
-            _invalidAgents.Clear();
         }
+        _invalidAgents.Clear();
     }
 
     // 更新动画switch效果
